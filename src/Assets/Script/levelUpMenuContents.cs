@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class levelUpMenuContents : MonoBehaviour
+{
+  public levelUpMenuPanelIcon[] contetns;
+  public Text[] completeTxt;
+  public Image[] numSprite;
+  
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class bunneyInfo : ScriptableObject {
+
+    public string[] urls_iOS;
+    public string[] urls_Android;
+	public Sprite[] sprites;
+
+}

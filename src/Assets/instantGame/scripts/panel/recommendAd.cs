@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UniRx;
+using DG.Tweening;
+using SOLLALIX;
+
+public class recommendAd : MonoBehaviour
+{
+    [SerializeField] private Button btn;
+    [SerializeField] private Animator anim;
+    private bool isClick = false;
+
+    private readonly int active = Animator.StringToHash("active");
+
+    private void Awake() {
+        btn.onClick.AddListener(clickBtn);
+    }
+
+    public void setAdActive(bool active)
+    {
+        isClick = false;
+        anim.SetBool(this.active, active);
+    }
+
+    private void clickBtn() {
+        if(isClick) return;
+
+        isClick = true;
+        anim.SetBool(this.active, false);
+        admobManager.instance.loadInterstitialJustShow();
+    }
+}

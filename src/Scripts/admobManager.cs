@@ -1,0 +1,119 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+
+public enum admob_type
+{
+    interstitial,
+}
+
+public enum admob_state
+{
+    notLoaded,
+    closed,
+    failedToShow,
+    loaded,
+    failedToLoad,
+    include_loadingConstant,
+}
+
+[System.Serializable]
+public class AdmobEvent : UnityEvent<admob_type, admob_state> { }
+
+public class admobManager : MonoBehaviour
+{
+    static public admobManager instance = null;
+    string interstitialUnitId = null;
+    public readonly AdmobEvent adEvent = new AdmobEvent();
+    private bool isShowAdsNow = false;
+
+    private void Awake()
+    {
+#if UNITY_ANDROID || UNITY_IOS
+        if (instance == null)
+            instance = this;
+        else
+            throw new System.Exception("admobManager already setuped");
+
+#if UNITY_ANDROID
+        interstitialUnitId = "ADMOB_ANDROID_INTERSTITIAL_UNIT_ID";
+#elif UNITY_IOS
+        interstitialUnitId = "ADMOB_IOS_INTERSTITIAL_UNIT_ID";
+#endif
+        InterstitialLoad();
+#endif
+    }
+    void Start()
+    {
+#if UNITY_ANDROID || UNITY_IOS
+#endif
+    }
+    private void OnDestroy()
+    {
+    }
+
+    public void LoadShowAds(int time)
+    {
+        isShowAdsNow = !InterstitialLoad();
+        StartCoroutine(LazyShow(time));
+    }
+    public bool InterstitialLoad()
+    {
+#if UNITY_ANDROID || UNITY_IOS
+        return adStatus.SetupInstance().Interstitial(adStatus.adType.Load, interstitialUnitId);
+#else
+        return false;
+#endif
+    }
+    public void ShowAds(int time)
+    {
+#if UNITY_ANDROID || UNITY_IOS
+        StartCoroutine(LazyShow(time));
+#endif
+    }
+    public void bannerSetActive(bool isShow)
+    {
+#if UNITY_ANDROID || UNITY_IOS
+        adStatus.SetupInstance().BannerActive(isShow);
+#endif
+    }
+
+    IEnumerator LazyShow(int time)
+    {
+        float counter = 0.0f;
+        while (isShowAdsNow)
+        {
+            counter += Time.deltaTime;
+            if (counter > time)
+            {
+                Debug.LogError("広告タイムアウト");
+                yield break;
+            }
+            yield return null;
+        }
+        Debug.Log("広告読み込み完了");
+#if UNITY_ANDROID || UNITY_IOS
+        adStatus.SetupInstance().Interstitial(adStatus.adType.Show, interstitialUnitId);
+#endif
+    }
+
+#region 呼び出し確認用
+
+    public void ShowMeTheAds()
+    {
+#if UNITY_ANDROID || UNITY_IOS
+        LoadShowAds(20);
+#endif
+    }
+
+    public void getStatus()
+    {
+#if UNITY_ANDROID || UNITY_IOS
+        Debug.Log(adEvent);
+        Debug.Log(adStatus.SetupInstance());
+#endif
+    }
+
+#endregion
+}
