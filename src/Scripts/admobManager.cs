@@ -6,6 +6,8 @@ using UnityEngine.Events;
 public enum admob_type
 {
     interstitial,
+    banner,
+    video,
 }
 
 public enum admob_state
@@ -16,34 +18,22 @@ public enum admob_state
     loaded,
     failedToLoad,
     include_loadingConstant,
+    open,
+    start = open,
+    reword,
+    fail,
+    leftApplication,
 }
 
 [System.Serializable]
 public class AdmobEvent : UnityEvent<admob_type, admob_state> { }
 
-public class admobManager : MonoBehaviour
+public partial class admobManager : MonoBehaviour
 {
-    static public admobManager instance = null;
     string interstitialUnitId = null;
     public readonly AdmobEvent adEvent = new AdmobEvent();
     private bool isShowAdsNow = false;
 
-    private void Awake()
-    {
-#if UNITY_ANDROID || UNITY_IOS
-        if (instance == null)
-            instance = this;
-        else
-            throw new System.Exception("admobManager already setuped");
-
-#if UNITY_ANDROID
-        interstitialUnitId = "ADMOB_ANDROID_INTERSTITIAL_UNIT_ID";
-#elif UNITY_IOS
-        interstitialUnitId = "ADMOB_IOS_INTERSTITIAL_UNIT_ID";
-#endif
-        InterstitialLoad();
-#endif
-    }
     void Start()
     {
 #if UNITY_ANDROID || UNITY_IOS
@@ -72,13 +62,6 @@ public class admobManager : MonoBehaviour
         StartCoroutine(LazyShow(time));
 #endif
     }
-    public void bannerSetActive(bool isShow)
-    {
-#if UNITY_ANDROID || UNITY_IOS
-        adStatus.SetupInstance().BannerActive(isShow);
-#endif
-    }
-
     IEnumerator LazyShow(int time)
     {
         float counter = 0.0f;

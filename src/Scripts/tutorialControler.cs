@@ -66,7 +66,7 @@ public class tutorialControler : MonoBehaviour
                     break;
 
                 // ストーリー再生
-                gameManager.instance.showStory(index: 0);
+                gameManager.instance.showStory(storyID: 0);
                 googleAnalytics.startTutorial();
                 break;
 

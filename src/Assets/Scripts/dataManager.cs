@@ -270,8 +270,10 @@ public class dataManager : MonoBehaviour {
     /// <remarks>指定しない文字列はresourcesの直下にいく。</remarks>
     public GameObject loadPrefab(contentsType type, string name) {
             #region 単一リソース
+            if (resoucePath.ContainsKey((int)type)) {
             sb.Append(resoucePath[(int)type]);
             sb.Append("/");
+            }
             sb.Append(name);
             GameObject prefab = Resources.Load<GameObject>(sb.ToString());
 

@@ -787,7 +787,7 @@ public class gameManager : MonoBehaviour {
 
         (hyoukaApp.failType type) => {  // 失敗した
 
-            if (type == hyoukaApp.failType.network) {
+            if (type == hyoukaApp.failType.noNetwork) {
                 NativeMessenger.ShowAlert("インターネットに接続できません", () => {
                 });
             }

@@ -41,7 +41,7 @@ public class tutorialManager : MonoBehaviour
                     break;
 
                 // ストーリー再生
-                gameManager.instance.showStory(index: 0);
+                gameManager.instance.showStory(storyID: 0);
                 googleAnalytics.startTutorial();
                 break;
 

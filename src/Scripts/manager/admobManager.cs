@@ -2,7 +2,7 @@ using AppLovinIntegration;
 using GoogleMobileAds.Api;
 using UnityEngine;
 
-public class admobManager : MonoBehaviour
+public partial class admobManager : MonoBehaviour
 {
     private bool isTest;
     private BannerView banner;
@@ -82,11 +82,11 @@ public class admobManager : MonoBehaviour
             .Build();
         interstitial.LoadAd(request);
 
-        interstitial.OnAdOpening += (sender, args) => { admobEvent(admob_type.interstitial, admob_state.open); };
+        interstitial.OnAdOpening += (sender, args) => { admobEvent.Invoke(admob_type.interstitial, admob_state.open); };
 
         interstitial.OnAdLoaded += (sender, args) =>
         {
-            admobEvent(admob_type.interstitial, admob_state.loaded);
+            admobEvent.Invoke(admob_type.interstitial, admob_state.loaded);
             if (isLoadedJustShowInterstitial)
             {
                 showInterstitial();
@@ -102,7 +102,7 @@ public class admobManager : MonoBehaviour
 
         interstitial.OnAdFailedToLoad += (sender, args) =>
         {
-            admobEvent(admob_type.interstitial, admob_state.fail);
+            admobEvent.Invoke(admob_type.interstitial, admob_state.fail);
             interstitial.Destroy();
             isLoadedJustShowInterstitial = false;
         };
@@ -156,16 +156,16 @@ public class admobManager : MonoBehaviour
         {
             isInitVideo = false;
 
-            video.OnAdOpening += (sender, args) => { admobEvent(admob_type.video, admob_state.open); };
+            video.OnAdOpening += (sender, args) => { admobEvent.Invoke(admob_type.video, admob_state.open); };
 
             video.OnAdRewarded += (sender, args) =>
             {
-                admobEvent(admob_type.video, admob_state.reword);
+                admobEvent.Invoke(admob_type.video, admob_state.reword);
             };
 
             video.OnAdLoaded += (sender, args) =>
             {
-                admobEvent(admob_type.video, admob_state.loaded);
+                admobEvent.Invoke(admob_type.video, admob_state.loaded);
                 if (isLoadedJustShowVideo)
                 {
                     showVideo();
@@ -175,7 +175,7 @@ public class admobManager : MonoBehaviour
 
             video.OnAdClosed += (sender, args) =>
             {
-                admobEvent(admob_type.video, admob_state.closed);
+                admobEvent.Invoke(admob_type.video, admob_state.closed);
                 if (videoRequestCounter > 0)
                 {
                     videoRequestCounter--;
@@ -185,7 +185,7 @@ public class admobManager : MonoBehaviour
 
             video.OnAdFailedToLoad += (sender, args) =>
             {
-                admobEvent(admob_type.video, admob_state.fail);
+                admobEvent.Invoke(admob_type.video, admob_state.fail);
                 RequestVideo();
             };
         }

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UniRx;
-using DG.Tweening;
 
 
 public class mainBtns : MonoBehaviour {

@@ -7,7 +7,6 @@ using Random = UnityEngine.Random;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
 using UnityEngine.EventSystems;
-using DG.Tweening;
 
 
 

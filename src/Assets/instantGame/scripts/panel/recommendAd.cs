@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UniRx;
-using DG.Tweening;
-using SOLLALIX;
 
 public class recommendAd : MonoBehaviour
 {

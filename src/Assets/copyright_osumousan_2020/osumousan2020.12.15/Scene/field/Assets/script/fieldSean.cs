@@ -619,7 +619,7 @@ public class fieldSean : MonoBehaviour
     void nowHasOrNotHasDirection()
     {
         charaIDAlgorithmCore_nowHasChara = new List<int>(dataManager.instance.saveObj.hasChara.Keys);
-        charaIDAlgorithmCore_notHasChara = new List<int>(dataManager.instance.saveObj.appearanceCharaRate);
+        charaIDAlgorithmCore_notHasChara = new List<int>(dataManager.instance.saveObj.setPositionCanDoCharaID);
 
         charaIDAlgorithmCore_notHasChara.RemoveAll(charaIDAlgorithmCore_nowHasChara.Contains);
     }

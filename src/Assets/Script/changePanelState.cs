@@ -1,0 +1,6 @@
+//前に出ているパネル
+public enum changePanelState
+{
+    chara,
+    help,
+}

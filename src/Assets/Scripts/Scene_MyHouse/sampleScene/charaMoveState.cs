@@ -1,0 +1,7 @@
+//おすもうさんのアニメーション
+public enum charaMoveState
+{
+    idle,
+    walk,
+    eat,
+}

@@ -1,0 +1,12 @@
+//イベント時のコメント
+public enum commentEvent
+{
+	buyItem,
+	setItem,
+	removeItem,
+	levelUp,
+	flyerStart,
+	flyerEnd,
+	thanksShare,
+	thanksHyouka,
+}

@@ -1,0 +1,10 @@
+/// <summary>チュートリアルのイベント</summary>
+public enum tutorialType {
+    firstAccessApp,
+    finishFirstStory,
+    noGohan,
+    buyItem,
+    setItem,
+    noOsumousan,
+    endTutorial,
+}
