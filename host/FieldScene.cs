@@ -34,7 +34,7 @@ public static partial class Scenes
         set(game, "omochiNextShowTime", 600);
         set(game, "buyItemsIAP", new[] { "osumousan_flyer", "osumousan_coin1", "osumousan_coin2", "osumousan_coin3" });
         set(game, "charaSharePrice", 50);
-        set(game, "secondStoryOpenCharaCount", 5);
+        set(game, "secondStoryOpenCharaCount", 8);
         set(game, "appStoreUrl", "https://apps.example.com/osumousan");
         set(game, "androidStoreUrl", "https://play.example.com/osumousan");
         set(game, "presentPrefabName", "present");
@@ -60,6 +60,8 @@ public static partial class Scenes
         set(comments, "comment_maltiple", asset(typeof(comment_maltiple)));
         set(comments, "txtColor", new[] { Color.white, Color.black });
         set(comments, "nikonikoText", add<nikonikoText>("nikonikoText", canvas.transform));
+        set(get(comments, "nikonikoText"), "canvas", canvas.GetComponent<Canvas>());
+        set(get(comments, "nikonikoText"), "prefab", prefab(make("nikonikoTextPrefab", null, typeof(nikonikoTextPrefab))));
         add<yesNobox>("yesNobox", canvas.transform);
         foreach (Type t in new[] { typeof(hasMoney), typeof(field_howGetMoney), typeof(animateMenuPanels), typeof(mainBtns), typeof(clickAddChara),
             typeof(levelUpPopUp), typeof(sherePopUp), typeof(storyBord) })
@@ -76,6 +78,9 @@ public static partial class Scenes
             panels.Add(panel);
         }
         set(game, "moneyUI", canvas.GetComponentInChildren<hasMoney>());
+        set(game, "shereEventBtn", add<Button>("shereEventBtn", canvas.transform));
+        set(game, "shereEventTxt", add<Text>("shereEventTxt", ((Component)get(game, "shereEventBtn")).transform));
+        set(game, "shareWrap", make("shareWrap", canvas.transform));
         set(game, "howGetMoney", canvas.GetComponentInChildren<field_howGetMoney>());
         set(game, "fieldGetMoney", canvas.GetComponentInChildren<field_howGetMoney>());
         set(game, "loaderPrefab", prefab(make("loader", null, typeof(assetLoader))));
