@@ -1,0 +1,54 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ShareSettingsTests
+{
+    static string sprite(string path) { return EngineHost.findPath(path).GetComponent<Image>().sprite.name; }
+
+    static bool active(string path) { GameObject go = EngineHost.findPath(path); return go != null && go.activeInHierarchy; }
+
+    /// <summary>First run, story 1 closed, the info panel open.</summary>
+    static GameRun openInfoPanel(GameRun game)
+    {
+        game.run("wait 1", "tap Canvas/storyBord/backBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 2");
+        game.log();
+        return game;
+    }
+
+    /// <summary>The level-up pop-up of the level at this index comes when the level panel closes; then it is closed.</summary>
+    static void levelUpPopUpOf(GameRun game, int levelIndex)
+    {
+        dataManager.instance.saveObj.showLevelUpStory = levelIndex;
+        game.run("tap Canvas/mainBtns/levelPanelBtn", "wait 1", "tap Canvas/levelPanel/backBtn", "wait 2", "tap Canvas/levelUpPopUp/close", "wait 1");
+    }
+
+    [Fact]
+    public void settingsSwitchSoundAndCommentsAndKeepThemOverARestart()
+    {
+        var game = openInfoPanel(new GameRun().start());
+        game.run("tap Canvas/infoPanel/controlBtn0", "tap Canvas/infoPanel/controlBtn1", "tap Canvas/infoPanel/controlBtn2");
+        var log = game.log();
+        Assert.Contains("mixer: snapShot2, snapShot0", log);   // BGM off: the bgm_off snapshot
+        Assert.Contains(log, l => l.StartsWith("sound stop: hyoushigi"));   // SE off stops the playing SE
+        Assert.Equal("controlBtnSprite1", sprite("Canvas/infoPanel/controlBtnRender0"));
+        Assert.Equal("controlBtnSprite1", sprite("Canvas/infoPanel/controlBtnRender1"));
+        Assert.Equal("controlBtnSprite3", sprite("Canvas/infoPanel/controlBtnRender2"));
+        commentManager.instance.setAndShowTxt("テスト");
+        game.run("look");
+        Assert.DoesNotContain(game.log(), l => l.Contains("テスト"));
+
+        game.run("quit");
+        game.start();
+        log = game.log();
+        Assert.DoesNotContain(log, l => l.StartsWith("sound: default_forest"));
+        Assert.DoesNotContain(log, l => l.StartsWith("sound: hyoushigi"));
+        openInfoPanel(game);
+        Assert.Equal("controlBtnSprite1", sprite("Canvas/infoPanel/controlBtnRender0"));
+        Assert.Equal("controlBtnSprite3", sprite("Canvas/infoPanel/controlBtnRender2"));
+        game.run("tap Canvas/infoPanel/controlBtn0");
+        Assert.Contains(game.log(), l => l.StartsWith("sound: default_forest"));
+        Assert.Equal("controlBtnSprite0", sprite("Canvas/infoPanel/controlBtnRender0"));
+    }
+}
