@@ -294,6 +294,8 @@ public static partial class Scenes
     /// <summary>The animation events that the clips would fire.</summary>
     static void animationEvents(GameObject canvas)
     {
-        canvas.GetComponentInChildren<levelUpPopUp>(true).GetComponent<Animator>()?.addEvent("showPopUp", "endStartAnime", 1f);
+        var levelUp = canvas.GetComponentInChildren<levelUpPopUp>(true);
+        set(levelUp, "anim", levelUp.gameObject.AddComponent<Animator>());   // the clip's events reach the pop-up's own scripts
+        levelUp.GetComponent<Animator>().addEvent("showPopUp", "endStartAnime", 1f);
     }
 }

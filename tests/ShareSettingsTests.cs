@@ -12,7 +12,7 @@ public class ShareSettingsTests
     /// <summary>First run, story 1 closed, the info panel open.</summary>
     static GameRun openInfoPanel(GameRun game)
     {
-        game.run("wait 1", "tap Canvas/storyBord/backBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 2");
+        game.run("wait 2", "tap Canvas/storyBord/backBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 2");
         game.log();
         return game;
     }
@@ -50,5 +50,45 @@ public class ShareSettingsTests
         game.run("tap Canvas/infoPanel/controlBtn0");
         Assert.Contains(game.log(), l => l.StartsWith("sound: default_forest"));
         Assert.Equal("controlBtnSprite0", sprite("Canvas/infoPanel/controlBtnRender0"));
+    }
+
+    [Fact]
+    public void reviewOpensTheStoreAndCountsWhenThePlayerComesBack()
+    {
+        var game = openInfoPanel(new GameRun().start());
+        game.run("offline", "tap Canvas/infoPanel/appStoreUrlBtn", "wait 1");
+        var log = game.log();
+        Assert.Contains("alert: インターネットに接続できません [OK]", log);
+        Assert.DoesNotContain(log, l => l.StartsWith("OpenURL:"));
+
+        game.run("online", "tap Canvas/infoPanel/appStoreUrlBtn");
+        Assert.Contains("OpenURL: https://play.example.com/osumousan", game.log());
+        Assert.False(dataManager.instance.saveObj.endReview);
+        game.run("pause", "resume", "wait 1", "look");
+        Assert.Contains(game.log(), l => l.StartsWith("look: Canvas/nikonikoText/") && l.Contains("評価してくれてありがとう"));
+        game.run("quit");
+        Assert.True(saveMsgPack.load<saveData>().endReview);
+    }
+
+    [Fact]
+    public void reviewSpecialGivesCoinsOnceAndItsButtonReopensIt()
+    {
+        var game = openInfoPanel(new GameRun().start());
+        game.run("tap Canvas/infoPanel/backBtn", "wait 1");
+        levelUpPopUpOf(game, 7);   // level 2: story 3
+        game.run("look");
+        Assert.Contains("look: Canvas/sherePopUp/balloonTxtRender: 評価すると500コインもらえるよ", game.log());
+        game.run("tap Canvas/sherePopUp/closeBtn", "look");
+        Assert.Contains("look: Canvas/shereEventBtn/shereEventTxt: 評価してコイン", game.log());
+        game.run("tap Canvas/shereEventBtn", "tap Canvas/sherePopUp/shareBtn");
+        Assert.Contains("OpenURL: https://play.example.com/osumousan", game.log());
+        int money = gameManager.instance.money;
+        game.run("pause", "resume", "wait 1");
+        Assert.Equal(money + 500, gameManager.instance.money);
+        Assert.False(active("Canvas/sherePopUp"));
+        Assert.False(active("Canvas/shereEventBtn"));
+
+        levelUpPopUpOf(game, 7);
+        Assert.False(active("Canvas/sherePopUp"));
     }
 }
