@@ -91,4 +91,104 @@ public class ShareSettingsTests
         levelUpPopUpOf(game, 7);
         Assert.False(active("Canvas/sherePopUp"));
     }
+
+    [Fact]
+    public void storyTwoIsOfferedForAShareWhenEnoughCharasHaveCome()
+    {
+        var game = new GameRun().start();
+        game.run("tap Canvas/storyBord/backBtn", "wait 1");
+        Assert.False(active("Canvas/sherePopUp"));   // the 5 charas of the first run are not enough
+        dataManager.instance.saveObj.totalCharaCount = gameManager.instance.SecondStoryOpenCharaCount - 1;
+        fieldSean.instance.outSideSpownChara(null);   // one more chara comes
+        game.run("wait 1", "look");
+        Assert.Contains("look: Canvas/sherePopUp/balloonTxtRender: シェアすると2話目がみれるよ", game.log());
+        game.run("tap Canvas/sherePopUp/closeBtn", "look");
+        Assert.Contains("look: Canvas/shereEventBtn/shereEventTxt: シェアして2話みる", game.log());
+
+        Transform storyBtn = EngineHost.findPath("Canvas/mainBtns/storyPanelBtn").transform;
+        int newIcons = storyBtn.childCount;
+        game.run("tap Canvas/shereEventBtn", "tap Canvas/sherePopUp/shareBtn", "tap Canvas/shareWrap/chooseShareBtn(Clone)/twitterBtn", "wait 1");
+        Assert.Contains(game.log(), l => l.StartsWith("share: Twitter: text \"おすもうさんがおうちにあつまってくるよ！"));
+        Assert.True(dataManager.instance.saveObj.hasStory[1]);
+        Assert.Equal(newIcons + 1, storyBtn.childCount);   // NEW on the story button
+        Assert.False(active("Canvas/sherePopUp"));
+        Assert.False(active("Canvas/shereEventBtn"));
+        Assert.False(active("Canvas/shareWrap"));
+    }
+
+    [Fact]
+    public void gettingStoryTwoAnotherWayHidesTheOfferForGood()
+    {
+        var game = new GameRun().start();
+        game.run("wait 2", "tap Canvas/storyBord/shareBtn", "look");   // story 2 not out: its offer comes first
+        Assert.Contains("look: Canvas/sherePopUp/balloonTxtRender: シェアすると2話目がみれるよ", game.log());
+        Assert.Null(EngineHost.findPath("Canvas/shareWrap/chooseShareBtn(Clone)"));
+        game.run("tap Canvas/sherePopUp/closeBtn");
+        Assert.True(active("Canvas/shereEventBtn"));
+
+        dataManager.instance.addItemData(contentsType.story, 1);   // story 2 from a level-up
+        Assert.False(active("Canvas/shereEventBtn"));
+        game.run("quit");
+        game.start();
+        game.run("tap Canvas/storyBord/backBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 1", "tap Canvas/infoPanel/shareBtn", "wait 1");
+        Assert.False(active("Canvas/shereEventBtn"));
+        Assert.False(active("Canvas/sherePopUp"));
+        Assert.True(active("Canvas/shareWrap/chooseShareBtn(Clone)"));   // the share goes straight to the chooser
+    }
+
+    [Fact]
+    public void shareTheAppFromTheInfoPanelOrTheStoryBoard()
+    {
+        var game = openInfoPanel(new GameRun().start());
+        dataManager.instance.saveObj.showSecondStory = true;   // story 2 is out
+        game.run("offline", "tap Canvas/infoPanel/shareBtn", "wait 1");
+        Assert.Contains("alert: インターネットに接続できません [OK]", game.log());
+        Assert.Null(EngineHost.findPath("Canvas/shareWrap/chooseShareBtn(Clone)"));
+
+        game.run("online", "tap Canvas/infoPanel/shareBtn", "tap Canvas/shareWrap/chooseShareBtn(Clone)/otherBtn", "wait 1", "look");
+        var log = game.log();
+        Assert.Contains("share: share sheet: text \"おすもうさんがおうちにあつまってくるよ！ #おすもうさん\\nhttps://osumousan.example.com/\", image none", log);
+        Assert.Contains(log, l => l.StartsWith("look: Canvas/nikonikoText/") && l.Contains("シェアしてくれてありがとう"));
+        Assert.Null(EngineHost.findPath("Canvas/shareWrap/chooseShareBtn(Clone)"));
+        game.run("quit");
+        Assert.True(saveMsgPack.load<saveData>().endSocialShare);
+
+        game = new GameRun().start();
+        dataManager.instance.saveObj.showSecondStory = true;
+        game.run("wait 2", "tap Canvas/storyBord/shareBtn", "tap Canvas/shareWrap/chooseShareBtn(Clone)/facebookBtn", "wait 1");
+        Assert.Contains("share: Facebook: posted", game.log());
+        Assert.True(dataManager.instance.saveObj.endSocialShare);
+    }
+
+    [Fact]
+    public void shareSpecialAfterTheLevelUpOfStoryFourGivesCoinsOnce()
+    {
+        var game = openInfoPanel(new GameRun().start());
+        dataManager.instance.saveObj.showSecondStory = true;
+        game.run("tap Canvas/infoPanel/backBtn", "wait 1");
+        levelUpPopUpOf(game, 11);   // level 3: story 4
+        game.run("look");
+        Assert.Contains("look: Canvas/sherePopUp/balloonTxtRender: シェアすると500コインもらえるよ", game.log());
+        game.run("tap Canvas/sherePopUp/closeBtn", "tap Canvas/shereEventBtn", "tap Canvas/sherePopUp/shareBtn",
+            "tap Canvas/shareWrap/chooseShareBtn(Clone)/twitterBtn", "wait 1");
+        Assert.Equal(500, gameManager.instance.money);
+        Assert.True(dataManager.instance.saveObj.shareSpecial);
+        Assert.False(active("Canvas/sherePopUp"));
+
+        levelUpPopUpOf(game, 11);
+        Assert.False(active("Canvas/sherePopUp"));
+        Assert.Equal(500, gameManager.instance.money);
+    }
+
+    [Fact]
+    public void infoButtonAndBannersOpenTheirUrls()
+    {
+        var game = openInfoPanel(new GameRun().start());
+        game.run("tap Canvas/infoPanel/InfoBtn", "tap Canvas/infoPanel/banner1Btn", "tap Canvas/infoPanel/banner2Btn");
+        var urls = game.log().Where(l => l.StartsWith("OpenURL: ")).ToList();
+        Assert.Equal(new[] {
+            "OpenURL: https://osumousan.example.com/info/",
+            "OpenURL: https://play.google.com/store/apps/details?id=com.example.osumousan.rhythm",
+            "OpenURL: https://play.google.com/store/apps/details?id=com.example.osumousan.garden" }, urls);
+    }
 }
