@@ -164,7 +164,6 @@ public class ShareSettingsTests
     public void shareSpecialAfterTheLevelUpOfStoryFourGivesCoinsOnce()
     {
         var game = openInfoPanel(new GameRun().start());
-        dataManager.instance.saveObj.showSecondStory = true;
         game.run("tap Canvas/infoPanel/backBtn", "wait 1");
         levelUpPopUpOf(game, 11);   // level 3: story 4
         game.run("look");
