@@ -59,7 +59,10 @@ public static partial class Scenes
         set(comments, "comment", asset(typeof(comment)));
         set(comments, "comment_maltiple", asset(typeof(comment_maltiple)));
         set(comments, "txtColor", new[] { Color.white, Color.black });
-        set(comments, "nikonikoText", add<nikonikoText>("nikonikoText", canvas.transform));
+        var niko = add<nikonikoText>("nikonikoText", canvas.transform);
+        set(niko, "canvas", canvas.GetComponent<Canvas>());
+        set(niko, "prefab", prefab(make("nikonikoTextPrefab", null, typeof(Outline), typeof(nikonikoTextPrefab))));
+        set(comments, "nikonikoText", niko);
         add<yesNobox>("yesNobox", canvas.transform);
         foreach (Type t in new[] { typeof(hasMoney), typeof(field_howGetMoney), typeof(animateMenuPanels), typeof(mainBtns), typeof(clickAddChara),
             typeof(levelUpPopUp), typeof(sherePopUp), typeof(storyBord) })
@@ -81,12 +84,12 @@ public static partial class Scenes
         set(game, "loaderPrefab", prefab(make("loader", null, typeof(assetLoader))));
         set(ads, "nendPrefab", prefab(make("nendIcon", null)));
         prefabs();
+        panelParts(canvas);
 
         wire(canvas, managers, GameObject.Find("field"));
         foreach (GameObject panel in panels) panel.SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
-        var view = canvas.GetComponentInChildren<storyBord_view>(true);
-        ((GameObject)get(view, "pool")).transform.SetParent(view.transform.parent, false);
+        panelIcons(canvas);
         animationEvents(canvas);
     }
 
@@ -290,5 +293,6 @@ public static partial class Scenes
     static void animationEvents(GameObject canvas)
     {
         canvas.GetComponentInChildren<levelUpPopUp>(true).GetComponent<Animator>()?.addEvent("showPopUp", "endStartAnime", 1f);
+        foreach (levelUpMenuPanelIcon icon in canvas.GetComponentsInChildren<levelUpMenuPanelIcon>(true)) icon.GetComponent<Animator>().addEvent("showSmallClear", "finishAnime", 1f);
     }
 }
