@@ -45,14 +45,32 @@ public static partial class Scenes
         set(view, "storyContentsTitle", storyPage("storyContentsTitle", view.transform));
         set(view, "storyContents", new[] { storyPage("storyContents0", pages.transform), storyPage("storyContents1", pages.transform), storyPage("storyContents2", pages.transform) });
 
-        // the level panel's inner object tells it when it shows; the level icons and the pop-up carry their animators
+        // the level panel stays active (it listens for goals); the menu shows and hides its inner object, which
+        // holds what is seen and tells the panel when it shows; the level icons and the pop-up carry their animators
         var level = canvas.GetComponentInChildren<levelUpPanel>(true);
-        set(make("inner", level.transform, typeof(levelPanel_Inner)).GetComponent<levelPanel_Inner>(), "wrap", level);
-        canvas.GetComponentInChildren<levelUpPopUp>(true).gameObject.AddComponent<Animator>();
+        GameObject inner = make("inner", level.transform, typeof(levelPanel_Inner));
+        set(inner.GetComponent<levelPanel_Inner>(), "wrap", level);
+        set(canvas.GetComponentInChildren<animateMenuPanels>(true), "levelPanel", inner);
+        foreach (string n in new[] { "nowCountTxt", "totalCountTxt" }) set(level, n, add<Text>(n, inner.transform));
+        set(level, "backBtn", make("backBtn", inner.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        var scroll = add<ScrollRect>("scrollRect", inner.transform);
+        scroll.content = (RectTransform)make("content", scroll.transform).transform;
+        set(level, "scrollRect", scroll);
+        var pop = canvas.GetComponentInChildren<levelUpPopUp>(true);
+        pop.gameObject.AddComponent<Animator>();
+        pop.showGoalObj = new GameObject[3];
+        pop.showGoalTxt = new Text[3];
+        for (int i = 0; i < 3; i++)
+        {
+            pop.showGoalObj[i] = make("showGoalObj" + i, pop.transform);
+            pop.showGoalTxt[i] = add<Text>("txt", pop.showGoalObj[i].transform);
+        }
+        pop.storyBtn = make("storyBtn", pop.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+        pop.storyBtnTxt = add<Text>("txt", pop.storyBtn.transform);
         var levels = new levelUpMenuContents[4];
         for (int i = 0; i < levels.Length; i++)
         {
-            levels[i] = add<levelUpMenuContents>("LevelIcons" + i, level.transform);
+            levels[i] = add<levelUpMenuContents>("LevelIcons" + i, scroll.content);
             var goals = new levelUpMenuPanelIcon[3];
             for (int j = 0; j < goals.Length; j++)
                 goals[j] = make("contetns" + j, levels[i].transform, typeof(Animator), typeof(levelUpMenuPanelIcon)).GetComponent<levelUpMenuPanelIcon>();
@@ -97,5 +115,8 @@ public static partial class Scenes
         foreach (levelUpMenuPanelIcon goal in canvas.GetComponentsInChildren<levelUpMenuPanelIcon>(true)) goal.completeObj.SetActive(false);
         canvas.transform.Find("charaPanel/popUp").gameObject.SetActive(false);
         canvas.GetComponentInChildren<levelUpPopUp>(true).gameObject.SetActive(false);
+        var level = canvas.GetComponentInChildren<levelUpPanel>(true);
+        level.gameObject.SetActive(true);
+        level.transform.Find("inner").gameObject.SetActive(false);
     }
 }
