@@ -59,9 +59,10 @@ public static partial class Scenes
         set(comments, "comment", asset(typeof(comment)));
         set(comments, "comment_maltiple", asset(typeof(comment_maltiple)));
         set(comments, "txtColor", new[] { Color.white, Color.black });
-        set(comments, "nikonikoText", add<nikonikoText>("nikonikoText", canvas.transform));
-        set(get(comments, "nikonikoText"), "canvas", canvas.GetComponent<Canvas>());
-        set(get(comments, "nikonikoText"), "prefab", prefab(make("nikonikoTextPrefab", null, typeof(nikonikoTextPrefab))));
+        var niko = add<nikonikoText>("nikonikoText", canvas.transform);
+        set(niko, "canvas", canvas.GetComponent<Canvas>());
+        set(niko, "prefab", prefab(make("nikonikoTextPrefab", null, typeof(Outline), typeof(nikonikoTextPrefab))));
+        set(comments, "nikonikoText", niko);
         add<yesNobox>("yesNobox", canvas.transform);
         foreach (Type t in new[] { typeof(hasMoney), typeof(field_howGetMoney), typeof(animateMenuPanels), typeof(mainBtns), typeof(clickAddChara),
             typeof(levelUpPopUp), typeof(sherePopUp), typeof(storyBord) })
@@ -86,12 +87,12 @@ public static partial class Scenes
         set(game, "loaderPrefab", prefab(make("loader", null, typeof(assetLoader))));
         set(ads, "nendPrefab", prefab(make("nendIcon", null)));
         prefabs();
+        panelParts(canvas);
 
         wire(canvas, managers, GameObject.Find("field"));
         foreach (GameObject panel in panels) panel.SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
-        var view = canvas.GetComponentInChildren<storyBord_view>(true);
-        ((GameObject)get(view, "pool")).transform.SetParent(view.transform.parent, false);
+        panelIcons(canvas);
         animationEvents(canvas);
     }
 
@@ -294,8 +295,7 @@ public static partial class Scenes
     /// <summary>The animation events that the clips would fire.</summary>
     static void animationEvents(GameObject canvas)
     {
-        var levelUp = canvas.GetComponentInChildren<levelUpPopUp>(true);
-        set(levelUp, "anim", levelUp.gameObject.AddComponent<Animator>());   // the clip's events reach the pop-up's own scripts
-        levelUp.GetComponent<Animator>().addEvent("showPopUp", "endStartAnime", 1f);
+        canvas.GetComponentInChildren<levelUpPopUp>(true).GetComponent<Animator>()?.addEvent("showPopUp", "endStartAnime", 1f);
+        foreach (levelUpMenuPanelIcon icon in canvas.GetComponentsInChildren<levelUpMenuPanelIcon>(true)) icon.GetComponent<Animator>().addEvent("showSmallClear", "finishAnime", 1f);
     }
 }

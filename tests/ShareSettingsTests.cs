@@ -12,7 +12,7 @@ public class ShareSettingsTests
     /// <summary>First run, story 1 closed, the info panel open.</summary>
     static GameRun openInfoPanel(GameRun game)
     {
-        game.run("wait 2", "tap Canvas/storyBord/backBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 2");
+        game.run("wait 2", "tap Canvas/storyBord/backBtnObj/backBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 2");
         game.log();
         return game;
     }
@@ -21,7 +21,7 @@ public class ShareSettingsTests
     static void levelUpPopUpOf(GameRun game, int levelIndex)
     {
         dataManager.instance.saveObj.showLevelUpStory = levelIndex;
-        game.run("tap Canvas/mainBtns/levelPanelBtn", "wait 1", "tap Canvas/levelPanel/backBtn", "wait 2", "tap Canvas/levelUpPopUp/close", "wait 1");
+        game.run("tap Canvas/mainBtns/levelPanelBtn", "wait 1", "tap Canvas/levelPanel/inner/backBtn", "wait 2", "tap Canvas/levelUpPopUp/close", "wait 1");
     }
 
     [Fact]
@@ -96,7 +96,7 @@ public class ShareSettingsTests
     public void storyTwoIsOfferedForAShareWhenEnoughCharasHaveCome()
     {
         var game = new GameRun().start();
-        game.run("tap Canvas/storyBord/backBtn", "wait 1");
+        game.run("tap Canvas/storyBord/backBtnObj/backBtn", "wait 1");
         Assert.False(active("Canvas/sherePopUp"));   // the 5 charas of the first run are not enough
         dataManager.instance.saveObj.totalCharaCount = gameManager.instance.SecondStoryOpenCharaCount - 1;
         fieldSean.instance.outSideSpownChara(null);   // one more chara comes
@@ -130,7 +130,7 @@ public class ShareSettingsTests
         Assert.False(active("Canvas/shereEventBtn"));
         game.run("quit");
         game.start();
-        game.run("tap Canvas/storyBord/backBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 1", "tap Canvas/infoPanel/shareBtn", "wait 1");
+        game.run("tap Canvas/storyBord/backBtnObj/backBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 1", "tap Canvas/infoPanel/shareBtn", "wait 1");
         Assert.False(active("Canvas/shereEventBtn"));
         Assert.False(active("Canvas/sherePopUp"));
         Assert.True(active("Canvas/shareWrap/chooseShareBtn(Clone)"));   // the share goes straight to the chooser
