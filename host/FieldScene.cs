@@ -75,6 +75,12 @@ public static partial class Scenes
             if (n != "setGoodsPanel") set(menu, n, panel);
             panels.Add(panel);
         }
+        // the flyer animation plays over the field after the flyer panel has closed
+        var flyerAnim = add<flyerAnime>("flyerAnime", canvas.transform);
+        set(flyerAnim, "freeSprites", new[] { "flyer_free_01", "flyer_free_02" });
+        set(flyerAnim, "buySprites", new[] { "flyer_buy_01", "flyer_buy_02" });
+        set(flyerAnim, "animeSpeed", 0.2f);
+        set(flyerAnim, "loopCount", 10);
         set(game, "moneyUI", canvas.GetComponentInChildren<hasMoney>());
         set(game, "howGetMoney", canvas.GetComponentInChildren<field_howGetMoney>());
         set(game, "fieldGetMoney", canvas.GetComponentInChildren<field_howGetMoney>());
@@ -232,7 +238,7 @@ public static partial class Scenes
         sean.transform.SetAsFirstSibling();
         set(sean, "eatTime", 5f);
         set(sean, "playTime", 8f);
-        set(sean, "maxCharaCount", 12);
+        set(sean, "maxCharaCount", 30);
         set(sean, "maxAutoCharaCount_field", 5);
         set(sean, "autoCharaStartSpownTime", 10);
         set(sean, "autoCharaSpownTime", 20);
