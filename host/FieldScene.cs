@@ -90,6 +90,7 @@ public static partial class Scenes
 
         wire(canvas, managers, GameObject.Find("field"));
         foreach (GameObject panel in panels) panel.SetActive(false);
+        foreach (string n in new[] { "clickAddChara/timeTxt", "flyerAnime/freeRender", "flyerAnime/buyRender", "flyerAnime/blackBg" }) child(canvas.transform, n).SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
         var view = canvas.GetComponentInChildren<storyBord_view>(true);
         ((GameObject)get(view, "pool")).transform.SetParent(view.transform.parent, false);

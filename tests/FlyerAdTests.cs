@@ -33,4 +33,24 @@ public class FlyerAdTests
         Assert.True(find("Canvas/clickAddChara/addCharaBtn").GetComponent<Button>().interactable);
         Assert.Equal(1, dataManager.instance.saveObj.levelGoalCount[(int)levelDataGoal.flyer]);
     }
+
+    [Fact]
+    public void freeFlyerOfflineAlertsAndWithoutASetItemAsksFirst()
+    {
+        var game = new GameRun().start();
+        game.run("offline", "tap Canvas/mainBtns/flyerPanelBtn", "tap Canvas/flyerPanel/freeBtn", "wait 1");
+        var log = game.log();
+        Assert.Contains("alert: インターネットに接続できません [OK]", log);
+        Assert.DoesNotContain(log, l => l.Contains("showing"));
+        Assert.False(find("Canvas/clickAddChara/timeTxt").activeSelf);
+
+        dataManager.instance.saveObj.hasItem[0] = true;
+        game.run("online", "tap Canvas/flyerPanel/freeBtn", "wait 1");
+        Assert.True(find("Canvas/yesNobox/wrap").activeSelf);
+        Assert.StartsWith("アイテムが設置されていないので", text("Canvas/yesNobox/mainTxt"));
+        Assert.DoesNotContain(game.log(), l => l.Contains("showing"));
+        game.run("tap Canvas/yesNobox/Ybtn", "wait 1");
+        Assert.Contains(game.log(), l => l.StartsWith("AdMob: rewarded video") && l.EndsWith("showing"));
+        Assert.Equal("01:00", text("Canvas/clickAddChara/timeTxt"));
+    }
 }
