@@ -62,7 +62,7 @@ namespace UnityEngine
             if (done || steppedFrame == EngineHost.frameCount) return;
             switch (waitingFor)
             {
-                case WaitForSeconds _: if (Time.time < resumeAt + 1e-4f) return; break; // as Unity: the first frame after the time has passed
+                case WaitForSeconds _: if (Time.time + 1e-4f < resumeAt) return; break;
                 case WaitForEndOfFrame _: return;
                 case Coroutine c: if (!c.done) return; break;
                 case AsyncOperation op: if (!op.isDone) return; break;

@@ -110,10 +110,6 @@ public class clickAddChara : healthBar
 
 			yield return waitTime;
 
-			if(dataManager.instance.systemSaveObj.freeAddCharaTime == -2){
-				//stopを押していた時は中断
-				continue;
-			} else {
 
 				add ();
 
@@ -144,7 +140,6 @@ public class clickAddChara : healthBar
 					yield break;
 				}
 
-			}
 		}
 	}
 
@@ -161,10 +156,6 @@ public class clickAddChara : healthBar
 
 
 
-			if(dataManager.instance.systemSaveObj.buyAddCharaTime == -2){
-				//stopを押していた時は中断
-				continue;
-			} else {
 				add ();
 
 
@@ -195,7 +186,6 @@ public class clickAddChara : healthBar
 
 					yield break;
 				}
-			}
 		}
 	}
 
