@@ -53,4 +53,40 @@ public class FlyerAdTests
         Assert.Contains(game.log(), l => l.StartsWith("AdMob: rewarded video") && l.EndsWith("showing"));
         Assert.Equal("01:00", text("Canvas/clickAddChara/timeTxt"));
     }
+
+    [Fact]
+    public void paidFlyerFirstExplainsTheFreeTicketsThenSpendsOne()
+    {
+        var game = new GameRun().start();
+        game.run("tap Canvas/mainBtns/flyerPanelBtn", "wait 1");
+        Assert.Equal("チケット 残り3回", text("Canvas/flyerPanel/buyBtnTxt"));
+        game.run("tap Canvas/flyerPanel/buyBtn", "wait 1");
+        Assert.StartsWith("3回までは無料で使用できます。", text("Canvas/yesNobox/mainTxt"));
+        Assert.Equal(3, dataManager.instance.saveObj.buyFlyerCount);
+
+        game.run("tap Canvas/yesNobox/Ybtn", "wait 1");
+        Assert.Equal(2, dataManager.instance.saveObj.buyFlyerCount);
+        Assert.False(find("Canvas/flyerPanel").activeSelf);
+        Assert.True(find("Canvas/flyerAnime/buyRender").activeInHierarchy);
+        Assert.Equal("02:00", text("Canvas/clickAddChara/timeTxt"));
+        Assert.Contains(game.log(), l => l.StartsWith("sound: auto_add_osumousan"));
+    }
+
+    [Fact]
+    public void paidFlyerWithoutTicketsAsksTheStoreWhichAnswersUnpaid()
+    {
+        var game = new GameRun().start();
+        dataManager.instance.saveObj.buyFlyerCount = 0;
+        game.run("tap Canvas/mainBtns/flyerPanelBtn", "wait 1");
+        Assert.Equal("¥120で3回分の\nチケットゲット", text("Canvas/flyerPanel/buyBtnTxt"));
+
+        game.run("tap Canvas/flyerPanel/buyBtn", "wait 1");
+        var log = game.log();
+        Assert.Contains(log, l => l.StartsWith("IAP: purchase of osumousan_flyer") && l.Contains("payment declined"));
+        Assert.DoesNotContain(log, l => l.StartsWith("alert:"));
+        Assert.Equal(0, dataManager.instance.saveObj.buyFlyerCount);
+        Assert.True(find("Canvas/flyerPanel/buyBtn").GetComponent<Button>().interactable);
+        Assert.Equal("¥120で3回分の\nチケットゲット", text("Canvas/flyerPanel/buyBtnTxt"));
+        Assert.False(find("Canvas/clickAddChara/timeTxt").activeSelf);
+    }
 }
