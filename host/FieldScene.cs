@@ -75,6 +75,8 @@ public static partial class Scenes
             if (n != "setGoodsPanel") set(menu, n, panel);
             panels.Add(panel);
         }
+        Transform coinShop = panels.Find(p => p.name == "buyCoinPanel").transform;
+        set(coinShop.GetComponent<buyCoinPanel>(), "buyCoinContents", new[] { add<buyCoinContent>("buyCoinContents0", coinShop), add<buyCoinContent>("buyCoinContents1", coinShop), add<buyCoinContent>("buyCoinContents2", coinShop) });
         // the flyer animation plays over the field after the flyer panel has closed
         var flyerAnim = add<flyerAnime>("flyerAnime", canvas.transform);
         set(flyerAnim, "freeSprites", new[] { "flyer_free_01", "flyer_free_02" });

@@ -89,4 +89,25 @@ public class FlyerAdTests
         Assert.Equal("¥120で3回分の\nチケットゲット", text("Canvas/flyerPanel/buyBtnTxt"));
         Assert.False(find("Canvas/clickAddChara/timeTxt").activeSelf);
     }
+
+    [Fact]
+    public void coinShopListsTheStoresProductsAndThePurchaseFailsUnpaid()
+    {
+        var game = new GameRun().start();
+        game.run("tap Canvas/mainBtns/buyCoinBtn", "wait 1");
+        Assert.Equal(new[] { "3000コイン ¥120", "10000コイン ¥370", "30000コイン ¥960" }, Enumerable.Range(0, 3).Select(i =>
+            text("Canvas/buyCoinPanel/buyCoinContents" + i + "/itemNameTxt") + text("Canvas/buyCoinPanel/buyCoinContents" + i + "/itemPriceTxt")));
+
+        game.log();
+        game.run("tap Canvas/buyCoinPanel/buyCoinContents1/btn", "wait 1");
+        var log = game.log();
+        Assert.Contains(log, l => l.StartsWith("IAP: purchase of osumousan_coin2") && l.Contains("payment declined"));
+        Assert.DoesNotContain(log, l => l.StartsWith("alert:"));
+        Assert.All(Enumerable.Range(0, 3), i => Assert.True(find("Canvas/buyCoinPanel/buyCoinContents" + i + "/btn").GetComponent<Button>().interactable));
+        Assert.Equal(0, gameManager.instance.money);
+        Assert.Equal(0, dataManager.instance.saveObj.money);
+
+        game.run("tap Canvas/buyCoinPanel/backBtn", "offline", "tap Canvas/mainBtns/buyCoinBtn", "wait 1");
+        Assert.Contains("alert: インターネットに接続できません。 [OK]", game.log());
+    }
 }
