@@ -110,4 +110,39 @@ public class FlyerAdTests
         game.run("tap Canvas/buyCoinPanel/backBtn", "offline", "tap Canvas/mainBtns/buyCoinBtn", "wait 1");
         Assert.Contains("alert: インターネットに接続できません。 [OK]", game.log());
     }
+
+    /// <summary>Goes to the background and comes back after the given seconds away.</summary>
+    static void away(GameRun game, int seconds)
+    {
+        game.run("pause");
+        dataManager.instance.systemSaveObj.closeAppTime = System.DateTime.Now.AddSeconds(-seconds).ToBinary().ToString();
+        game.run("resume", "wait 1");
+    }
+
+    [Fact]
+    public void presentAfterAnHourAwayGivesCoinsForAVideo()
+    {
+        var game = new GameRun().start();
+        away(game, 3000);
+        Assert.Null(GameObject.FindWithTag("present"));
+        away(game, 750);
+        GameObject present = GameObject.FindWithTag("present");
+        Assert.NotNull(present);
+        Assert.Equal(0, dataManager.instance.saveObj.presentTime);
+
+        game.run("tap " + EngineHost.pathOf(present), "wait 1", "tap Canvas/yesNobox/NBtn", "wait 1");
+        Assert.Null(GameObject.FindWithTag("present"));
+        Assert.Equal(0, gameManager.instance.money);
+
+        away(game, 3750);
+        game.log();
+        game.run("tap " + EngineHost.pathOf(GameObject.FindWithTag("present")), "wait 1");
+        Assert.Equal("動画を見ると\n<size=22>100コイン</size>\n貰えます", text("Canvas/yesNobox/mainTxt"));
+        game.run("tap Canvas/yesNobox/Ybtn", "wait 1");
+        Assert.Contains(game.log(), l => l.StartsWith("AdMob: rewarded video") && l.EndsWith("rewarded"));
+        Assert.Equal(100, gameManager.instance.money);
+        Assert.Equal(100, dataManager.instance.saveObj.money);
+        game.run("wait 2");
+        Assert.Null(GameObject.FindWithTag("present"));
+    }
 }
