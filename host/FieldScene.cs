@@ -83,11 +83,14 @@ public static partial class Scenes
         set(flyerAnim, "buySprites", new[] { "flyer_buy_01", "flyer_buy_02" });
         set(flyerAnim, "animeSpeed", 0.2f);
         set(flyerAnim, "loopCount", 10);
+        add<recommendAd>("recommendAd", canvas.transform);
         set(game, "moneyUI", canvas.GetComponentInChildren<hasMoney>());
         set(game, "howGetMoney", canvas.GetComponentInChildren<field_howGetMoney>());
         set(game, "fieldGetMoney", canvas.GetComponentInChildren<field_howGetMoney>());
         set(game, "loaderPrefab", prefab(make("loader", null, typeof(assetLoader))));
-        set(ads, "nendPrefab", prefab(make("nendIcon", null)));
+        GameObject nendIcon = make("nendIcon", null, typeof(NendUnityPlugin.AD.NendAdIcon));
+        nendIcon.tag = "nendIcon";
+        set(ads, "nendPrefab", prefab(nendIcon));
         prefabs();
 
         wire(canvas, managers, GameObject.Find("field"));

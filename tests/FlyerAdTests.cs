@@ -145,4 +145,54 @@ public class FlyerAdTests
         game.run("wait 2");
         Assert.Null(GameObject.FindWithTag("present"));
     }
+
+    [Fact]
+    public void bannerAndIconShowFromLevel2AndHideWhilePanelsAreOpen()
+    {
+        var game = new GameRun().start();
+        Assert.DoesNotContain(game.log(), l => l.StartsWith("AdMob: banner") && l.EndsWith(" shown") || l.StartsWith("nend:") && l.EndsWith(" shown"));
+        Assert.False(adsManager.instance.nend.isVisible);
+
+        dataManager.instance.saveObj.nowLevel = 2; // as dataManager does when level 2 is cleared, before its event
+        gameManager.instance.levelUpEvent.Invoke(levelUpState.normal, 7);
+        Assert.Contains("AdMob: banner YOUR_ADMOB_BANNER_ID shown", game.log());
+
+        game.run("quit");
+        game.start();
+        Assert.Contains("AdMob: banner YOUR_ADMOB_BANNER_ID shown", game.log());
+        Assert.True(adsManager.instance.nend.isVisible);
+        game.run("tap Canvas/mainBtns/storeBtn", "wait 1");
+        Assert.False(adsManager.instance.nend.isVisible);
+        game.run("tap Canvas/store/backBtn", "wait 1");
+        Assert.True(adsManager.instance.nend.isVisible);
+    }
+
+    [Fact]
+    public void interstitialOnEverySecondPanelOpeningAndFromRecommendAdStopsTime()
+    {
+        var game = new GameRun().start();
+        UnityEngine.Object.FindObjectOfType<storyBord>().close(); // the first story has been read
+        game.run("wait 1");
+        Assert.False(gameManager.instance.isStopTime);
+        var stops = new System.Collections.Generic.List<bool>();
+        gameManager.instance.stopTimeEvent.AddListener(stops.Add);
+        game.log();
+
+        for (int i = 1; i <= 6; i++)
+        {
+            string panel = i % 2 == 1 ? "store" : "charaPanel";
+            game.run("tap Canvas/mainBtns/" + (i % 2 == 1 ? "storeBtn" : "charaPanelBtn"), "wait 1", "tap Canvas/" + panel + "/backBtn");
+            var log = game.log();
+            Assert.Equal(i == 4, log.Any(l => l.StartsWith("AdMob: interstitial") && l.EndsWith("loading")));
+            Assert.Equal(i == 6, log.Any(l => l.StartsWith("AdMob: interstitial") && l.EndsWith("showing")));
+        }
+        Assert.Equal(new[] { true, false }, stops);
+
+        game.run("tap Canvas/recommendAd/btn", "wait 1");
+        Assert.Contains(game.log(), l => l.StartsWith("AdMob: interstitial") && l.EndsWith("closed"));
+        Assert.Equal(new[] { true, false, true, false }, stops);
+        Assert.False(gameManager.instance.isStopTime);
+        game.run("tap Canvas/recommendAd/btn", "wait 1");
+        Assert.DoesNotContain(game.log(), l => l.StartsWith("AdMob: interstitial"));
+    }
 }
