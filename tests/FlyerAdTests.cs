@@ -12,6 +12,7 @@ public class FlyerAdTests
     public void freeFlyerShowsAVideoThenCallsCharasAndCountsTheGoal()
     {
         var game = new GameRun().start();
+        // the flyer goal (status_level row 10, level 3) is a current goal
         dataManager.instance.saveObj.levelGoalCount[(int)levelDataGoal.flyer] = 0;
         dataManager.instance.saveObj.levelAryIndex[(int)levelDataGoal.flyer] = 10;
         int before = GameRun.count<chara>();
