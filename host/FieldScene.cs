@@ -78,6 +78,15 @@ public static partial class Scenes
             if (n != "setGoodsPanel") set(menu, n, panel);
             panels.Add(panel);
         }
+        Transform coinShop = panels.Find(p => p.name == "buyCoinPanel").transform;
+        set(coinShop.GetComponent<buyCoinPanel>(), "buyCoinContents", new[] { add<buyCoinContent>("buyCoinContents0", coinShop), add<buyCoinContent>("buyCoinContents1", coinShop), add<buyCoinContent>("buyCoinContents2", coinShop) });
+        // the flyer animation plays over the field after the flyer panel has closed
+        var flyerAnim = add<flyerAnime>("flyerAnime", canvas.transform);
+        set(flyerAnim, "freeSprites", new[] { "flyer_free_01", "flyer_free_02" });
+        set(flyerAnim, "buySprites", new[] { "flyer_buy_01", "flyer_buy_02" });
+        set(flyerAnim, "animeSpeed", 0.2f);
+        set(flyerAnim, "loopCount", 10);
+        add<recommendAd>("recommendAd", canvas.transform);
         set(game, "moneyUI", canvas.GetComponentInChildren<hasMoney>());
         set(game, "shereEventBtn", add<Button>("shereEventBtn", canvas.transform));
         set(game, "shereEventTxt", add<Text>("shereEventTxt", ((Component)get(game, "shereEventBtn")).transform));
@@ -85,12 +94,15 @@ public static partial class Scenes
         set(game, "howGetMoney", canvas.GetComponentInChildren<field_howGetMoney>());
         set(game, "fieldGetMoney", canvas.GetComponentInChildren<field_howGetMoney>());
         set(game, "loaderPrefab", prefab(make("loader", null, typeof(assetLoader))));
-        set(ads, "nendPrefab", prefab(make("nendIcon", null)));
+        GameObject nendIcon = make("nendIcon", null, typeof(NendUnityPlugin.AD.NendAdIcon));
+        nendIcon.tag = "nendIcon";
+        set(ads, "nendPrefab", prefab(nendIcon));
         prefabs();
         panelParts(canvas);
 
         wire(canvas, managers, GameObject.Find("field"));
         foreach (GameObject panel in panels) panel.SetActive(false);
+        foreach (string n in new[] { "clickAddChara/timeTxt", "flyerAnime/freeRender", "flyerAnime/buyRender", "flyerAnime/blackBg" }) child(canvas.transform, n).SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
         panelIcons(canvas);
         animationEvents(canvas);
@@ -238,7 +250,7 @@ public static partial class Scenes
         sean.transform.SetAsFirstSibling();
         set(sean, "eatTime", 5f);
         set(sean, "playTime", 8f);
-        set(sean, "maxCharaCount", 12);
+        set(sean, "maxCharaCount", 30);
         set(sean, "maxAutoCharaCount_field", 5);
         set(sean, "autoCharaStartSpownTime", 10);
         set(sean, "autoCharaSpownTime", 20);
