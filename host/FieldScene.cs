@@ -26,7 +26,7 @@ public static partial class Scenes
         set(game, "freeFlyerNextWaitTime", 600);
         set(game, "freeFlyerAutoClickTime", 60);
         set(game, "buyFlyerAutoClickTime", 120);
-        set(game, "autoClickCharaAddSpeed", 2f);
+        set(game, "autoClickCharaAddSpeed", 0.5f);
         set(game, "roomAddFlyerTime", 10);
         set(game, "buyFliyerMaxCount", 3);
         set(game, "presentGetMoney", 100);

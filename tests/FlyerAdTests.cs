@@ -69,7 +69,7 @@ public class FlyerAdTests
         Assert.Equal(2, dataManager.instance.saveObj.buyFlyerCount);
         Assert.False(find("Canvas/flyerPanel").activeSelf);
         Assert.True(find("Canvas/flyerAnime/buyRender").activeInHierarchy);
-        Assert.Equal("02:00", text("Canvas/clickAddChara/timeTxt"));
+        Assert.Equal("01:59", text("Canvas/clickAddChara/timeTxt"));
         Assert.Contains(game.log(), l => l.StartsWith("sound: auto_add_osumousan"));
     }
 

@@ -110,6 +110,10 @@ public class clickAddChara : healthBar
 
 			yield return waitTime;
 
+			if(dataManager.instance.systemSaveObj.freeAddCharaTime == -2){
+				//stopを押していた時は中断
+				continue;
+			} else {
 
 				add ();
 
@@ -140,6 +144,7 @@ public class clickAddChara : healthBar
 					yield break;
 				}
 
+			}
 		}
 	}
 
@@ -156,6 +161,10 @@ public class clickAddChara : healthBar
 
 
 
+			if(dataManager.instance.systemSaveObj.buyAddCharaTime == -2){
+				//stopを押していた時は中断
+				continue;
+			} else {
 				add ();
 
 
@@ -186,6 +195,7 @@ public class clickAddChara : healthBar
 
 					yield break;
 				}
+			}
 		}
 	}
 
