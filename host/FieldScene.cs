@@ -85,6 +85,9 @@ public static partial class Scenes
         wire(canvas, managers, GameObject.Find("field"));
         foreach (GameObject panel in panels) panel.SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
+        var addChara = canvas.GetComponentInChildren<clickAddChara>();
+        ((Button)get(addChara, "addCharaBtn")).onClick.AddListener(addChara.add);
+        ((miniObj_clickAddChara)get(addChara, "miniObj")).gameObject.SetActive(false);
         var view = canvas.GetComponentInChildren<storyBord_view>(true);
         ((GameObject)get(view, "pool")).transform.SetParent(view.transform.parent, false);
         animationEvents(canvas);
@@ -127,7 +130,7 @@ public static partial class Scenes
         arraySizes["createItemPopUpFor2.mySituationSprite"] = 4;
         arraySizes["clickAddChara.freeAutoClcikSprite"] = 2;
         arraySizes["clickAddChara.buyAutoClcikSprite"] = 2;
-        arraySizes["field_coinBox.coinSprite"] = 3;
+        arraySizes["field_coinBox.coinSprite"] = 4;
         arraySizes["field_eat.finishTransitPos"] = 1;
         arraySizes["field_itemPosition.finishTransitPos"] = 1;
         arraySizes["field_itemManager.noPosition"] = 1;
@@ -154,6 +157,7 @@ public static partial class Scenes
 
         // 待ち行列: 入口 (x -2) から列の先頭 (x 6) へ
         GameObject line = make("waitingPos", field.transform);
+        skip.Add("waitingPos.finalPos");
         waitingPos before = null;
         for (int i = 0; i < 5; i++)
         {
@@ -165,8 +169,13 @@ public static partial class Scenes
             before = wp;
         }
 
-        var coinBox = make("coinBox", field.transform, new Vector3(2, 15, 0), typeof(BoxCollider2D), typeof(field_coinBox)).GetComponent<field_coinBox>();
+        // コイン箱: field_coinBox.randomPos がコインを落とす所 (x 5.74..8.6, y -4.6) を受ける
+        var coinBox = make("coinBox", field.transform, new Vector3(7.2f, -4.6f, 0), typeof(BoxCollider2D), typeof(field_coinBox)).GetComponent<field_coinBox>();
         coinBox.tag = "coin_box";
+        coinBox.GetComponent<BoxCollider2D>().size = new Vector2(4, 1);
+        coinBox.scorePos = new Vector2(0.1f, 0.95f);
+        GameObject itemPosCoin = prefab(make("itemPosCoin", null, typeof(SpriteRenderer), typeof(field_itemPosCoin)));
+        itemPosCoin.tag = "coin";
         GameObject coin = prefab(make("coin", null, typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(field_coin)));
         coin.tag = "coin";
         set(coinBox, "coin", coin);
@@ -181,18 +190,29 @@ public static partial class Scenes
             var pos = make("position" + i, items.transform, p, typeof(BoxCollider2D), typeof(field_itemPosition)).GetComponent<field_itemPosition>();
             pos.GetComponent<BoxCollider2D>().isTrigger = true;
             pos.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            var wait = make("waiting", pos.transform, new Vector3(p.x - 1.5f, p.y, 0), typeof(BoxCollider2D), typeof(fieldPos));
+            wait.GetComponent<BoxCollider2D>().isTrigger = true;
+            wait.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
             set(pos, "coinBoxBalloon", make("balloon", pos.transform, new Vector3(p.x, p.y + 2, 0), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(field_itemPosCoinBox)).GetComponent<field_itemPosCoinBox>());
             var balloon = pos.transform.Find("balloon").GetComponent<field_itemPosCoinBox>();
             set(balloon, "coinBox", coinBox);
             set(balloon, "pool", balloon.gameObject.AddComponent<Pool>());
-            set(balloon, "prefab", coin);
+            set(balloon, "prefab", itemPosCoin);
             positions.Add(pos);
         }
         set(items, "positions", positions.ToArray());
+        set(items, "noPosition", new[] { make("noPosition", items.transform, new Vector3(-6, 4, 0)) });
 
         GameObject chikuwa = make("chikuwa", field.transform, new Vector3(24, 17, 0), typeof(SpriteRenderer), typeof(Animator), typeof(field_chikuwa));
         GameObject omochi = make("omochi", field.transform, new Vector3(26, 17, 0), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(field_omochi));
         set(chikuwa.GetComponent<field_chikuwa>(), "omochi", omochi.GetComponent<field_omochi>());
+        Type chikuwaAnime = typeof(field_chikuwa).GetNestedType("chikuwaAnimeSetting", System.Reflection.BindingFlags.NonPublic);
+        set(chikuwa.GetComponent<field_chikuwa>(), "slow", new[] { value(chikuwaAnime, "name", "chikuwa_sleep"), value(chikuwaAnime, "name", "chikuwa_yawn") });
+        set(chikuwa.GetComponent<field_chikuwa>(), "other", new[] { value(chikuwaAnime, "name", "chikuwa_jump", "endTime", 3f), value(chikuwaAnime, "name", "chikuwa_walk", "endTime", 3f) });
+        Type omochiAnime = typeof(field_omochi).GetNestedType("omochiAnimeSetting", System.Reflection.BindingFlags.NonPublic);
+        set(omochi.GetComponent<field_omochi>(), "animSetting", new[] { value(omochiAnime, "name", "omochi_room1", "pos", new Vector3(26, 17, 0)), value(omochiAnime, "name", "omochi_room", "pos", new Vector3(26, 17, 0)) });
+        set(omochi.GetComponent<field_omochi>(), "sleepSetting", value(omochiAnime, "name", "omochi_sleep", "pos", new Vector3(24.5f, 17, 0)));
+        set(omochi.GetComponent<field_omochi>(), "isShowChikuwaAfterSetting", value(omochiAnime, "name", "omochi_sit", "pos", new Vector3(26, 17, 0)));
 
         GameObject food = prefab(make("food", null, typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(field_food)));
         var setFood = make("setFood", field.transform, typeof(field_setFood)).GetComponent<field_setFood>();
@@ -278,6 +298,14 @@ public static partial class Scenes
         registerResource("other/completeObj", prefab(make("completeObj", null, typeof(Canvas), typeof(comleteOsumousan))));
     }
 
+    /// <summary>An inspector value of a [Serializable] struct: its fields by name.</summary>
+    static object value(Type t, params object[] fieldsAndValues)
+    {
+        object o = Activator.CreateInstance(t);
+        for (int i = 0; i < fieldsAndValues.Length; i += 2) t.GetField((string)fieldsAndValues[i]).SetValue(o, fieldsAndValues[i + 1]);
+        return o;
+    }
+
     static void registerResource(string path, GameObject go) { EngineHost.registerResource(path, go); }
 
     static GameObject prefab(GameObject go)
@@ -290,5 +318,6 @@ public static partial class Scenes
     static void animationEvents(GameObject canvas)
     {
         canvas.GetComponentInChildren<levelUpPopUp>(true).GetComponent<Animator>()?.addEvent("showPopUp", "endStartAnime", 1f);
+        canvas.GetComponentInChildren<miniObj_clickAddChara>(true).gameObject.AddComponent<Animator>().addEvent("enable", "finishAnime", 2f);
     }
 }
