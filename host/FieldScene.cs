@@ -271,6 +271,7 @@ public static partial class Scenes
         set(sean, "chara", chara);
         GameObject newIcon = prefab(make("newCharaIcon", null, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(field_NewCharaIcon)));
         newIcon.tag = "new";
+        newIcon.GetComponent<BoxCollider2D>().isTrigger = true;
         set(sean, "newCharaIcon", newIcon);
         GameObject newPanelIcon = prefab(make("newIconPanel", null, typeof(Image)));
         newPanelIcon.tag = "new";

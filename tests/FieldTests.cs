@@ -5,6 +5,7 @@ using Xunit;
 public class FieldTests
 {
     const string addBtn = "tap Canvas/clickAddChara/addCharaBtn";
+    const string newIcon = "field/fieldSean/chara(Clone)/newCharaIcon(Clone)";
 
     /// <summary>The first start with story 1 read and closed (the story board's own job).</summary>
     static GameRun onField()
@@ -14,6 +15,22 @@ public class FieldTests
         game.run("wait 1");
         game.log();
         return game;
+    }
+
+    /// <summary>Sets an item at a position as the store's set button does (the store's job), then taps the position.</summary>
+    static void setItem(GameRun game, int itemID, int position)
+    {
+        Object.FindObjectOfType<field_itemManager>().showCanDoSetItemPos(itemID);
+        game.run("tap field/itemManager/position" + position);
+    }
+
+    /// <summary>With the cushion set, calls charas until one never seen before comes (seeded: the first call).</summary>
+    static void callNewChara(GameRun game)
+    {
+        setItem(game, 0, 0);
+        Random.InitState(4);
+        for (int round = 0; round < 7 && dataManager.instance.saveObj.hasChara.Count == 1; round++)
+            for (int i = 0; i <= fieldSean.instance.CharaSpownMaxClickCount; i++) game.run(addBtn);
     }
 
     static GameObject miniObj() { return EngineHost.findPath("Canvas/clickAddChara/miniObj"); }
@@ -32,5 +49,38 @@ public class FieldTests
         game.run("wait 3");
         Assert.Contains(game.log(), l => l.StartsWith("sound: add_osumousan"));
         Assert.False(miniObj().activeSelf);
+
+        callNewChara(game);
+        game.run("wait 1");
+        Assert.True(dataManager.instance.saveObj.hasChara[1]);
+        Assert.Contains(game.log(), l => l.StartsWith("sound: new_osumousan"));
+        Assert.Equal(1, Object.FindObjectsOfType<chara>().Count(c => c.CharaID == 1 && c.transform.Find("newCharaIcon(Clone)") != null));
+        Assert.True(EngineHost.findPath("Canvas/clickAddChara/miniObj/newObj").activeSelf);
+    }
+
+    [Fact]
+    public void atTheFieldMaximumTheTapsCallNobody()
+    {
+        var game = onField();
+        while (!fieldSean.instance.isCharaMax()) game.run(addBtn);
+        int max = GameRun.count<chara>();
+        game.log();
+
+        for (int i = 0; i <= fieldSean.instance.CharaSpownMaxClickCount; i++) game.run(addBtn);
+        Assert.Equal(max, GameRun.count<chara>());
+        Assert.Contains("toast: おすもうさんがいっぱいでこれ以上よべません", game.log());
+        Assert.False(EngineHost.findPath("Canvas/clickAddChara/addCharaBtn").GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.False(EngineHost.findPath("Canvas/clickAddChara/flyerBtn").GetComponent<UnityEngine.UI.Button>().interactable);
+    }
+
+    [Fact]
+    public void tappingTheNewIconOnACharaTakesItAway()
+    {
+        var game = onField();
+        callNewChara(game);
+        Assert.NotNull(EngineHost.findPath(newIcon));
+
+        game.run("tap " + newIcon);
+        Assert.Null(EngineHost.findPath(newIcon));
     }
 }

@@ -95,9 +95,18 @@ namespace UnityEngine
             foreach (GameObject r in roots.ToArray())
             {
                 if (r.name != parts[0] || r.destroyed) continue;
-                Transform t = parts.Length == 1 ? r.transform : r.transform.Find(string.Join("/", parts.Skip(1)));
+                Transform t = find(r.transform, parts, 1);
                 if (t != null) return t.gameObject;
             }
+            return null;
+        }
+
+        /// <summary>Down the path; where siblings share a name (pooled clones), the first whose rest of the path exists.</summary>
+        static Transform find(Transform t, string[] parts, int i)
+        {
+            if (i == parts.Length) return t;
+            foreach (Transform c in t.children)
+                if (c.name == parts[i] && find(c, parts, i + 1) is Transform found) return found;
             return null;
         }
 
