@@ -158,6 +158,7 @@ public static partial class Scenes
         // 待ち行列: 入口 (x -2) から列の先頭 (x 6) へ
         GameObject line = make("waitingPos", field.transform);
         skip.Add("waitingPos.finalPos");
+        skip.Add("fieldPos.chara");
         waitingPos before = null;
         for (int i = 0; i < 5; i++)
         {

@@ -83,4 +83,49 @@ public class FieldTests
         game.run("tap " + newIcon);
         Assert.Null(EngineHost.findPath(newIcon));
     }
+
+    static int goal(levelDataGoal g) { return dataManager.instance.saveObj.levelGoalCount[(int)g]; }
+
+    static field_coin[] coinsInBox() { return EngineHost.findPath("field/coinBox").GetComponentsInChildren<field_coin>(); }
+
+    [Fact]
+    public void aFilledPlateFeedsTheQueueAndTheCoinsDropIntoTheBox()
+    {
+        var game = onField();
+        var eat = EngineHost.findPath("field/setFood/table0/eat0").GetComponent<field_eat>();
+        var chikuwa = EngineHost.findPath("field/chikuwa");
+        int charas = GameRun.count<chara>(), fed = goal(levelDataGoal.food);
+
+        game.run("tap field/setFood/table0/food", "wait 7");
+        Assert.True(eat.isMoveFinish);
+
+        game.run("wait 18");
+        Assert.Equal(charas - 2, GameRun.count<chara>());
+        Assert.Equal(fed + 1, goal(levelDataGoal.food));
+        Assert.Equal(2, coinsInBox().Length);
+        Assert.All(coinsInBox(), c => Assert.True(c.GetComponent<BoxCollider2D>().isTrigger));
+        Assert.Contains(game.log(), l => l.StartsWith("sound: drop_down_money"));
+
+        game.run("wait 20");
+        Assert.StartsWith("chikuwa_", chikuwa.GetComponent<SpriteRenderer>().sprite.name);
+        game.run("tap field/setFood/table0/food");
+        Assert.Equal("idleSprite", chikuwa.GetComponent<SpriteRenderer>().sprite.name);
+    }
+
+    [Fact]
+    public void tappingTheCoinBoxCollectsItsCoins()
+    {
+        var game = onField();
+        EngineHost.findPath("field/coinBox").GetComponent<field_coinBox>().setAndShowCoins(160);
+        game.run("wait 2", "tap field/coinBox", "wait 5", "look");
+        var log = game.log();
+        Assert.Equal(160, gameManager.instance.money);
+        Assert.Contains(log, l => l.StartsWith("look: Canvas/hasMoney/moneyUI: 160"));
+        Assert.Contains(log, l => l.StartsWith("look: Canvas/field_howGetMoney/getMoneyUI: +160"));
+        Assert.Empty(coinsInBox());
+
+        game.run("tap field/coinBox", "wait 2");
+        Assert.Equal(160, gameManager.instance.money);
+        Assert.DoesNotContain(game.log(), l => l.StartsWith("sound: throw"));
+    }
 }
