@@ -128,4 +128,26 @@ public class FieldTests
         Assert.Equal(160, gameManager.instance.money);
         Assert.DoesNotContain(game.log(), l => l.StartsWith("sound: throw"));
     }
+
+    [Fact]
+    public void fedCharasPlayAtASetItemAndLeaveItsMoneyInTheBalloon()
+    {
+        var game = onField();
+        setItem(game, 0, 0);
+        var position = EngineHost.findPath("field/itemManager/position0").GetComponent<field_itemPosition>();
+        game.run("tap field/setFood/table0/food", "wait 14");
+        Assert.NotNull(position.chara);
+
+        game.run("wait 12");
+        Assert.True(position.isMoveFinish);
+        Assert.False(position.chara.activeSelf);
+
+        game.run("wait 20");
+        Assert.Null(position.chara);
+        Assert.Equal(2, position.GetComponentsInChildren<field_itemPosCoin>().Length);
+        int money = gameManager.instance.money;
+        game.run("tap field/itemManager/position0/balloon", "wait 3");
+        Assert.Equal(money + 2 * 10, gameManager.instance.money);
+        Assert.Empty(position.GetComponentsInChildren<field_itemPosCoin>());
+    }
 }
