@@ -150,4 +150,29 @@ public class FieldTests
         Assert.Equal(money + 2 * 10, gameManager.instance.money);
         Assert.Empty(position.GetComponentsInChildren<field_itemPosCoin>());
     }
+
+    [Fact]
+    public void withNobodyOnTheFieldCharasComeByThemselvesUpToTheMaximum()
+    {
+        var game = onField();
+        foreach (waitingPos w in Object.FindObjectsOfType<waitingPos>())
+        {
+            int id = w.destroyChara();
+            if (id >= 0) fieldSean.instance.charaDecrement(id);
+        }
+        game.run("wait 1");
+        Assert.Equal(0, GameRun.count<chara>());
+        int called = goal(levelDataGoal.chara);
+
+        game.run("wait 9");
+        Assert.Equal(1, GameRun.count<chara>());
+        Assert.Equal(called + 1, goal(levelDataGoal.chara));
+        game.run("wait 21");
+        Assert.Equal(2, GameRun.count<chara>());
+
+        game.run("wait 100");
+        Assert.Equal(5, GameRun.count<chara>());
+        Assert.All(Object.FindObjectsOfType<chara>(), c => Assert.Equal(0, c.CharaID));
+        Assert.Single(dataManager.instance.saveObj.hasChara);
+    }
 }
