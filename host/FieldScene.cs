@@ -60,6 +60,8 @@ public static partial class Scenes
         set(comments, "comment_maltiple", asset(typeof(comment_maltiple)));
         set(comments, "txtColor", new[] { Color.white, Color.black });
         set(comments, "nikonikoText", add<nikonikoText>("nikonikoText", canvas.transform));
+        set(canvas.GetComponentInChildren<nikonikoText>(), "canvas", canvas.GetComponent<Canvas>());
+        set(canvas.GetComponentInChildren<nikonikoText>(), "prefab", prefab(make("commentText", null, typeof(nikonikoTextPrefab))));
         add<yesNobox>("yesNobox", canvas.transform);
         foreach (Type t in new[] { typeof(hasMoney), typeof(field_howGetMoney), typeof(animateMenuPanels), typeof(mainBtns), typeof(clickAddChara),
             typeof(levelUpPopUp), typeof(sherePopUp), typeof(storyBord) })

@@ -56,6 +56,8 @@ public class FieldTests
         Assert.Contains(game.log(), l => l.StartsWith("sound: new_osumousan"));
         Assert.Equal(1, Object.FindObjectsOfType<chara>().Count(c => c.CharaID == 1 && c.transform.Find("newCharaIcon(Clone)") != null));
         Assert.True(EngineHost.findPath("Canvas/clickAddChara/miniObj/newObj").activeSelf);
+        game.run("wait 5", "look");
+        Assert.Contains(game.log(), l => l.StartsWith("look: Canvas/nikonikoText/") && l.EndsWith("あたらしいおすもうさん「ざぶとん山」が来たよ！"));
     }
 
     [Fact]
