@@ -35,6 +35,10 @@ public class FieldTests
 
     static GameObject miniObj() { return EngineHost.findPath("Canvas/clickAddChara/miniObj"); }
 
+    static int goal(levelDataGoal g) { return dataManager.instance.saveObj.levelGoalCount[(int)g]; }
+
+    static field_coin[] coinsInBox() { return EngineHost.findPath("field/coinBox").GetComponentsInChildren<field_coin>(); }
+
     [Fact]
     public void tappingTheAddButtonPastItsBarCallsAChara()
     {
@@ -85,10 +89,6 @@ public class FieldTests
         game.run("tap " + newIcon);
         Assert.Null(EngineHost.findPath(newIcon));
     }
-
-    static int goal(levelDataGoal g) { return dataManager.instance.saveObj.levelGoalCount[(int)g]; }
-
-    static field_coin[] coinsInBox() { return EngineHost.findPath("field/coinBox").GetComponentsInChildren<field_coin>(); }
 
     [Fact]
     public void aFilledPlateFeedsTheQueueAndTheCoinsDropIntoTheBox()
