@@ -105,6 +105,9 @@ public static partial class Scenes
         foreach (string n in new[] { "clickAddChara/timeTxt", "flyerAnime/freeRender", "flyerAnime/buyRender", "flyerAnime/blackBg" }) child(canvas.transform, n).SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
         panelIcons(canvas);
+        var addChara = canvas.GetComponentInChildren<clickAddChara>();
+        ((Button)get(addChara, "addCharaBtn")).onClick.AddListener(addChara.add);
+        ((miniObj_clickAddChara)get(addChara, "miniObj")).gameObject.SetActive(false);
         animationEvents(canvas);
     }
 
@@ -145,7 +148,7 @@ public static partial class Scenes
         arraySizes["createItemPopUpFor2.mySituationSprite"] = 4;
         arraySizes["clickAddChara.freeAutoClcikSprite"] = 2;
         arraySizes["clickAddChara.buyAutoClcikSprite"] = 2;
-        arraySizes["field_coinBox.coinSprite"] = 3;
+        arraySizes["field_coinBox.coinSprite"] = 4;
         arraySizes["field_eat.finishTransitPos"] = 1;
         arraySizes["field_itemPosition.finishTransitPos"] = 1;
         arraySizes["field_itemManager.noPosition"] = 1;
@@ -172,6 +175,8 @@ public static partial class Scenes
 
         // 待ち行列: 入口 (x -2) から列の先頭 (x 6) へ
         GameObject line = make("waitingPos", field.transform);
+        skip.Add("waitingPos.finalPos");
+        skip.Add("fieldPos.chara");
         waitingPos before = null;
         for (int i = 0; i < 5; i++)
         {
@@ -183,8 +188,13 @@ public static partial class Scenes
             before = wp;
         }
 
-        var coinBox = make("coinBox", field.transform, new Vector3(2, 15, 0), typeof(BoxCollider2D), typeof(field_coinBox)).GetComponent<field_coinBox>();
+        // コイン箱: field_coinBox.randomPos がコインを落とす所 (x 5.74..8.6, y -4.6) を受ける
+        var coinBox = make("coinBox", field.transform, new Vector3(7.2f, -4.6f, 0), typeof(BoxCollider2D), typeof(field_coinBox)).GetComponent<field_coinBox>();
         coinBox.tag = "coin_box";
+        coinBox.GetComponent<BoxCollider2D>().size = new Vector2(4, 1);
+        coinBox.scorePos = new Vector2(0.1f, 0.95f);
+        GameObject itemPosCoin = prefab(make("itemPosCoin", null, typeof(SpriteRenderer), typeof(field_itemPosCoin)));
+        itemPosCoin.tag = "coin";
         GameObject coin = prefab(make("coin", null, typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(field_coin)));
         coin.tag = "coin";
         set(coinBox, "coin", coin);
@@ -199,18 +209,29 @@ public static partial class Scenes
             var pos = make("position" + i, items.transform, p, typeof(BoxCollider2D), typeof(field_itemPosition)).GetComponent<field_itemPosition>();
             pos.GetComponent<BoxCollider2D>().isTrigger = true;
             pos.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            var wait = make("waiting", pos.transform, new Vector3(p.x - 1.5f, p.y, 0), typeof(BoxCollider2D), typeof(fieldPos));
+            wait.GetComponent<BoxCollider2D>().isTrigger = true;
+            wait.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
             set(pos, "coinBoxBalloon", make("balloon", pos.transform, new Vector3(p.x, p.y + 2, 0), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(field_itemPosCoinBox)).GetComponent<field_itemPosCoinBox>());
             var balloon = pos.transform.Find("balloon").GetComponent<field_itemPosCoinBox>();
             set(balloon, "coinBox", coinBox);
             set(balloon, "pool", balloon.gameObject.AddComponent<Pool>());
-            set(balloon, "prefab", coin);
+            set(balloon, "prefab", itemPosCoin);
             positions.Add(pos);
         }
         set(items, "positions", positions.ToArray());
+        set(items, "noPosition", new[] { make("noPosition", items.transform, new Vector3(-6, 4, 0)) });
 
         GameObject chikuwa = make("chikuwa", field.transform, new Vector3(24, 17, 0), typeof(SpriteRenderer), typeof(Animator), typeof(field_chikuwa));
         GameObject omochi = make("omochi", field.transform, new Vector3(26, 17, 0), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(field_omochi));
         set(chikuwa.GetComponent<field_chikuwa>(), "omochi", omochi.GetComponent<field_omochi>());
+        Type chikuwaAnime = typeof(field_chikuwa).GetNestedType("chikuwaAnimeSetting", System.Reflection.BindingFlags.NonPublic);
+        set(chikuwa.GetComponent<field_chikuwa>(), "slow", new[] { value(chikuwaAnime, "name", "chikuwa_sleep"), value(chikuwaAnime, "name", "chikuwa_yawn") });
+        set(chikuwa.GetComponent<field_chikuwa>(), "other", new[] { value(chikuwaAnime, "name", "chikuwa_jump", "endTime", 3f), value(chikuwaAnime, "name", "chikuwa_walk", "endTime", 3f) });
+        Type omochiAnime = typeof(field_omochi).GetNestedType("omochiAnimeSetting", System.Reflection.BindingFlags.NonPublic);
+        set(omochi.GetComponent<field_omochi>(), "animSetting", new[] { value(omochiAnime, "name", "omochi_room1", "pos", new Vector3(26, 17, 0)), value(omochiAnime, "name", "omochi_room", "pos", new Vector3(26, 17, 0)) });
+        set(omochi.GetComponent<field_omochi>(), "sleepSetting", value(omochiAnime, "name", "omochi_sleep", "pos", new Vector3(24.5f, 17, 0)));
+        set(omochi.GetComponent<field_omochi>(), "isShowChikuwaAfterSetting", value(omochiAnime, "name", "omochi_sit", "pos", new Vector3(26, 17, 0)));
 
         GameObject food = prefab(make("food", null, typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(field_food)));
         var setFood = make("setFood", field.transform, typeof(field_setFood)).GetComponent<field_setFood>();
@@ -269,6 +290,7 @@ public static partial class Scenes
         set(sean, "chara", chara);
         GameObject newIcon = prefab(make("newCharaIcon", null, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(field_NewCharaIcon)));
         newIcon.tag = "new";
+        newIcon.GetComponent<BoxCollider2D>().isTrigger = true;
         set(sean, "newCharaIcon", newIcon);
         GameObject newPanelIcon = prefab(make("newIconPanel", null, typeof(Image)));
         newPanelIcon.tag = "new";
@@ -296,6 +318,14 @@ public static partial class Scenes
         registerResource("other/completeObj", prefab(make("completeObj", null, typeof(Canvas), typeof(comleteOsumousan))));
     }
 
+    /// <summary>An inspector value of a [Serializable] struct: its fields by name.</summary>
+    static object value(Type t, params object[] fieldsAndValues)
+    {
+        object o = Activator.CreateInstance(t);
+        for (int i = 0; i < fieldsAndValues.Length; i += 2) t.GetField((string)fieldsAndValues[i]).SetValue(o, fieldsAndValues[i + 1]);
+        return o;
+    }
+
     static void registerResource(string path, GameObject go) { EngineHost.registerResource(path, go); }
 
     static GameObject prefab(GameObject go)
@@ -309,5 +339,6 @@ public static partial class Scenes
     {
         canvas.GetComponentInChildren<levelUpPopUp>(true).GetComponent<Animator>()?.addEvent("showPopUp", "endStartAnime", 1f);
         foreach (levelUpMenuPanelIcon icon in canvas.GetComponentsInChildren<levelUpMenuPanelIcon>(true)) icon.GetComponent<Animator>().addEvent("showSmallClear", "finishAnime", 1f);
+        canvas.GetComponentInChildren<miniObj_clickAddChara>(true).gameObject.AddComponent<Animator>().addEvent("enable", "finishAnime", 2f);
     }
 }

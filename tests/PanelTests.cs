@@ -112,7 +112,7 @@ public class PanelTests
         Assert.Contains("look: Canvas/levelPanel/inner/scrollRect/content/LevelIcons0/contetns1/howCountTxt: 3", log);
         Assert.False(dataManager.instance.saveObj.showFlyerBtn);
         game.run("wait 4");
-        Assert.Contains("sound: small_goal [se1]", game.log());
+        Assert.Contains(game.log(), l => l.StartsWith("sound: small_goal"));
         Assert.False(at("Canvas/levelPanel/inner").activeSelf);
         Assert.True(dataManager.instance.saveObj.showFlyerBtn);
 

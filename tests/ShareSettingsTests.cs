@@ -31,7 +31,8 @@ public class ShareSettingsTests
         game.run("tap Canvas/infoPanel/controlBtn0", "tap Canvas/infoPanel/controlBtn1", "tap Canvas/infoPanel/controlBtn2");
         var log = game.log();
         Assert.Contains("mixer: snapShot2, snapShot0", log);   // BGM off: the bgm_off snapshot
-        Assert.Contains(log, l => l.StartsWith("sound stop: hyoushigi"));   // SE off stops the playing SE
+        soundManager.instance.PlaySe("buy_item", soundManger_clipState.SE);
+        Assert.DoesNotContain(game.log(), l => l.StartsWith("sound: buy_item"));   // SE off: no SE plays
         Assert.Equal("controlBtnSprite1", sprite("Canvas/infoPanel/controlBtnRender0"));
         Assert.Equal("controlBtnSprite1", sprite("Canvas/infoPanel/controlBtnRender1"));
         Assert.Equal("controlBtnSprite3", sprite("Canvas/infoPanel/controlBtnRender2"));

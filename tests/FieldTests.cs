@@ -1,0 +1,180 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class FieldTests
+{
+    const string addBtn = "tap Canvas/clickAddChara/addCharaBtn";
+    const string newIcon = "field/fieldSean/chara(Clone)/newCharaIcon(Clone)";
+
+    /// <summary>The first start with story 1 read and closed (the story board's own job).</summary>
+    static GameRun onField()
+    {
+        var game = new GameRun().start();
+        Object.FindObjectOfType<storyBord>().close();
+        game.run("wait 1");
+        game.log();
+        return game;
+    }
+
+    /// <summary>Sets an item at a position as the store's set button does (the store's job), then taps the position.</summary>
+    static void setItem(GameRun game, int itemID, int position)
+    {
+        Object.FindObjectOfType<field_itemManager>().showCanDoSetItemPos(itemID);
+        game.run("tap field/itemManager/position" + position);
+    }
+
+    /// <summary>With the cushion set, calls charas until one never seen before comes (seeded: the first call).</summary>
+    static void callNewChara(GameRun game)
+    {
+        setItem(game, 0, 0);
+        Random.InitState(4);
+        for (int round = 0; round < 7 && dataManager.instance.saveObj.hasChara.Count == 1; round++)
+            for (int i = 0; i <= fieldSean.instance.CharaSpownMaxClickCount; i++) game.run(addBtn);
+    }
+
+    static GameObject miniObj() { return EngineHost.findPath("Canvas/clickAddChara/miniObj"); }
+
+    static int goal(levelDataGoal g) { return dataManager.instance.saveObj.levelGoalCount[(int)g]; }
+
+    static field_coin[] coinsInBox() { return EngineHost.findPath("field/coinBox").GetComponentsInChildren<field_coin>(); }
+
+    [Fact]
+    public void tappingTheAddButtonPastItsBarCallsAChara()
+    {
+        var game = onField();
+        int before = GameRun.count<chara>();
+        for (int i = 0; i < fieldSean.instance.CharaSpownMaxClickCount; i++) game.run(addBtn);
+        Assert.Equal(before, GameRun.count<chara>());
+
+        game.run(addBtn);
+        Assert.Equal(before + 1, GameRun.count<chara>());
+        Assert.True(miniObj().activeSelf);
+        game.run("wait 3");
+        Assert.Contains(game.log(), l => l.StartsWith("sound: add_osumousan"));
+        Assert.False(miniObj().activeSelf);
+
+        callNewChara(game);
+        game.run("wait 1");
+        Assert.True(dataManager.instance.saveObj.hasChara[1]);
+        Assert.Contains(game.log(), l => l.StartsWith("sound: new_osumousan"));
+        Assert.Equal(1, Object.FindObjectsOfType<chara>().Count(c => c.CharaID == 1 && c.transform.Find("newCharaIcon(Clone)") != null));
+        Assert.True(EngineHost.findPath("Canvas/clickAddChara/miniObj/newObj").activeSelf);
+        game.run("wait 5", "look");
+        Assert.Contains(game.log(), l => l.StartsWith("look: Canvas/nikonikoText/") && l.EndsWith("あたらしいおすもうさん「ざぶとん山」が来たよ！"));
+    }
+
+    [Fact]
+    public void atTheFieldMaximumTheTapsCallNobody()
+    {
+        var game = onField();
+        while (!fieldSean.instance.isCharaMax()) game.run(addBtn);
+        int max = GameRun.count<chara>();
+        game.log();
+
+        for (int i = 0; i <= fieldSean.instance.CharaSpownMaxClickCount; i++) game.run(addBtn);
+        Assert.Equal(max, GameRun.count<chara>());
+        Assert.Contains("toast: おすもうさんがいっぱいでこれ以上よべません", game.log());
+        Assert.False(EngineHost.findPath("Canvas/clickAddChara/addCharaBtn").GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.False(EngineHost.findPath("Canvas/clickAddChara/flyerBtn").GetComponent<UnityEngine.UI.Button>().interactable);
+    }
+
+    [Fact]
+    public void tappingTheNewIconOnACharaTakesItAway()
+    {
+        var game = onField();
+        callNewChara(game);
+        Assert.NotNull(EngineHost.findPath(newIcon));
+
+        game.run("tap " + newIcon);
+        Assert.Null(EngineHost.findPath(newIcon));
+    }
+
+    [Fact]
+    public void aFilledPlateFeedsTheQueueAndTheCoinsDropIntoTheBox()
+    {
+        var game = onField();
+        var eat = EngineHost.findPath("field/setFood/table0/eat0").GetComponent<field_eat>();
+        var chikuwa = EngineHost.findPath("field/chikuwa");
+        int charas = GameRun.count<chara>(), fed = goal(levelDataGoal.food);
+
+        game.run("tap field/setFood/table0/food", "wait 7");
+        Assert.True(eat.isMoveFinish);
+
+        game.run("wait 18");
+        Assert.Equal(charas - 2, GameRun.count<chara>());
+        Assert.Equal(fed + 1, goal(levelDataGoal.food));
+        Assert.Equal(2, coinsInBox().Length);
+        Assert.All(coinsInBox(), c => Assert.True(c.GetComponent<BoxCollider2D>().isTrigger));
+        Assert.Contains(game.log(), l => l.StartsWith("sound: drop_down_money"));
+
+        game.run("wait 20");
+        Assert.StartsWith("chikuwa_", chikuwa.GetComponent<SpriteRenderer>().sprite.name);
+        game.run("tap field/setFood/table0/food");
+        Assert.Equal("idleSprite", chikuwa.GetComponent<SpriteRenderer>().sprite.name);
+    }
+
+    [Fact]
+    public void tappingTheCoinBoxCollectsItsCoins()
+    {
+        var game = onField();
+        EngineHost.findPath("field/coinBox").GetComponent<field_coinBox>().setAndShowCoins(160);
+        game.run("wait 2", "tap field/coinBox", "wait 5", "look");
+        var log = game.log();
+        Assert.Equal(160, gameManager.instance.money);
+        Assert.Contains(log, l => l.StartsWith("look: Canvas/hasMoney/moneyUI: 160"));
+        Assert.Contains(log, l => l.StartsWith("look: Canvas/field_howGetMoney/getMoneyUI: +160"));
+        Assert.Empty(coinsInBox());
+
+        game.run("tap field/coinBox", "wait 2");
+        Assert.Equal(160, gameManager.instance.money);
+        Assert.DoesNotContain(game.log(), l => l.StartsWith("sound: throw"));
+    }
+
+    [Fact]
+    public void fedCharasPlayAtASetItemAndLeaveItsMoneyInTheBalloon()
+    {
+        var game = onField();
+        setItem(game, 0, 0);
+        var position = EngineHost.findPath("field/itemManager/position0").GetComponent<field_itemPosition>();
+        game.run("tap field/setFood/table0/food", "wait 14");
+        Assert.NotNull(position.chara);
+
+        game.run("wait 12");
+        Assert.True(position.isMoveFinish);
+        Assert.False(position.chara.activeSelf);
+
+        game.run("wait 20");
+        Assert.Null(position.chara);
+        Assert.Equal(2, position.GetComponentsInChildren<field_itemPosCoin>().Length);
+        int money = gameManager.instance.money;
+        game.run("tap field/itemManager/position0/balloon", "wait 3");
+        Assert.Equal(money + 2 * 10, gameManager.instance.money);
+        Assert.Empty(position.GetComponentsInChildren<field_itemPosCoin>());
+    }
+
+    [Fact]
+    public void withNobodyOnTheFieldCharasComeByThemselvesUpToTheMaximum()
+    {
+        var game = onField();
+        foreach (waitingPos w in Object.FindObjectsOfType<waitingPos>())
+        {
+            int id = w.destroyChara();
+            if (id >= 0) fieldSean.instance.charaDecrement(id);
+        }
+        game.run("wait 1");
+        Assert.Equal(0, GameRun.count<chara>());
+        int called = goal(levelDataGoal.chara);
+
+        game.run("wait 9");
+        Assert.Equal(1, GameRun.count<chara>());
+        Assert.Equal(called + 1, goal(levelDataGoal.chara));
+        game.run("wait 21");
+        Assert.Equal(2, GameRun.count<chara>());
+
+        game.run("wait 100");
+        Assert.Equal(5, GameRun.count<chara>());
+        Assert.All(Object.FindObjectsOfType<chara>(), c => Assert.Equal(0, c.CharaID));
+        Assert.Single(dataManager.instance.saveObj.hasChara);
+    }
+}
