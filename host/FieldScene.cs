@@ -60,6 +60,8 @@ public static partial class Scenes
         set(comments, "comment_maltiple", asset(typeof(comment_maltiple)));
         set(comments, "txtColor", new[] { Color.white, Color.black });
         set(comments, "nikonikoText", add<nikonikoText>("nikonikoText", canvas.transform));
+        set(comments.nikonikoText, "canvas", canvas.GetComponent<Canvas>());
+        set(comments.nikonikoText, "prefab", prefab(make("nikonikoTextPrefab", null, typeof(nikonikoTextPrefab))));
         add<yesNobox>("yesNobox", canvas.transform);
         foreach (Type t in new[] { typeof(hasMoney), typeof(field_howGetMoney), typeof(animateMenuPanels), typeof(mainBtns), typeof(clickAddChara),
             typeof(levelUpPopUp), typeof(sherePopUp), typeof(storyBord) })
@@ -75,6 +77,7 @@ public static partial class Scenes
             if (n != "setGoodsPanel") set(menu, n, panel);
             panels.Add(panel);
         }
+        storeIcons(canvas, panels[0], panels[1]);
         set(game, "moneyUI", canvas.GetComponentInChildren<hasMoney>());
         set(game, "howGetMoney", canvas.GetComponentInChildren<field_howGetMoney>());
         set(game, "fieldGetMoney", canvas.GetComponentInChildren<field_howGetMoney>());
@@ -85,6 +88,7 @@ public static partial class Scenes
         wire(canvas, managers, GameObject.Find("field"));
         foreach (GameObject panel in panels) panel.SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
+        canvas.GetComponentInChildren<popUp>(true).gameObject.SetActive(false);
         var view = canvas.GetComponentInChildren<storyBord_view>(true);
         ((GameObject)get(view, "pool")).transform.SetParent(view.transform.parent, false);
         animationEvents(canvas);
@@ -123,6 +127,7 @@ public static partial class Scenes
         arraySizes["infoPanel.controlBtn"] = 3;
         arraySizes["infoPanel.controlBtnSprite"] = 6;
         arraySizes["createItemPopUp.mySituationSprite"] = 4;
+        arraySizes["createItemPopUp.chara"] = 4;
         arraySizes["createFoodPopUp.mySituationSprite"] = 4;
         arraySizes["createItemPopUpFor2.mySituationSprite"] = 4;
         arraySizes["clickAddChara.freeAutoClcikSprite"] = 2;
@@ -175,13 +180,15 @@ public static partial class Scenes
         var items = make("itemManager", field.transform, typeof(field_itemManager)).GetComponent<field_itemManager>();
         set(items, "item", prefab(make("item", null, typeof(SpriteRenderer), typeof(field_item))));
         var positions = new List<field_itemPosition>();
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < 10; i++)
         {
-            Vector3 p = i < 3 ? new Vector3(4 + i * 6, 18, 0) : new Vector3(22 + (i - 3) * 2, 8 + (i - 3) * 4, 0);
+            // 室内 3 つ、室外 7 つ (field_itemManager.itemCountForPosition: 3, 敷地拡張後 10)
+            Vector3 p = i < 3 ? new Vector3(4 + i * 6, 18, 0) : new Vector3(22 + (i - 3) % 2 * 4, 4 + (i - 3) / 2 * 4, 0);
             var pos = make("position" + i, items.transform, p, typeof(BoxCollider2D), typeof(field_itemPosition)).GetComponent<field_itemPosition>();
             pos.GetComponent<BoxCollider2D>().isTrigger = true;
             pos.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
             set(pos, "coinBoxBalloon", make("balloon", pos.transform, new Vector3(p.x, p.y + 2, 0), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(field_itemPosCoinBox)).GetComponent<field_itemPosCoinBox>());
+            make("waiting", pos.transform, new Vector3(p.x - 1.5f, p.y, 0), typeof(BoxCollider2D), typeof(fieldPos)).GetComponent<BoxCollider2D>().isTrigger = true;
             var balloon = pos.transform.Find("balloon").GetComponent<field_itemPosCoinBox>();
             set(balloon, "coinBox", coinBox);
             set(balloon, "pool", balloon.gameObject.AddComponent<Pool>());
@@ -260,6 +267,52 @@ public static partial class Scenes
         for (int i = 0; i < 4; i++) roots.Add(make("bunneyRoot" + i, field.transform, new Vector3(-6 + i * 6, 20, 0)));
         set(game, "bunneyMoveRoot", roots.ToArray());
         set(game, "fieldGetMoneyWrap", make("fieldGetMoneyWrap", field.transform));
+    }
+
+    /// <summary>The store's goods icons (one per item, food, item2; locked until unlocked), the set-goods
+    /// panel's icons, and the pop-up window that the pop-ups' contents move into when shown.</summary>
+    static void storeIcons(GameObject canvas, GameObject store, GameObject setGoods)
+    {
+        GameObject window = make("popUpWindow", canvas.transform, typeof(Animator), typeof(popUp));
+        set(window.GetComponent<popUp>(), "inner", make("inner", window.transform));
+        set(window.GetComponent<popUp>(), "pool", make("pool", window.transform));
+        var panel = store.GetComponent<storePanel>();
+        panel.itemPrefab = icons<menuPanelIcons>(store, "itemPrefab", 4);
+        panel.foodPrefab = icons<menuPanelIcons>(store, "foodPrefab", 3);
+        panel.itemPrefab2 = icons<menuPanelIcons>(store, "itemPrefab2_", 6);
+        setGoods.GetComponent<setGoodsPanel>().itemPrefab = icons<menuPanelIconsSetItem>(setGoods, "itemPrefab", 4);
+        GameObject newIcon = GameObject.Find("field").GetComponentInChildren<fieldSean>().newIconPanel;
+        set(canvas.GetComponentInChildren<mainBtns>(), "newIcon", newIcon);
+    }
+
+    static T[] icons<T>(GameObject panel, string name, int count) where T : MonoBehaviour
+    {
+        var list = new List<T>();
+        for (int i = 0; i < count; i++)
+        {
+            GameObject go = make(name + i, panel.transform, typeof(T));
+            GameObject item = make("item", go.transform);
+            set(go.GetComponent<T>(), "item", item);
+            set(go.GetComponent<T>(), "ItemSprite", add<Image>("ItemSprite", item.transform));
+            if (go.GetComponent<T>() is menuPanelIcons icon)
+            {
+                icon.price = add<Text>("price", item.transform);
+                icon.completeObj = make("completeObj", item.transform);
+                icon.completeObj.SetActive(false);
+                item.SetActive(false);
+                icon.btn = add<Button>("btn", go.transform);
+                icon.btn.interactable = false;
+                icon.btn.onClick.AddListener(() => icon.clickIcon(icon.myID));
+            }
+            else if (go.GetComponent<T>() is menuPanelIconsSetItem setIcon)
+            {
+                setIcon.btn = add<Button>("btn", go.transform);
+                setIcon.btn.onClick.AddListener(() => setIcon.clickIcon(setIcon.myID));
+                go.SetActive(false);
+            }
+            list.Add(go.GetComponent<T>());
+        }
+        return list.ToArray();
     }
 
     /// <summary>The prefabs that Resources.Load reaches.</summary>

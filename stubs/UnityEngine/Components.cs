@@ -200,12 +200,20 @@ namespace UnityEngine
         public float pitch = 1f;
         public bool mute;
         public bool playOnAwake;
-        public bool isPlaying { get; private set; }
+        bool playing;
+        float playEnd;
+        /// <summary>As Unity's: a clip that does not loop stops playing after its length.</summary>
+        public bool isPlaying
+        {
+            get { return playing && (loop || clip == null || Time.time < playEnd); }
+            private set { playing = value; }
+        }
         public Audio.AudioMixerGroup outputAudioMixerGroup;
 
         public void Play()
         {
             isPlaying = true;
+            playEnd = Time.time + (clip == null ? 0f : clip.length);
             EngineHost.log("sound: " + (clip == null ? "(none)" : clip.name) + " [" + name + "]");
         }
         public void PlayOneShot(AudioClip c, float volumeScale = 1f)
