@@ -123,7 +123,7 @@ namespace UnityEngine
         {
             if (building > 0 || go.isPrefab) return;
             var list = new List<MonoBehaviour>();
-            collectChanged(go.transform, list);
+            collectChanged(go.transform, list, true);
             foreach (MonoBehaviour mb in list)
             {
                 if (mb.destroyed) continue;
@@ -139,9 +139,11 @@ namespace UnityEngine
             }
             foreach (Animator an in go.GetComponentsInChildren<Animator>()) if (nowActive) an.fire("enable");
         }
-        static void collectChanged(Transform t, List<MonoBehaviour> list)
+        /// <summary>The behaviours whose activity changes with go's: go's own (whatever its new activeSelf) and
+        /// those of its active children.</summary>
+        static void collectChanged(Transform t, List<MonoBehaviour> list, bool root = false)
         {
-            if (!t.gameObject.activeSelf) return;
+            if (!root && !t.gameObject.activeSelf) return;
             foreach (Component c in t.gameObject.components) if (c is MonoBehaviour mb) list.Add(mb);
             foreach (Transform c in t.children.ToArray()) collectChanged(c, list);
         }

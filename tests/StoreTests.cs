@@ -1,0 +1,86 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StoreTests
+{
+    const string popUp = "Canvas/popUpWindow/inner/popUp/";
+
+    static GameRun storeWith(int money, params int[] items)
+    {
+        var game = new GameRun().start();
+        foreach (int id in items) dataManager.instance.addItemData(contentsType.item, id);
+        if (money > 0) gameManager.instance.addAndShowMoney(money);
+        game.run("tap Canvas/mainBtns/menuBtn", "tap Canvas/mainBtns/storeBtn");
+        game.log();
+        return game;
+    }
+
+    static bool active(string path) { return EngineHost.findPath(path) is GameObject go && go.activeInHierarchy; }
+
+    [Fact]
+    public void buyingAnItemPaysItsPriceAndCountsTheItemGoal()
+    {
+        var game = storeWith(15, 0);
+        game.run("tap Canvas/store/itemPrefab0/btn", "look");
+        var log = game.log();
+        Assert.Contains("look: " + popUp + "nameTxt: ざぶとん", log);
+        Assert.Contains("look: " + popUp + "priceTxt: 10", log);
+        Assert.Contains("look: " + popUp + "inOrOutSideTxt: 室内用アイテム", log);
+        Assert.True(active(popUp + "chara0/chara"));   // chara 0 (had) plays with it
+        Assert.False(active(popUp + "chara1/chara"));  // chara 1 not had yet
+
+        game.run("tap " + popUp + "buyBtn", "wait 6", "look");
+        log = game.log();
+        Assert.Contains("sound: buy_item", log.Select(l => l.Split(" [")[0]));
+        Assert.Equal(itemSituation.BUY, dataManager.instance.saveObj.itemSituation[0]);
+        Assert.Equal("mySituationSprite1", EngineHost.findPath(popUp + "buyBtnSprite").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Assert.True(active("Canvas/store/itemPrefab0/item/completeObj"));
+        Assert.False(active("Canvas/store/itemPrefab0/item/price"));
+        // the level-1 goal "buy 1 item" pays 30 coins: 15 - 10 + 30
+        Assert.Equal(35, gameManager.instance.money);
+        Assert.Contains(log, l => l.Contains("txtRender: ざぶとん を買ったよ！"));
+    }
+
+    [Fact]
+    public void withoutEnoughCoinsTheCoinShopIsOffered()
+    {
+        var game = storeWith(5, 2);
+        game.run("tap Canvas/store/itemPrefab2/btn", "tap " + popUp + "buyBtn", "look");
+        var log = game.log();
+        Assert.False(active("Canvas/popUpWindow"));
+        Assert.Contains(log, l => l.StartsWith("look: Canvas/yesNobox/mainTxt:") && l.Contains("<b>5</b>") && l.Contains("コインが足りない"));
+        Assert.Equal(itemSituation.SALE, dataManager.instance.saveObj.itemSituation[2]);
+        game.run("tap Canvas/yesNobox/Ybtn");
+        Assert.True(active("Canvas/buyCoinPanel"));
+        Assert.Equal(5, gameManager.instance.money);
+    }
+
+    [Fact]
+    public void aBoughtItemIsSetOnAFreeInsidePositionAndRemoved()
+    {
+        var game = storeWith(15, 0);
+        game.run("tap Canvas/store/itemPrefab0/btn", "tap " + popUp + "buyBtn", "tap " + popUp + "buyBtn");
+        Assert.False(active("Canvas/store"));
+        Assert.True(active("field/itemManager/position2/enablePos"));
+        Assert.False(active("field/itemManager/position3/enablePos"));
+
+        game.run("tap field/itemManager/position2", "wait 1", "quit");
+        Assert.Contains(game.log(), l => l.StartsWith("sound: set_item"));
+        Assert.False(active("field/itemManager/position0/enablePos"));
+        Assert.Equal(0, dataManager.instance.saveObj.hasItemPos[2]);
+        Assert.Contains(1, dataManager.instance.saveObj.setPositionCanDoCharaID);
+        saveData saved = saveMsgPack.load<saveData>();
+        Assert.Equal(0, saved.hasItemPos[2]);
+        Assert.Equal(itemSituation.SET, saved.itemSituation[0]);
+
+        game.run("tap Canvas/mainBtns/storeBtn", "tap Canvas/store/itemPrefab0/btn", "tap " + popUp + "buyBtn", "wait 8", "look", "wait 6", "look");
+        var log = game.log();
+        Assert.Contains(log, l => l.StartsWith("sound: disable_item"));
+        Assert.Contains(log, l => l.Contains("txtRender: アイテムをかたづけたよ"));
+        Assert.Empty(dataManager.instance.saveObj.hasItemPos);
+        Assert.DoesNotContain(1, dataManager.instance.saveObj.setPositionCanDoCharaID);
+        Assert.Equal(itemSituation.DISABLE, dataManager.instance.saveObj.itemSituation[0]);
+        Assert.Equal(0, GameRun.count<field_item>());
+    }
+}
