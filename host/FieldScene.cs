@@ -275,8 +275,13 @@ public static partial class Scenes
     {
         GameObject window = make("popUpWindow", canvas.transform, typeof(Animator), typeof(popUp));
         set(window.GetComponent<popUp>(), "inner", make("inner", window.transform));
-        set(window.GetComponent<popUp>(), "pool", make("pool", window.transform));
+        GameObject pool = make("pool", window.transform);
+        pool.SetActive(false);
+        set(window.GetComponent<popUp>(), "pool", pool);
         var panel = store.GetComponent<storePanel>();
+        set(panel, "popUp", add<createItemPopUp>("popUp", pool.transform));
+        set(panel, "popUpFood", add<createFoodPopUp>("popUpFood", pool.transform));
+        set(panel, "popUp2", add<createItemPopUpFor2>("popUp2", pool.transform));
         panel.itemPrefab = icons<menuPanelIcons>(store, "itemPrefab", 4);
         panel.foodPrefab = icons<menuPanelIcons>(store, "foodPrefab", 3);
         panel.itemPrefab2 = icons<menuPanelIcons>(store, "itemPrefab2_", 6);

@@ -4,7 +4,8 @@ using Xunit;
 
 public class StoreTests
 {
-    const string popUp = "Canvas/popUpWindow/inner/popUp/";
+    const string inner = "Canvas/popUpWindow/inner/";
+    const string popUp = inner + "popUp/";
 
     static GameRun storeWith(int money, params int[] items)
     {
@@ -82,5 +83,27 @@ public class StoreTests
         Assert.DoesNotContain(1, dataManager.instance.saveObj.setPositionCanDoCharaID);
         Assert.Equal(itemSituation.DISABLE, dataManager.instance.saveObj.itemSituation[0]);
         Assert.Equal(0, GameRun.count<field_item>());
+    }
+
+    [Fact]
+    public void boughtFoodGoesOnEveryTableAndFreeFoodCannotBeBought()
+    {
+        var game = new GameRun().start();
+        dataManager.instance.addItemData(contentsType.food, 1);
+        gameManager.instance.addAndShowMoney(60);
+        game.run("tap Canvas/mainBtns/menuBtn", "tap Canvas/mainBtns/storeBtn", "tap Canvas/store/foodPrefab0/btn", "tap " + inner + "popUpFood/btn");
+        Assert.Contains("tap: " + inner + "popUpFood/btn is not interactable", game.log());
+
+        game.run("tap Canvas/store/foodPrefab1/btn", "look", "tap " + inner + "popUpFood/btn", "wait 1");
+        var log = game.log();
+        Assert.Contains("look: " + inner + "popUpFood/nameTxt: おにぎり", log);
+        Assert.Contains(log, l => l.StartsWith("sound: buy_item"));
+        Assert.Equal(itemSituation.DISABLE, dataManager.instance.saveObj.foodSituation[1]);
+        Assert.Equal(60 - 50 + 30, gameManager.instance.money);   // + the "buy 1 item" goal
+        Assert.False(active("Canvas/store"));
+        foreach (field_table table in Object.FindObjectOfType<field_setFood>().GetComponentsInChildren<field_table>(true))
+            Assert.Equal(1, SceneKit.get(table.GetComponentInChildren<field_food>(true), "foodID"));
+        // the new food's (empty) plate
+        Assert.Equal("food_02_0", EngineHost.findPath("field/setFood/table0/food").GetComponent<SpriteRenderer>().sprite.name);
     }
 }
