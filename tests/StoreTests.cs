@@ -106,4 +106,62 @@ public class StoreTests
         // the new food's (empty) plate
         Assert.Equal("food_02_0", EngineHost.findPath("field/setFood/table0/food").GetComponent<SpriteRenderer>().sprite.name);
     }
+
+    [Fact]
+    public void anOutsideItemBeforeTheFieldExpansionIsAskedAboutFirst()
+    {
+        var game = storeWith(100, 1);
+        game.run("tap Canvas/store/itemPrefab1/btn", "tap " + popUp + "buyBtn", "look");
+        Assert.Contains(game.log(), l => l.StartsWith("look: Canvas/yesNobox/mainTxt: 「敷地拡張」を購入していないので"));
+        Assert.Equal(100, gameManager.instance.money);
+        game.run("tap Canvas/yesNobox/Ybtn");
+        Assert.Equal(itemSituation.BUY, dataManager.instance.saveObj.itemSituation[1]);
+        Assert.Equal(100 - 80 + 30, gameManager.instance.money);
+    }
+
+    [Fact]
+    public void tablesRoomsAndTheFieldExpansionChangeTheField()
+    {
+        var game = new GameRun().start();
+        foreach (int id in new[] { 1, 3, 4, 5 }) dataManager.instance.addItemData(contentsType.item2, id);
+        dataManager.instance.addItemData(contentsType.item, 3);
+        gameManager.instance.addAndShowMoney(1000);
+        // the goals of later levels: 2 tables (level 2), a room and the field (level 3)
+        saveData save = dataManager.instance.saveObj;
+        save.levelGoalCount[(int)levelDataGoal.table] = 1; save.levelAryIndex[(int)levelDataGoal.table] = 4;
+        save.levelGoalCount[(int)levelDataGoal.room] = 0; save.levelAryIndex[(int)levelDataGoal.room] = 8;
+        save.levelGoalCount[(int)levelDataGoal.field] = 0; save.levelAryIndex[(int)levelDataGoal.field] = 9;
+        game.run("tap Canvas/mainBtns/menuBtn");
+        string buy(int id) => "tap Canvas/mainBtns/storeBtn|tap Canvas/store/itemPrefab2_" + id + "/btn|tap " + inner + "popUp2/buyBtn";
+
+        Assert.False(active("field/setFood/table1"));
+        game.run(buy(1).Split('|'));
+        Assert.Equal(2, save.tableCount);
+        Assert.True(active("field/setFood/table1"));
+        Assert.Equal(2, save.levelGoalCount[(int)levelDataGoal.table]);
+
+        var room = EngineHost.findPath("field/room").GetComponent<SpriteRenderer>();
+        game.run(buy(3).Split('|'));
+        Assert.Equal("room_01", room.sprite.name);
+        Assert.Equal(10, save.roomAddFlyerTime);
+        Assert.Equal(1, save.levelGoalCount[(int)levelDataGoal.room]);
+        game.run(buy(4).Split('|'));
+        Assert.Equal("room_02", room.sprite.name);
+        Assert.Equal(20, save.roomAddFlyerTime);
+        game.run(buy(3).Split('|'));   // bought: set it again
+        Assert.Equal("room_01", room.sprite.name);
+        Assert.Equal(itemSituation.SET, save.itemSituationFor2[3]);
+
+        game.run(buy(5).Split('|'));
+        Assert.Equal(1, save.moveAndZoom);
+        Assert.Equal(11f, SceneKit.get(Object.FindObjectOfType<field_cameraDandP>(), "maxZoom"));
+        Assert.Equal(1, save.levelGoalCount[(int)levelDataGoal.field]);
+        Assert.Equal(1000 - 100 - 150 - 400 - 200 + 30 + 50 + 100, gameManager.instance.money);   // + the item, table and room goals
+
+        // outside items now go on all the outside positions
+        game.run("tap Canvas/mainBtns/storeBtn", "tap Canvas/store/itemPrefab3/btn", "tap " + popUp + "buyBtn", "tap " + popUp + "buyBtn");
+        Assert.False(active("field/itemManager/position2/enablePos"));
+        Assert.True(active("field/itemManager/position3/enablePos"));
+        Assert.True(active("field/itemManager/position9/enablePos"));
+    }
 }
