@@ -164,4 +164,36 @@ public class StoreTests
         Assert.True(active("field/itemManager/position3/enablePos"));
         Assert.True(active("field/itemManager/position9/enablePos"));
     }
+
+    static int newMarks(string path)
+    {
+        return EngineHost.findPath(path).transform.Cast<Transform>().Count(t => t.tag == "new" && t.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void newlyUnlockedGoodsAreMarkedNewUntilTheirIconIsTapped()
+    {
+        var game = new GameRun().start();
+        dataManager.instance.addItemData(contentsType.item, 0);
+        game.run("wait 0.1");
+        Assert.Equal(1, newMarks("Canvas/mainBtns/menuBtn"));
+        Assert.Equal(1, newMarks("Canvas/mainBtns/storeBtn"));
+
+        game.run("tap Canvas/mainBtns/menuBtn");
+        Assert.Equal(0, newMarks("Canvas/mainBtns/menuBtn"));
+        game.run("tap Canvas/mainBtns/storeBtn");
+        Assert.Equal(1, newMarks("Canvas/store/itemPrefab0"));
+        Assert.Equal(0, newMarks("Canvas/store/itemPrefab1"));
+
+        dataManager.instance.addItemData(contentsType.item2, 1);   // unlocked while the store is open
+        game.run("wait 0.1");
+        Assert.Equal(1, newMarks("Canvas/store/itemPrefab2_1"));
+        Assert.True(active("Canvas/store/itemPrefab2_1/item"));
+        Assert.Equal(2, newMarks("Canvas/mainBtns/storeBtn"));
+
+        game.run("tap Canvas/store/itemPrefab0/btn", "wait 0.1");
+        Assert.Equal(0, newMarks("Canvas/store/itemPrefab0"));
+        Assert.Equal(1, newMarks("Canvas/mainBtns/storeBtn"));
+        Assert.False(dataManager.instance.saveObj.hasItem[0]);
+    }
 }
