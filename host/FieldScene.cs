@@ -286,6 +286,9 @@ public static partial class Scenes
         panel.foodPrefab = icons<menuPanelIcons>(store, "foodPrefab", 3);
         panel.itemPrefab2 = icons<menuPanelIcons>(store, "itemPrefab2_", 6);
         setGoods.GetComponent<setGoodsPanel>().itemPrefab = icons<menuPanelIconsSetItem>(setGoods, "itemPrefab", 4);
+        // the set-goods page lies in the store (its close closes the store), opened by the store's button
+        setGoods.transform.SetParent(store.transform, false);
+        add<Button>("setGoodsBtn", store.transform).onClick.AddListener(() => setGoods.SetActive(true));
         GameObject newIcon = GameObject.Find("field").GetComponentInChildren<fieldSean>().newIconPanel;
         set(canvas.GetComponentInChildren<mainBtns>(), "newIcon", newIcon);
     }

@@ -196,4 +196,28 @@ public class StoreTests
         Assert.Equal(1, newMarks("Canvas/mainBtns/storeBtn"));
         Assert.False(dataManager.instance.saveObj.hasItem[0]);
     }
+
+    [Fact]
+    public void theSetGoodsPanelListsBoughtItemsMarksTheSetOnesAndOpensThePopUp()
+    {
+        var game = storeWith(200, 0, 2);
+        game.run("tap Canvas/store/itemPrefab0/btn", "tap " + popUp + "buyBtn", "tap " + popUp + "buyBtn", "tap field/itemManager/position0");
+        game.run("tap Canvas/mainBtns/storeBtn", "tap Canvas/store/itemPrefab2/btn", "tap " + popUp + "buyBtn", "tap Canvas/popUpWindow/btn");
+
+        game.run("tap Canvas/store/setGoodsBtn");
+        const string goods = "Canvas/store/setGoodsPanel/";
+        Assert.True(active(goods + "itemPrefab0/setNowItem"));
+        Assert.True(active(goods + "itemPrefab2"));
+        Assert.False(active(goods + "itemPrefab2/setNowItem"));
+        Assert.False(active(goods + "itemPrefab1"));
+
+        game.run("tap " + goods + "itemPrefab0/btn", "look");
+        Assert.Contains("look: " + popUp + "nameTxt: ざぶとん", game.log());
+        game.run("tap " + popUp + "buyBtn");   // take it away
+        Assert.False(active("Canvas/store"));
+        Assert.Empty(dataManager.instance.saveObj.hasItemPos);
+        game.run("tap Canvas/mainBtns/storeBtn");
+        Assert.True(active(goods + "itemPrefab0"));
+        Assert.False(active(goods + "itemPrefab0/setNowItem"));
+    }
 }
