@@ -88,7 +88,6 @@ public static partial class Scenes
         wire(canvas, managers, GameObject.Find("field"));
         foreach (GameObject panel in panels) panel.SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
-        canvas.GetComponentInChildren<popUp>(true).gameObject.SetActive(false);
         var view = canvas.GetComponentInChildren<storyBord_view>(true);
         ((GameObject)get(view, "pool")).transform.SetParent(view.transform.parent, false);
         animationEvents(canvas);
@@ -278,6 +277,7 @@ public static partial class Scenes
         GameObject pool = make("pool", window.transform);
         pool.SetActive(false);
         set(window.GetComponent<popUp>(), "pool", pool);
+        window.SetActive(false);
         var panel = store.GetComponent<storePanel>();
         set(panel, "popUp", add<createItemPopUp>("popUp", pool.transform));
         set(panel, "popUpFood", add<createFoodPopUp>("popUpFood", pool.transform));
