@@ -87,6 +87,7 @@ public static partial class Scenes
         set(flyerAnim, "animeSpeed", 0.2f);
         set(flyerAnim, "loopCount", 10);
         add<recommendAd>("recommendAd", canvas.transform);
+        storeIcons(canvas, panels[0], panels[1]);
         set(game, "moneyUI", canvas.GetComponentInChildren<hasMoney>());
         set(game, "shereEventBtn", add<Button>("shereEventBtn", canvas.transform));
         set(game, "shereEventTxt", add<Text>("shereEventTxt", ((Component)get(game, "shereEventBtn")).transform));
@@ -144,6 +145,7 @@ public static partial class Scenes
         arraySizes["infoPanel.controlBtn"] = 3;
         arraySizes["infoPanel.controlBtnSprite"] = 6;
         arraySizes["createItemPopUp.mySituationSprite"] = 4;
+        arraySizes["createItemPopUp.chara"] = 4;
         arraySizes["createFoodPopUp.mySituationSprite"] = 4;
         arraySizes["createItemPopUpFor2.mySituationSprite"] = 4;
         arraySizes["clickAddChara.freeAutoClcikSprite"] = 2;
@@ -203,9 +205,10 @@ public static partial class Scenes
         var items = make("itemManager", field.transform, typeof(field_itemManager)).GetComponent<field_itemManager>();
         set(items, "item", prefab(make("item", null, typeof(SpriteRenderer), typeof(field_item))));
         var positions = new List<field_itemPosition>();
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < 10; i++)
         {
-            Vector3 p = i < 3 ? new Vector3(4 + i * 6, 18, 0) : new Vector3(22 + (i - 3) * 2, 8 + (i - 3) * 4, 0);
+            // 室内 3 つ、室外 7 つ (field_itemManager.itemCountForPosition: 3, 敷地拡張後 10)
+            Vector3 p = i < 3 ? new Vector3(4 + i * 6, 18, 0) : new Vector3(22 + (i - 3) % 2 * 4, 4 + (i - 3) / 2 * 4, 0);
             var pos = make("position" + i, items.transform, p, typeof(BoxCollider2D), typeof(field_itemPosition)).GetComponent<field_itemPosition>();
             pos.GetComponent<BoxCollider2D>().isTrigger = true;
             pos.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
@@ -300,6 +303,62 @@ public static partial class Scenes
         for (int i = 0; i < 4; i++) roots.Add(make("bunneyRoot" + i, field.transform, new Vector3(-6 + i * 6, 20, 0)));
         set(game, "bunneyMoveRoot", roots.ToArray());
         set(game, "fieldGetMoneyWrap", make("fieldGetMoneyWrap", field.transform));
+    }
+
+    /// <summary>The store's goods icons (one per item, food, item2; locked until unlocked), the set-goods
+    /// panel's icons, and the pop-up window that the pop-ups' contents move into when shown.</summary>
+    static void storeIcons(GameObject canvas, GameObject store, GameObject setGoods)
+    {
+        GameObject window = make("popUpWindow", canvas.transform, typeof(Animator), typeof(popUp));
+        set(window.GetComponent<popUp>(), "inner", make("inner", window.transform));
+        GameObject pool = make("pool", window.transform);
+        pool.SetActive(false);
+        set(window.GetComponent<popUp>(), "pool", pool);
+        window.SetActive(false);
+        var panel = store.GetComponent<storePanel>();
+        set(panel, "popUp", add<createItemPopUp>("popUp", pool.transform));
+        set(panel, "popUpFood", add<createFoodPopUp>("popUpFood", pool.transform));
+        set(panel, "popUp2", add<createItemPopUpFor2>("popUp2", pool.transform));
+        foreach (popUpContents contents in pool.GetComponentsInChildren<popUpContents>(true)) set(contents, "popUp", window.GetComponent<popUp>());
+        panel.itemPrefab = icons<menuPanelIcons>(store, "itemPrefab", 4);
+        panel.foodPrefab = icons<menuPanelIcons>(store, "foodPrefab", 3);
+        panel.itemPrefab2 = icons<menuPanelIcons>(store, "itemPrefab2_", 6);
+        setGoods.GetComponent<setGoodsPanel>().itemPrefab = icons<menuPanelIconsSetItem>(setGoods, "itemPrefab", 4);
+        // the set-goods page lies in the store (its close closes the store), opened by the store's button
+        setGoods.transform.SetParent(store.transform, false);
+        add<Button>("setGoodsBtn", store.transform).onClick.AddListener(() => setGoods.SetActive(true));
+        GameObject newIcon = GameObject.Find("field").GetComponentInChildren<fieldSean>().newIconPanel;
+        set(canvas.GetComponentInChildren<mainBtns>(), "newIcon", newIcon);
+    }
+
+    static T[] icons<T>(GameObject panel, string name, int count) where T : MonoBehaviour
+    {
+        var list = new List<T>();
+        for (int i = 0; i < count; i++)
+        {
+            GameObject go = make(name + i, panel.transform, typeof(T));
+            GameObject item = make("item", go.transform);
+            set(go.GetComponent<T>(), "item", item);
+            set(go.GetComponent<T>(), "ItemSprite", add<Image>("ItemSprite", item.transform));
+            if (go.GetComponent<T>() is menuPanelIcons icon)
+            {
+                icon.price = add<Text>("price", item.transform);
+                icon.completeObj = make("completeObj", item.transform);
+                icon.completeObj.SetActive(false);
+                item.SetActive(false);
+                icon.btn = add<Button>("btn", go.transform);
+                icon.btn.interactable = false;
+                icon.btn.onClick.AddListener(() => icon.clickIcon(icon.myID));
+            }
+            else if (go.GetComponent<T>() is menuPanelIconsSetItem setIcon)
+            {
+                setIcon.btn = add<Button>("btn", go.transform);
+                setIcon.btn.onClick.AddListener(() => setIcon.clickIcon(setIcon.myID));
+                go.SetActive(false);
+            }
+            list.Add(go.GetComponent<T>());
+        }
+        return list.ToArray();
     }
 
     /// <summary>The prefabs that Resources.Load reaches.</summary>
