@@ -59,7 +59,13 @@ public static partial class Scenes
         set(comments, "comment", asset(typeof(comment)));
         set(comments, "comment_maltiple", asset(typeof(comment_maltiple)));
         set(comments, "txtColor", new[] { Color.white, Color.black });
-        set(comments, "nikonikoText", add<nikonikoText>("nikonikoText", canvas.transform));
+        var niko = add<nikonikoText>("nikonikoText", canvas.transform);
+        set(comments, "nikonikoText", niko);
+        set(niko, "canvas", canvas.GetComponent<Canvas>());
+        set(niko, "myTransForm", niko.transform);
+        GameObject nikoLine = make("nikonikoTextPrefab", null, typeof(nikonikoTextPrefab));
+        set(nikoLine.GetComponent<nikonikoTextPrefab>(), "rect", nikoLine.transform);
+        set(niko, "prefab", prefab(nikoLine));
         add<yesNobox>("yesNobox", canvas.transform);
         foreach (Type t in new[] { typeof(hasMoney), typeof(field_howGetMoney), typeof(animateMenuPanels), typeof(mainBtns), typeof(clickAddChara),
             typeof(levelUpPopUp), typeof(sherePopUp), typeof(storyBord) })
@@ -127,7 +133,7 @@ public static partial class Scenes
         arraySizes["createItemPopUpFor2.mySituationSprite"] = 4;
         arraySizes["clickAddChara.freeAutoClcikSprite"] = 2;
         arraySizes["clickAddChara.buyAutoClcikSprite"] = 2;
-        arraySizes["field_coinBox.coinSprite"] = 3;
+        arraySizes["field_coinBox.coinSprite"] = 4;
         arraySizes["field_eat.finishTransitPos"] = 1;
         arraySizes["field_itemPosition.finishTransitPos"] = 1;
         arraySizes["field_itemManager.noPosition"] = 1;
@@ -153,6 +159,7 @@ public static partial class Scenes
         set(camMove, "moveAreaLimit", new List<field_cameraDandP.moveList> { new field_cameraDandP.moveList(new[] { 16f, 16f, 8f, 6f }) });
 
         // 待ち行列: 入口 (x -2) から列の先頭 (x 6) へ
+        skip.Add("waitingPos.finalPos"); // only the entrance has one: the others follow beforeObj
         GameObject line = make("waitingPos", field.transform);
         waitingPos before = null;
         for (int i = 0; i < 5; i++)
@@ -183,6 +190,10 @@ public static partial class Scenes
             pos.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
             set(pos, "coinBoxBalloon", make("balloon", pos.transform, new Vector3(p.x, p.y + 2, 0), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(field_itemPosCoinBox)).GetComponent<field_itemPosCoinBox>());
             var balloon = pos.transform.Find("balloon").GetComponent<field_itemPosCoinBox>();
+            GameObject waiting = make("waiting", pos.transform, new Vector3(p.x - 1.5f, p.y, 0), typeof(BoxCollider2D), typeof(fieldPos));
+            waiting.GetComponent<BoxCollider2D>().isTrigger = true;
+            waiting.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            set(pos, "waiting", waiting);
             set(balloon, "coinBox", coinBox);
             set(balloon, "pool", balloon.gameObject.AddComponent<Pool>());
             set(balloon, "prefab", coin);
@@ -265,7 +276,15 @@ public static partial class Scenes
     /// <summary>The prefabs that Resources.Load reaches.</summary>
     static void prefabs()
     {
-        GameObject tutorial = prefab(make("tutorialManager", null, typeof(tutorialManager), typeof(tutorialControler)));
+        GameObject tutorialObj = make("tutorialManager", null, typeof(Canvas), typeof(tutorialManager), typeof(tutorialControler));
+        var tutorialCtrl = tutorialObj.GetComponent<tutorialControler>();
+        GameObject tutorialBg = make("bgObj", tutorialObj.transform);
+        set(tutorialCtrl, "bgObj", tutorialBg);
+        set(tutorialCtrl, "imgRdr", add<Image>("imgRdr", tutorialBg.transform));
+        set(tutorialCtrl, "txtRdr", add<Text>("txtRdr", tutorialBg.transform));
+        set(tutorialCtrl, "txtRdr_big", add<Text>("txtRdr_big", tutorialBg.transform));
+        set(tutorialCtrl, "nextBtn", make("nextBtn", tutorialBg.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        GameObject tutorial = prefab(tutorialObj);
         tutorial.tag = "tutorial";
         registerResource("tutorial/tutorialManager", tutorial);
         GameObject present = prefab(make("present", null, typeof(BoxCollider2D), typeof(field_present)));

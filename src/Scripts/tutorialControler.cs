@@ -100,7 +100,6 @@ public class tutorialControler : MonoBehaviour
                 }
                 else if (noGohan == 2)
                 {
-                    dataManager.instance.addItemData(contentsType.item, cushionId);
                     setTxts(comment.param[2]);
                 }
                 break;
@@ -115,7 +114,7 @@ public class tutorialControler : MonoBehaviour
                 {
                     setTxts(comment.param[4]);
                     setTxts(comment.param[5]);
-                    endTutorial();
+                    gameManager.instance.tutorial(tutorialType.endTutorial);
                 }
                 break;
         }

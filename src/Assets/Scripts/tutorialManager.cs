@@ -22,8 +22,8 @@ public class tutorialManager : MonoBehaviour
         noGohan = dataManager.instance.saveObj.noGohan;
 
         if (!dataManager.instance.saveObj.finishFirstStory)
-            // ゲーム開始時、ストーリー再生
-            gameManager.instance.tutorial(tutorialType.firstAccessApp);
+            // ゲーム開始時、ストーリー再生（tutorialControler.Awakeで再生済み）
+            return;
         else if (noGohan < 2)
             tutorialEvent(tutorialType.noGohan);
         else if(!dataManager.instance.saveObj.hasItemPos.ContainsValue(cushionId))
