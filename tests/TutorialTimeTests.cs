@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -35,7 +36,7 @@ public class TutorialTimeTests
         // the store's part (its own job): the cushion is bought, then 設置 shows the places to set it
         dataManager.instance.saveObj.itemSituation[0] = itemSituation.BUY;
         gameManager.instance.tutorial(tutorialType.buyItem, 0);
-        Object.FindObjectOfType<field_itemManager>().showCanDoSetItemPos(0);
+        UnityEngine.Object.FindObjectOfType<field_itemManager>().showCanDoSetItemPos(0);
         game.run("tap field/itemManager/position0");
         Assert.False(dataManager.instance.saveObj.hasTutorial);
         log = watch(game, 12);
@@ -43,5 +44,30 @@ public class TutorialTimeTests
         Assert.Contains("Firebase: event tutorial_complete {}", log);
         Assert.Equal(0, GameRun.count<tutorialControler>());
         Assert.Equal(0, GameRun.count<tutorialManager>());
+    }
+
+    [Fact]
+    public void commentsTickerRunsOnceTheTutorialIsOver()
+    {
+        var game = new GameRun().start();
+        dataManager.instance.saveObj.hasTutorial = false;
+        game.run("quit");
+        dataManager.instance.systemSaveObj.closeAppTime = DateTime.Now.AddHours(-1).ToBinary().ToString();
+        dataManager.instance.saveSystemData();
+
+        game.start(1);
+        var log = watch(game, 34);
+        int visits = dataManager.instance.saveObj.openCloseApp;
+        Assert.Contains(log, l => l.EndsWith("txtRender: おすもういえへの" + visits + "回目のほうもんだよ"));
+        string[] greetings = { "おはようございます！", "いい朝だね", "こんにちは！おひるごはんの時間だよ", "おやつの時間だよ", "こんばんは！", "夜ごはんは ちゃんこにしよう", "夜ふかしは ほどほどにね", "まだ起きてるの？" };
+        Assert.Contains(log, l => greetings.Any(g => l.EndsWith("txtRender: " + g)));
+        Assert.Contains(log, l => l.EndsWith("txtRender: 第1話のおすもうさん、おなかすいてたね")); // 33 s: the last story
+        string[] chat = { "ごっつぁんです", "ちゃんこ おいしいね", "どすこい！", "きょうも けいこがんばろう" };
+        Assert.DoesNotContain(log, l => chat.Any(c => l.EndsWith("txtRender: " + c)));
+        Assert.Contains(watch(game, 22), l => chat.Any(c => l.EndsWith("txtRender: " + c))); // 55 s: a chat line
+
+        game.run("tap Canvas/mainBtns/menuBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 1", "tap Canvas/infoPanel/controlBtn2");
+        Assert.False(commentManager.instance.onComment);
+        Assert.DoesNotContain(watch(game, 60), l => l.Contains("txtRender"));
     }
 }
