@@ -200,12 +200,16 @@ namespace UnityEngine
         public float pitch = 1f;
         public bool mute;
         public bool playOnAwake;
-        public bool isPlaying { get; private set; }
+        bool playing;
+        float startedAt;
+        /// <summary>A clip that does not loop stops playing when its length has passed.</summary>
+        public bool isPlaying { get { return playing && (loop || clip == null || Time.time - startedAt < clip.length); } }
         public Audio.AudioMixerGroup outputAudioMixerGroup;
 
         public void Play()
         {
-            isPlaying = true;
+            playing = true;
+            startedAt = Time.time;
             EngineHost.log("sound: " + (clip == null ? "(none)" : clip.name) + " [" + name + "]");
         }
         public void PlayOneShot(AudioClip c, float volumeScale = 1f)
@@ -215,9 +219,9 @@ namespace UnityEngine
         public void Stop()
         {
             if (isPlaying) EngineHost.log("sound stop: " + (clip == null ? "(none)" : clip.name) + " [" + name + "]");
-            isPlaying = false;
+            playing = false;
         }
-        public void Pause() { isPlaying = false; }
+        public void Pause() { playing = false; }
     }
 
     public class AudioListener : Behaviour { }
