@@ -70,4 +70,29 @@ public class TutorialTimeTests
         Assert.False(commentManager.instance.onComment);
         Assert.DoesNotContain(watch(game, 60), l => l.Contains("txtRender"));
     }
+
+    [Fact]
+    public void timeAwayIsMadeUpOnResume()
+    {
+        var game = new GameRun().start();
+        game.run("tap Canvas/storyBord/backBtn", "tap field/setFood/table0/food", "wait 1");
+        gameManager.instance.flyerCountDown(); // the free flyer's 600 s wait (the flyer job starts it)
+        game.run("pause");
+        Assert.NotEqual("", dataManager.instance.systemSaveObj.closeAppTime);
+        Assert.Equal(1, dataManager.instance.saveObj.beforeHasFoodCount); // one helping left on the plate
+
+        dataManager.instance.systemSaveObj.closeAppTime = DateTime.Now.AddSeconds(-400).ToBinary().ToString();
+        int presentTime = dataManager.instance.saveObj.presentTime;
+        game.log();
+        game.run("resume", "wait 1");
+        Assert.Contains(game.log(), l => l.StartsWith("sound: hyoushigi"));
+        Assert.InRange(gameManager.instance.closeToOpenSeconds, 400, 402);
+        Assert.Equal(1, fieldSean.instance.CTP_eatFoodCount);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectOfType<field_setFood>().GetComponentsInChildren<field_food>(), f => f.hasFood);
+        Assert.InRange(dataManager.instance.systemSaveObj.freeFlayerTime, 195, 200);
+        Assert.InRange(dataManager.instance.saveObj.presentTime - presentTime, 400, 402);
+
+        game.run("tap field/coinBox", "wait 1", "tap field/omochi", "wait 1", "look");
+        Assert.Contains("look: money 40", game.log()); // 10 for the helping eaten meanwhile, 30 for omochi
+    }
 }
