@@ -95,4 +95,39 @@ public class TutorialTimeTests
         game.run("tap field/coinBox", "wait 1", "tap field/omochi", "wait 1", "look");
         Assert.Contains("look: money 40", game.log()); // 10 for the helping eaten meanwhile, 30 for omochi
     }
+
+    [Fact]
+    public void savedEvery25SecondsAndRestoredOnRestart()
+    {
+        var game = new GameRun().start();
+        var s = dataManager.instance.saveObj;
+        // state the other jobs make: coins, the cushion bought and set, a second table, story 2, flyer tickets
+        s.money = 300;
+        dataManager.instance.addItemData(contentsType.item, 0);
+        s.itemSituation[0] = itemSituation.SET;
+        s.hasItemPos[0] = 0;
+        s.tableCount = 2;
+        dataManager.instance.addItemData(contentsType.story, 1);
+        s.buyFlyerCount = 2;
+        gameManager.instance.flyerCountDown();
+        game.run("wait 26");
+        Assert.Equal(300, saveMsgPack.load<saveData>().money);
+        Assert.InRange(saveMsgPack.load<systemData>().freeFlayerTime, 570, 580);
+
+        game.run("quit");
+        game.start();
+        s = dataManager.instance.saveObj;
+        Assert.Equal(300, gameManager.instance.money);
+        Assert.Equal(itemSituation.SET, s.itemSituation[0]);
+        Assert.NotNull(EngineHost.findPath("field/itemManager/position0").GetComponentInChildren<field_item>());
+        Assert.True(EngineHost.findPath("field/setFood/table1").activeInHierarchy);
+        Assert.True(s.hasStory.ContainsKey(1));
+        Assert.Equal(2, s.buyFlyerCount);
+        Assert.InRange(dataManager.instance.systemSaveObj.freeFlayerTime, 560, 575);
+
+        dataManager.instance.resetSaveData();
+        Assert.False(saveMsgPack.hasFile<saveData>());
+        Assert.False(saveMsgPack.hasFile<systemData>());
+        Assert.Equal(0, dataManager.instance.saveObj.money);
+    }
 }
