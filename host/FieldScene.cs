@@ -268,7 +268,8 @@ public static partial class Scenes
         sean.newIconPanel = newPanelIcon;
 
         var roots = new List<GameObject>();
-        for (int i = 0; i < 4; i++) roots.Add(make("bunneyRoot" + i, field.transform, new Vector3(-6 + i * 6, 20, 0)));
+        // バニー: 画面の右から入って上の方を通り、左へ出ていく
+        for (int i = 0; i < 4; i++) roots.Add(make("bunneyRoot" + i, field.transform, new Vector3(14 - i * 6, 17, 0)));
         set(game, "bunneyMoveRoot", roots.ToArray());
         set(game, "fieldGetMoneyWrap", make("fieldGetMoneyWrap", field.transform));
     }
@@ -290,8 +291,15 @@ public static partial class Scenes
         GameObject present = prefab(make("present", null, typeof(BoxCollider2D), typeof(field_present)));
         present.tag = "present";
         registerResource("present", present);
-        GameObject bunney = prefab(make("bunney", null, typeof(BoxCollider2D), typeof(SpriteRenderer)));
+        GameObject bunney = make("bunney", null, typeof(cm_charaController));
         bunney.tag = "bunney";
+        var bunneyChara = make("chara", bunney.transform, typeof(Rigidbody2D), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(cm_chara)).GetComponent<cm_chara>();
+        set(bunneyChara, "render", bunneyChara.GetComponent<SpriteRenderer>());
+        set(bunneyChara, "iconRender", add<SpriteRenderer>("icon", bunneyChara.transform));
+        set(bunney.GetComponent<cm_charaController>(), "chara", bunneyChara);
+        skip.Add("cm_charaController.fieldGetMoneyWrap"); // given by gameManager (init)
+        skip.Add("cm_charaController.fieldGetMoney");
+        prefab(bunney);
         registerResource("bunney", bunney);
         registerResource("chooseShareBtn", prefab(make("chooseShareBtn", null, typeof(Canvas), typeof(shareChooseBox))));
         registerResource("other/completeObj", prefab(make("completeObj", null, typeof(Canvas), typeof(comleteOsumousan))));

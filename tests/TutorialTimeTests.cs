@@ -130,4 +130,25 @@ public class TutorialTimeTests
         Assert.False(saveMsgPack.hasFile<systemData>());
         Assert.Equal(0, dataManager.instance.saveObj.money);
     }
+
+    [Fact]
+    public void bunneyComesOnTheSeventhOpeningAndPaysWhenTapped()
+    {
+        var game = new GameRun().start();
+        dataManager.instance.saveObj.openCloseApp = 7;
+        game.run("quit");
+        game.start();
+        game.run("tap Canvas/storyBord/backBtn", "wait 10");
+        Assert.Null(GameObject.FindWithTag("bunney"));
+        game.run("wait 10");
+        Assert.NotNull(GameObject.FindWithTag("bunney"));
+
+        game.log();
+        game.run("wait 6", "tap bunney(Clone)/chara", "wait 3", "look");
+        var log = game.log();
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.osumousan.rhythm", log);
+        Assert.Contains("look: Canvas/field_howGetMoney/getMoneyUI: +100", log);
+        Assert.Contains("look: money 100", log);
+        Assert.Null(GameObject.FindWithTag("bunney"));
+    }
 }
