@@ -151,4 +151,29 @@ public class TutorialTimeTests
         Assert.Contains("look: money 100", log);
         Assert.Null(GameObject.FindWithTag("bunney"));
     }
+
+    [Fact]
+    public void collectingTheLastCharaShowsTheCompletionMessages()
+    {
+        var game = new GameRun().start();
+        game.run("tap Canvas/storyBord/backBtn");
+        int last = dataManager.instance.charaState.param.Count - 1;
+        for (int i = 1; i < last; i++) dataManager.instance.addItemData(contentsType.chara, i); // the charas collected so far
+        dataManager.instance.addItemData(contentsType.chara, last);
+        game.run("wait 4");
+        Assert.Equal(0, GameRun.count<comleteOsumousan>());
+        game.run("wait 2");
+        Assert.True(gameManager.instance.isStopTime);
+
+        const string btn = "tap managers/dataManager/completeObjWrap/completeObj(Clone)/btn";
+        game.log();
+        game.run(btn, "look", "tap Canvas/yesNobox/Ybtn", btn, "tap Canvas/yesNobox/Ybtn", btn, "tap Canvas/yesNobox/Ybtn", btn, "look");
+        var log = game.log();
+        Assert.Contains(log, l => l.StartsWith("look: Canvas/yesNobox/mainTxt: コンプリートおめでとうございます。"));
+        Assert.Contains("look: Canvas/yesNobox/mainTxt: 閉じてもいいですか？", log);
+        game.run("tap Canvas/yesNobox/Ybtn");
+        Assert.False(gameManager.instance.isStopTime);
+        Assert.Equal(0, GameRun.count<comleteOsumousan>());
+        Assert.Contains(watch(game, 6), l => l.EndsWith("txtRender: すべてのおすもうさんがあつまったよ！"));
+    }
 }
