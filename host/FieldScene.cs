@@ -89,6 +89,7 @@ public static partial class Scenes
         prefabs();
 
         wire(canvas, managers, GameObject.Find("field"));
+        foreach (ScrollRect list in canvas.GetComponentsInChildren<ScrollRect>(true)) list.gameObject.AddComponent<scrollRectCheckDrug>();
         foreach (GameObject panel in panels) panel.SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
         var view = canvas.GetComponentInChildren<storyBord_view>(true);

@@ -52,7 +52,7 @@ public static class Game
             case "resume": sendAll("OnApplicationPause", false); EngineHost.runFrame(); break;
             case "offline": EngineHost.online = false; EngineHost.log("offline"); break;
             case "online": EngineHost.online = true; EngineHost.log("online"); break;
-            case "drag": touches(new[] { new Vector2(f(1), f(2)) }, new[] { new Vector2(f(3), f(4)) }); break;
+            case "drag": touches(new[] { new Vector2(f(1), f(2)) }, new[] { new Vector2(f(3), f(4)) }, w.Length > 5 ? string.Join(" ", w.Skip(5)) : null); break;
             case "pinch": touches(new[] { new Vector2(f(1), f(2)), new Vector2(f(3), f(4)) }, new[] { new Vector2(f(5), f(6)), new Vector2(f(7), f(8)) }); break;
             case "look": look(); break;
             case "quit": sendAll("OnApplicationPause", true); sendAll("OnApplicationQuit", null); EngineHost.log("quit"); return false;
@@ -114,12 +114,24 @@ public static class Game
         return null;
     }
 
-    /// <summary>A one- or two-finger gesture over a few frames: began, moved in steps, ended.</summary>
-    static void touches(Vector2[] from, Vector2[] to)
+    /// <summary>A one- or two-finger gesture over a few frames: began, moved in steps, ended. Over a UI object
+    /// (path), its drag handlers also get begin, drag and end, as Unity's event system sends them.</summary>
+    static void touches(Vector2[] from, Vector2[] to, string over = null)
     {
         const int steps = 10;
+        GameObject ui = over == null ? null : EngineHost.findPath(over);
+        if (over != null && (ui == null || !ui.activeInHierarchy)) { EngineHost.log("drag: " + over + " is not there"); ui = null; }
+        T handler<T>() where T : class
+        {
+            for (Transform t = ui?.transform; t != null; t = t.parent) if (t.GetComponent<T>() is T h) return h;
+            return null;
+        }
         for (int s = 0; s <= steps + 1; s++)
         {
+            var ev = new PointerEventData { pointerPress = ui };
+            if (s == 0) handler<IBeginDragHandler>()?.OnBeginDrag(ev);
+            else if (s <= steps) handler<IDragHandler>()?.OnDrag(ev);
+            else handler<IEndDragHandler>()?.OnEndDrag(ev);
             var list = new List<Touch>();
             for (int i = 0; i < from.Length; i++)
             {

@@ -176,4 +176,28 @@ public class TutorialTimeTests
         Assert.Equal(0, GameRun.count<comleteOsumousan>());
         Assert.Contains(watch(game, 6), l => l.EndsWith("txtRender: すべてのおすもうさんがあつまったよ！"));
     }
+
+    [Fact]
+    public void cameraDragsAndPinchesWithinTheFieldAndSpringsBack()
+    {
+        var game = new GameRun().start();
+        game.run("tap Canvas/storyBord/backBtn", "wait 1");
+        Camera cam = Camera.main;
+        game.run("drag 375 667 175 667"); // a finger to the left: the view goes right
+        Assert.InRange(cam.transform.position.x, 13.5f, 13.9f);
+        Assert.Equal(12f, cam.transform.position.y, 2);
+
+        game.run("drag 375 667 -2000 667"); // pushed past the edge (x 16, +1 while held)...
+        Assert.InRange(cam.transform.position.x, 16.5f, 17f);
+        game.run("wait 3"); // ...springs back to it
+        Assert.Equal(16f, cam.transform.position.x, 1);
+
+        game.run("pinch 275 667 475 667 75 667 675 667", "wait 3"); // spread: zoom in to the limit, then back to it
+        Assert.Equal(4f, cam.orthographicSize, 0);
+
+        game.run("tap Canvas/mainBtns/menuBtn", "wait 1", "tap Canvas/mainBtns/levelPanelBtn", "wait 1");
+        Vector3 before = cam.transform.position;
+        game.run("drag 375 667 175 667 Canvas/levelPanel/scrollRect"); // scrolling a list leaves the field still
+        Assert.Equal(before, cam.transform.position);
+    }
 }
