@@ -60,9 +60,12 @@ public static partial class Scenes
         set(comments, "comment_maltiple", asset(typeof(comment_maltiple)));
         set(comments, "txtColor", new[] { Color.white, Color.black });
         var niko = add<nikonikoText>("nikonikoText", canvas.transform);
-        set(niko, "canvas", canvas.GetComponent<Canvas>());
-        set(niko, "prefab", prefab(make("nikonikoTextPrefab", null, typeof(Outline), typeof(nikonikoTextPrefab))));
         set(comments, "nikonikoText", niko);
+        set(niko, "canvas", canvas.GetComponent<Canvas>());
+        set(niko, "myTransForm", niko.transform);
+        GameObject nikoLine = make("nikonikoTextPrefab", null, typeof(Outline), typeof(nikonikoTextPrefab));
+        set(nikoLine.GetComponent<nikonikoTextPrefab>(), "rect", nikoLine.transform);
+        set(niko, "prefab", prefab(nikoLine));
         add<yesNobox>("yesNobox", canvas.transform);
         foreach (Type t in new[] { typeof(hasMoney), typeof(field_howGetMoney), typeof(animateMenuPanels), typeof(mainBtns), typeof(clickAddChara),
             typeof(levelUpPopUp), typeof(sherePopUp), typeof(storyBord) })
@@ -102,6 +105,7 @@ public static partial class Scenes
         panelParts(canvas);
 
         wire(canvas, managers, GameObject.Find("field"));
+        foreach (ScrollRect list in canvas.GetComponentsInChildren<ScrollRect>(true)) list.gameObject.AddComponent<scrollRectCheckDrug>();
         foreach (GameObject panel in panels) panel.SetActive(false);
         foreach (string n in new[] { "clickAddChara/timeTxt", "flyerAnime/freeRender", "flyerAnime/buyRender", "flyerAnime/blackBg" }) child(canvas.transform, n).SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
@@ -300,7 +304,8 @@ public static partial class Scenes
         sean.newIconPanel = newPanelIcon;
 
         var roots = new List<GameObject>();
-        for (int i = 0; i < 4; i++) roots.Add(make("bunneyRoot" + i, field.transform, new Vector3(-6 + i * 6, 20, 0)));
+        // バニー: 画面の右から入って上の方を通り、左へ出ていく
+        for (int i = 0; i < 4; i++) roots.Add(make("bunneyRoot" + i, field.transform, new Vector3(14 - i * 6, 17, 0)));
         set(game, "bunneyMoveRoot", roots.ToArray());
         set(game, "fieldGetMoneyWrap", make("fieldGetMoneyWrap", field.transform));
     }
@@ -364,14 +369,29 @@ public static partial class Scenes
     /// <summary>The prefabs that Resources.Load reaches.</summary>
     static void prefabs()
     {
-        GameObject tutorial = prefab(make("tutorialManager", null, typeof(tutorialManager), typeof(tutorialControler)));
+        GameObject tutorialObj = make("tutorialManager", null, typeof(Canvas), typeof(tutorialManager), typeof(tutorialControler));
+        var tutorialCtrl = tutorialObj.GetComponent<tutorialControler>();
+        GameObject tutorialBg = make("bgObj", tutorialObj.transform);
+        set(tutorialCtrl, "bgObj", tutorialBg);
+        set(tutorialCtrl, "imgRdr", add<Image>("imgRdr", tutorialBg.transform));
+        set(tutorialCtrl, "txtRdr", add<Text>("txtRdr", tutorialBg.transform));
+        set(tutorialCtrl, "txtRdr_big", add<Text>("txtRdr_big", tutorialBg.transform));
+        set(tutorialCtrl, "nextBtn", make("nextBtn", tutorialBg.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        GameObject tutorial = prefab(tutorialObj);
         tutorial.tag = "tutorial";
         registerResource("tutorial/tutorialManager", tutorial);
         GameObject present = prefab(make("present", null, typeof(BoxCollider2D), typeof(field_present)));
         present.tag = "present";
         registerResource("present", present);
-        GameObject bunney = prefab(make("bunney", null, typeof(BoxCollider2D), typeof(SpriteRenderer)));
+        GameObject bunney = make("bunney", null, typeof(cm_charaController));
         bunney.tag = "bunney";
+        var bunneyChara = make("chara", bunney.transform, typeof(Rigidbody2D), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(cm_chara)).GetComponent<cm_chara>();
+        set(bunneyChara, "render", bunneyChara.GetComponent<SpriteRenderer>());
+        set(bunneyChara, "iconRender", add<SpriteRenderer>("icon", bunneyChara.transform));
+        set(bunney.GetComponent<cm_charaController>(), "chara", bunneyChara);
+        skip.Add("cm_charaController.fieldGetMoneyWrap"); // given by gameManager (init)
+        skip.Add("cm_charaController.fieldGetMoney");
+        prefab(bunney);
         registerResource("bunney", bunney);
         registerResource("chooseShareBtn", prefab(make("chooseShareBtn", null, typeof(Canvas), typeof(shareChooseBox))));
         registerResource("other/completeObj", prefab(make("completeObj", null, typeof(Canvas), typeof(comleteOsumousan))));

@@ -30,6 +30,13 @@ public sealed class GameRun
         return this;
     }
 
+    /// <summary>Reads the story on the board to its last page and closes it, as a player does.</summary>
+    public GameRun closeStory()
+    {
+        for (int i = 0; i < 20 && !EngineHost.findPath("Canvas/storyBord/backBtnObj").activeInHierarchy; i++) run("tap Canvas/storyBord/nextBtn");
+        return run("tap Canvas/storyBord/backBtnObj/backBtn");
+    }
+
     /// <summary>The log lines since the last call.</summary>
     public List<string> log()
     {

@@ -13,7 +13,7 @@ public class PanelTests
     static GameRun started()
     {
         var game = new GameRun().start();
-        game.run("tap Canvas/storyBord/backBtnObj/backBtn", "wait 1");
+        game.closeStory().run("wait 1");
         game.log();
         return game;
     }

@@ -12,7 +12,7 @@ public class ShareSettingsTests
     /// <summary>First run, story 1 closed, the info panel open.</summary>
     static GameRun openInfoPanel(GameRun game)
     {
-        game.run("wait 2", "tap Canvas/storyBord/backBtnObj/backBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 2");
+        game.run("wait 2").closeStory().run("wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 2");
         game.log();
         return game;
     }
@@ -97,7 +97,7 @@ public class ShareSettingsTests
     public void storyTwoIsOfferedForAShareWhenEnoughCharasHaveCome()
     {
         var game = new GameRun().start();
-        game.run("tap Canvas/storyBord/backBtnObj/backBtn", "wait 1");
+        game.closeStory().run("wait 1");
         Assert.False(active("Canvas/sherePopUp"));   // the 5 charas of the first run are not enough
         dataManager.instance.saveObj.totalCharaCount = gameManager.instance.SecondStoryOpenCharaCount - 1;
         fieldSean.instance.outSideSpownChara(null);   // one more chara comes
@@ -131,7 +131,7 @@ public class ShareSettingsTests
         Assert.False(active("Canvas/shereEventBtn"));
         game.run("quit");
         game.start();
-        game.run("tap Canvas/storyBord/backBtnObj/backBtn", "wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 1", "tap Canvas/infoPanel/shareBtn", "wait 1");
+        game.closeStory().run("wait 1", "tap Canvas/mainBtns/infoPanelBtn", "wait 1", "tap Canvas/infoPanel/shareBtn", "wait 1");
         Assert.False(active("Canvas/shereEventBtn"));
         Assert.False(active("Canvas/sherePopUp"));
         Assert.True(active("Canvas/shareWrap/chooseShareBtn(Clone)"));   // the share goes straight to the chooser

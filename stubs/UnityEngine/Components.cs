@@ -219,9 +219,9 @@ namespace UnityEngine
         public void Stop()
         {
             if (isPlaying) EngineHost.log("sound stop: " + (clip == null ? "(none)" : clip.name) + " [" + name + "]");
-            isPlaying = false;
+            playing = false;
         }
-        public void Pause() { isPlaying = false; }
+        public void Pause() { playing = false; }
     }
 
     public class AudioListener : Behaviour { }
