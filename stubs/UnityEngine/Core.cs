@@ -32,7 +32,7 @@ namespace UnityEngine
     {
         public static void Log(object message) { EngineHost.log(message == null ? "Null" : message.ToString()); }
         public static void LogWarning(object message) { EngineHost.log("Warning: " + message); }
-        public static void LogError(object message) { EngineHost.log("Error: " + message); if (Environment.GetEnvironmentVariable("DBG") != null) Console.WriteLine(Environment.StackTrace); }
+        public static void LogError(object message) { EngineHost.log("Error: " + message); }
         public static void LogException(Exception e) { EngineHost.log("Exception: " + e); }
     }
 

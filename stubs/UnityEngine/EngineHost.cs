@@ -187,7 +187,7 @@ namespace UnityEngine
             object[] args = ps.Length == 0 ? null : new[] { arg };
             object result;
             try { result = m.Invoke(mb, args); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); if (Environment.GetEnvironmentVariable("DBG") != null) Console.WriteLine(Environment.StackTrace); return null; }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
             if (result is IEnumerator routine && mb.gameObject.activeInHierarchy) mb.StartCoroutine(routine);
             return result;
         }
