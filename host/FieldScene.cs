@@ -132,7 +132,7 @@ public static partial class Scenes
         arraySizes["levelUpMenuPanelIcon.clearTxt"] = 1;
         arraySizes["levelUpPopUp.showGoalObj"] = 3;
         arraySizes["levelUpPopUp.showGoalTxt"] = 3;
-        arraySizes["storyPanel.storyPrefab"] = 5;
+        arraySizes["storyPanel.storyPrefab"] = 21;
         arraySizes["storyBord_view.storyContents"] = 3;
         arraySizes["storyBord_contents.balloons"] = 2;
         arraySizes["field_omochi.animSetting"] = 2;

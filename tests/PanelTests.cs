@@ -100,6 +100,17 @@ public class PanelTests
     }
 
     [Fact]
+    public void theSpecialStoryPlaysItsOwnBgm()
+    {
+        var game = started();
+        dataManager.instance.addItemData(contentsType.story, soundManager.instance.special_bgm_story);
+        game.run("tap Canvas/mainBtns/menuBtn", "tap Canvas/mainBtns/storyPanelBtn", "tap Canvas/storyPanel/storyPrefab20/btn", "wait 1");
+        var log = game.log();
+        Assert.Contains("sound: taiketsu [bgmSource2]", log);
+        Assert.DoesNotContain("sound: story_sound [bgmSource2]", log);
+    }
+
+    [Fact]
     public void goalsOpenTheLevelPanelAndTheLevelUpPopUpListsTheRewards()
     {
         var game = started();
