@@ -227,7 +227,9 @@ public static partial class Scenes
             positions.Add(pos);
         }
         set(items, "positions", positions.ToArray());
-        set(items, "noPosition", new[] { make("noPosition", items.transform, new Vector3(-6, 4, 0)) });
+        GameObject noPosition = make("noPosition", items.transform, new Vector3(-6, 4, 0));
+        set(items, "noPosition", new[] { noPosition });
+        foreach (field_itemPosition pos in positions) pos.finishTransitPos = new[] { noPosition };   // 遊び終わったら画面の外へ
 
         GameObject chikuwa = make("chikuwa", field.transform, new Vector3(24, 17, 0), typeof(SpriteRenderer), typeof(Animator), typeof(field_chikuwa));
         GameObject omochi = make("omochi", field.transform, new Vector3(26, 17, 0), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(field_omochi));

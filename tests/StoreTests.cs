@@ -75,8 +75,22 @@ public class StoreTests
         Assert.Equal(0, saved.hasItemPos[2]);
         Assert.Equal(itemSituation.SET, saved.itemSituation[0]);
 
+        // two fed charas play there in turn and leave their coins; two more are fed: one plays, one waits
+        var position = EngineHost.findPath("field/itemManager/position2").GetComponent<field_itemPosition>();
+        game.closeStory().run("tap field/setFood/table0/food", "wait 46", "tap field/setFood/table0/food", "wait 28");
+        GameObject playing = position.chara, waiting = EngineHost.findPath("field/itemManager/position2/waiting").GetComponent<fieldPos>().chara;
+        Assert.False(playing.activeSelf);
+        Assert.NotNull(waiting);
+        Assert.Equal(2, position.GetComponentsInChildren<field_itemPosCoin>().Length);
+        int money = gameManager.instance.money;
+
         game.run("tap Canvas/mainBtns/storeBtn", "tap Canvas/store/itemPrefab0/btn", "tap " + popUp + "buyBtn", "wait 8", "look", "wait 6", "look");
         var log = game.log();
+        Assert.Equal(0, position.hasAndWaitCharaCount());
+        Assert.Equal(money + 2 * 10, gameManager.instance.money);
+        game.run("wait 4");
+        Assert.False(playing.activeSelf || waiting.activeSelf);   // they walked off the field
+        Assert.Empty(position.GetComponentsInChildren<field_itemPosCoin>());
         Assert.Contains(log, l => l.StartsWith("sound: disable_item"));
         Assert.Contains(log, l => l.Contains("txtRender: アイテムをかたづけたよ"));
         Assert.Empty(dataManager.instance.saveObj.hasItemPos);
