@@ -177,6 +177,13 @@ public class StoreTests
         Assert.False(active("field/itemManager/position2/enablePos"));
         Assert.True(active("field/itemManager/position3/enablePos"));
         Assert.True(active("field/itemManager/position9/enablePos"));
+
+        // an hour away: charas come by themselves up to 2 per table + 5 (still 5 on the field: 7 with 1 table, now 9)
+        Assert.Equal(5, GameRun.count<chara>());
+        game.run("pause");
+        dataManager.instance.systemSaveObj.closeAppTime = System.DateTime.Now.AddHours(-1).ToBinary().ToString();
+        game.run("resume", "wait 3");
+        Assert.Equal(9, GameRun.count<chara>());
     }
 
     static int newMarks(string path)
