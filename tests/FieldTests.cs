@@ -33,6 +33,18 @@ public class FieldTests
             for (int i = 0; i <= fieldSean.instance.CharaSpownMaxClickCount; i++) game.run(addBtn);
     }
 
+    /// <summary>Sends away the charas in the queue as eating does; the last one gone starts the charas coming by themselves.</summary>
+    static void emptyField(GameRun game)
+    {
+        foreach (waitingPos w in Object.FindObjectsOfType<waitingPos>())
+        {
+            int id = w.destroyChara();
+            if (id >= 0) fieldSean.instance.charaDecrement(id);
+        }
+        game.run("wait 1");
+        Assert.Equal(0, GameRun.count<chara>());
+    }
+
     static GameObject miniObj() { return EngineHost.findPath("Canvas/clickAddChara/miniObj"); }
 
     static int goal(levelDataGoal g) { return dataManager.instance.saveObj.levelGoalCount[(int)g]; }
@@ -157,13 +169,7 @@ public class FieldTests
     public void withNobodyOnTheFieldCharasComeByThemselvesUpToTheMaximum()
     {
         var game = onField();
-        foreach (waitingPos w in Object.FindObjectsOfType<waitingPos>())
-        {
-            int id = w.destroyChara();
-            if (id >= 0) fieldSean.instance.charaDecrement(id);
-        }
-        game.run("wait 1");
-        Assert.Equal(0, GameRun.count<chara>());
+        emptyField(game);
         int called = goal(levelDataGoal.chara);
 
         game.run("wait 9");
@@ -176,5 +182,27 @@ public class FieldTests
         Assert.Equal(5, GameRun.count<chara>());
         Assert.All(Object.FindObjectsOfType<chara>(), c => Assert.Equal(0, c.CharaID));
         Assert.Single(dataManager.instance.saveObj.hasChara);
+    }
+
+    [Fact]
+    public void withAnItemSetARareCharaComesByItselfAndCountsForTheReaCharaGoal()
+    {
+        Random.InitState(1);   // seeded: a rare chara comes among the five (about one call in eight with an item set)
+        var game = onField();
+        var rows = dataManager.instance.levelState.param;
+        for (int i = 0; i < 3; i++)   // level 1's goals, as playing meets them: level 2 has the reaChara goal
+        {
+            dataManager.instance.checkLevelUp(rows[i].goal, rows[i].count, false);
+            game.run("wait 3.5");
+        }
+        Assert.Equal(0, goal(levelDataGoal.reaChara));
+
+        setItem(game, 0, 0);
+        emptyField(game);
+        game.run("wait 100");
+        int rare = Object.FindObjectsOfType<chara>().Count(c => c.CharaID > 0);
+        Assert.True(rare > 0);
+        Assert.True(dataManager.instance.saveObj.hasChara[1]);
+        Assert.Equal(rare, goal(levelDataGoal.reaChara));
     }
 }
