@@ -119,7 +119,6 @@ public static partial class Scenes
     /// <summary>How many of each array the scene holds: sized to the data.</summary>
     static void sizes()
     {
-        arraySizes["loadingFirstSean.proglessSprite"] = 4;
         arraySizes["fieldSean.defaultCharaWalk"] = 2;
         arraySizes["fieldSean.defaultCharaEat"] = 2;
         arraySizes["fieldSean.levelPanelSprite"] = 8;

@@ -17,7 +17,7 @@ public static partial class Scenes
     static void loading()
     {
         GameObject canvas = make("Canvas", null, typeof(Canvas));
-        var loader = add<loadingFirstSean>("loadingFirstSean", canvas.transform);
+        add<loadingFirstSean>("loadingFirstSean", canvas.transform);
         arraySizes["loadingFirstSean.proglessSprite"] = 4;
         wire(canvas);
         GameObject assets = make("assetLoader", null, typeof(assetLoader));

@@ -22,7 +22,6 @@ namespace UnityEngine
         static readonly HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
         static readonly List<Coroutine> endOfFrame = new List<Coroutine>();
         static int building;
-        static readonly List<GameObject> builtRoots = new List<GameObject>();
 
         /// <summary>The fixed step of one frame, in seconds.</summary>
         public static float frameStep = 1f / 30f;
@@ -52,7 +51,6 @@ namespace UnityEngine
             go.transform.detach();
             go.isPrefab = true;
             roots.Remove(go);
-            builtRoots.Remove(go);
             return go;
         }
 
@@ -61,7 +59,7 @@ namespace UnityEngine
         {
             foreach (GameObject r in roots.ToArray()) destroyNow(r);
             roots.Clear(); destroyQueue.Clear(); invokes.Clear(); timed.Clear(); posted.Clear(); resources.Clear();
-            touching.Clear(); endOfFrame.Clear(); builtRoots.Clear(); building = 0; logLines.Clear();
+            touching.Clear(); endOfFrame.Clear(); building = 0; logLines.Clear();
             touches = new Touch[0]; online = true; frameCount = 0;
             Time.reset();
             SceneManagement.SceneManager.reset();
@@ -158,7 +156,7 @@ namespace UnityEngine
         /// <summary>Starts a scene build: lifecycle waits until endBuild, as while Unity loads a scene.</summary>
         public static void beginBuild()
         {
-            if (building++ == 0) builtRoots.Clear();
+            building++;
         }
         public static void endBuild()
         {
