@@ -67,7 +67,7 @@ public static class Game
             if (go != null) go.SendMessage(method, arg);
     }
 
-    static bool isUi(GameObject go) { return go.GetComponentInParentOrSelf<Canvas>() != null; }
+    static bool isUi(GameObject go) { return go.transform.GetComponentInParent<Canvas>() != null; }
 
     /// <summary>Taps an object by its path, as Unity's event system: a Button's onClick, else the click or
     /// down handlers of the first object up the hierarchy that has them; a world object only through an
@@ -108,12 +108,6 @@ public static class Game
         EngineHost.log("tap: " + path + " does nothing");
     }
 
-    static T GetComponentInParentOrSelf<T>(this GameObject go) where T : Component
-    {
-        for (Transform t = go.transform; t != null; t = t.parent) if (t.GetComponent<T>() is T c) return c;
-        return null;
-    }
-
     /// <summary>A one- or two-finger gesture over a few frames: began, moved in steps, ended. Over a UI object
     /// (path), its drag handlers also get begin, drag and end, as Unity's event system sends them.</summary>
     static void touches(Vector2[] from, Vector2[] to, string over = null)
@@ -121,11 +115,7 @@ public static class Game
         const int steps = 10;
         GameObject ui = over == null ? null : EngineHost.findPath(over);
         if (over != null && (ui == null || !ui.activeInHierarchy)) { EngineHost.log("drag: " + over + " is not there"); ui = null; }
-        T handler<T>() where T : class
-        {
-            for (Transform t = ui?.transform; t != null; t = t.parent) if (t.GetComponent<T>() is T h) return h;
-            return null;
-        }
+        T handler<T>() where T : class { return ui == null ? null : ui.transform.GetComponentInParent<T>(); }
         for (int s = 0; s <= steps + 1; s++)
         {
             var ev = new PointerEventData { pointerPress = ui };

@@ -156,7 +156,9 @@ namespace UnityEngine
             foreach (GameObject go in EngineHost.sceneObjects())
             {
                 if (!go.activeInHierarchy) continue;
-                if (name.Contains('/') ? EngineHost.pathOf(go).EndsWith(name) && (EngineHost.pathOf(go) == name || EngineHost.pathOf(go).EndsWith("/" + name)) : go.name == name) return go;
+                if (!name.Contains('/')) { if (go.name == name) return go; continue; }
+                string path = EngineHost.pathOf(go);
+                if (path == name || path.EndsWith("/" + name)) return go;
             }
             return null;
         }
