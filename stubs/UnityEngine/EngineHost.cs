@@ -167,14 +167,16 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in all) if (!mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy) awake(mb);
         }
 
-        internal static MethodInfo findMethod(Type t, string name)
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+
+        /// <summary>A script's method by name (its own or a base script's), looked up once per type.</summary>
+        internal static MethodInfo findMethod(Type type, string name)
         {
-            for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == name) return m;
-            }
-            return null;
+            if (methods.TryGetValue((type, name), out MethodInfo found)) return found;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
+                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).FirstOrDefault(m => m.Name == name);
+            methods[(type, name)] = found;
+            return found;
         }
 
         internal static object callMethod(MonoBehaviour mb, string name, object arg)
