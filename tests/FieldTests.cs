@@ -166,6 +166,24 @@ public class FieldTests
     }
 
     [Fact]
+    public void charasCalledWhileOneIsPlayingAtAnItemStillEatTheNextPlate()
+    {
+        var game = onField();
+        setItem(game, 0, 0);
+        var position = EngineHost.findPath("field/itemManager/position0").GetComponent<field_itemPosition>();
+        game.run("tap field/setFood/table0/food", "wait 26");
+        Assert.False(position.chara.activeSelf);   // playing at the cushion, hidden
+
+        for (int i = 0; i <= fieldSean.instance.CharaSpownMaxClickCount; i++) game.run(addBtn);
+        Assert.False(position.chara.activeSelf);   // the new chara is not the one at the cushion
+        game.run("wait 20");
+        int fed = goal(levelDataGoal.food);
+        game.run("tap field/setFood/table0/food", "wait 25");
+        Assert.Equal(fed + 1, goal(levelDataGoal.food));
+        Assert.DoesNotContain(game.log(), l => l.Contains("Coroutine couldn't be started"));
+    }
+
+    [Fact]
     public void withNobodyOnTheFieldCharasComeByThemselvesUpToTheMaximum()
     {
         var game = onField();

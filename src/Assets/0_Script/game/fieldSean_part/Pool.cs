@@ -16,10 +16,12 @@ public class Pool : MonoBehaviour{
 		parent = _parent;
 	}
 
-	// 非アクティブのオブジェクトがあればアクティブにして使い回す、なければ生成する
+	// 返された(非アクティブの)オブジェクトがあればアクティブにして使い回す、なければ生成する
+	// アイテムで遊んでいる間隠れているキャラ(isFocusのまま)は返されていない
 	public GameObject GetInstance(){
 		foreach(GameObject obj in objects){
-			if(!obj.activeSelf){
+			chara c = obj.GetComponent<chara>();
+			if(!obj.activeSelf && (c == null || !c.isFocus)){
 				obj.SetActive(true);
 				return obj;
 			}
