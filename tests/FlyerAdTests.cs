@@ -33,6 +33,11 @@ public class FlyerAdTests
         Assert.False(find("Canvas/clickAddChara/timeTxt").activeSelf);
         Assert.True(find("Canvas/clickAddChara/addCharaBtn").GetComponent<Button>().interactable);
         Assert.Equal(1, dataManager.instance.saveObj.levelGoalCount[(int)levelDataGoal.flyer]);
+        Assert.Contains(game.log(), l => l.StartsWith("sound: "));   // the video left BGM and SE on, also after a restart
+        game.run("quit");
+        game.start().run("tap Canvas/mainBtns/infoPanelBtn", "wait 2");
+        Assert.Equal("controlBtnSprite0", find("Canvas/infoPanel/controlBtnRender0").GetComponent<Image>().sprite.name);
+        Assert.Equal("controlBtnSprite0", find("Canvas/infoPanel/controlBtnRender1").GetComponent<Image>().sprite.name);
     }
 
     [Fact]

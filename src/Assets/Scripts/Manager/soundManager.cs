@@ -35,6 +35,7 @@ public class soundManager : MonoBehaviour
     bool startAllSoundForAdmob;
     bool admobBgm;//タイムアウト前のsound管理を出来る様に
     bool admobSe;
+    bool stoppedForAdmob;//広告のために止めた時だけ戻す
     string defaultBgmName = "default_forest";
     AudioMixerSnapshot[] currentSnapshots = new AudioMixerSnapshot[2];
     float[] directionWeights = new float[2] { 1, 0 };
@@ -116,10 +117,12 @@ public class soundManager : MonoBehaviour
             //このメソッドはbgmを挟まない行為を行ったうえで実行しないといけない
             snapShotDirection(onSe, onBgm);
             stopAllSoundForAdmob = false;
+            stoppedForAdmob = true;
         }
         if (startAllSoundForAdmob)
         {
-            snapShotDirection(admobSe, admobBgm);
+            if (stoppedForAdmob) snapShotDirection(admobSe, admobBgm);
+            stoppedForAdmob = false;
             startAllSoundForAdmob = false;
         }
     }
