@@ -70,6 +70,10 @@ public static partial class Scenes
         foreach (Type t in new[] { typeof(hasMoney), typeof(field_howGetMoney), typeof(animateMenuPanels), typeof(mainBtns), typeof(clickAddChara),
             typeof(levelUpPopUp), typeof(sherePopUp), typeof(storyBord) })
             make(t.Name, canvas.transform, t);
+        // one flyer button: shown after the first goal (gameManager), off while a flyer runs (clickAddChara), opens the flyer panel (mainBtns)
+        Button flyerBtn = add<Button>("flyerPanelBtn", canvas.GetComponentInChildren<mainBtns>().transform);
+        set(game, "flyerBtn", flyerBtn.gameObject);
+        set(canvas.GetComponentInChildren<clickAddChara>(), "flyerBtn", flyerBtn);
         var menu = canvas.GetComponentInChildren<animateMenuPanels>();
         var panels = new List<GameObject>();
         foreach (var (n, t, type) in new[] { ("store", typeof(storePanel), panelName.store), ("setGoodsPanel", typeof(setGoodsPanel), panelName.store),
@@ -105,10 +109,15 @@ public static partial class Scenes
         panelParts(canvas);
 
         wire(canvas, managers, GameObject.Find("field"));
+        var box = canvas.GetComponentInChildren<yesNobox>();
+        foreach (Component c in new Component[] { box.mainTxt, box.YbtnTxt, box.NbtnTxt, box.Ybtn, box.NBtn }) c.transform.SetParent(box.wrap.transform, false);
+        // the store's button cancels a setting in progress (field_itemManager.clickStoreBtnEvent), as set in the inspector
+        ((Button)get(canvas.GetComponentInChildren<mainBtns>(), "storeBtn")).onClick.AddListener(GameObject.Find("field").GetComponentInChildren<field_itemManager>().clickStoreBtnEvent);
         foreach (ScrollRect list in canvas.GetComponentsInChildren<ScrollRect>(true)) list.gameObject.AddComponent<scrollRectCheckDrug>();
         foreach (GameObject panel in panels) panel.SetActive(false);
         foreach (string n in new[] { "clickAddChara/timeTxt", "flyerAnime/freeRender", "flyerAnime/buyRender", "flyerAnime/blackBg" }) child(canvas.transform, n).SetActive(false);
         canvas.GetComponentInChildren<sherePopUp>().gameObject.SetActive(false);
+        canvas.GetComponentInChildren<storyBord>().gameObject.SetActive(false);
         panelIcons(canvas);
         var addChara = canvas.GetComponentInChildren<clickAddChara>();
         ((Button)get(addChara, "addCharaBtn")).onClick.AddListener(addChara.add);

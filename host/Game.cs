@@ -14,11 +14,13 @@ using UnityEngine.UI;
 public static class Game
 {
     public static readonly Assembly gameAssembly = typeof(gameManager).Assembly;
+    static bool paused;
 
     /// <summary>Starts the game on a save folder: runs the start-up methods and opens the loading scene.</summary>
     public static void start(string saveDir)
     {
         EngineHost.reset();
+        paused = false;
         // a fresh process: the game's singletons start empty
         foreach (Type t in gameAssembly.GetTypes())
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -47,9 +49,10 @@ public static class Game
         switch (w[0])
         {
             case "tap": tap(string.Join(" ", w.Skip(1))); break;
-            case "wait": EngineHost.runSeconds(f(1)); break;
-            case "pause": sendAll("OnApplicationPause", true); EngineHost.runFrame(); break;
-            case "resume": sendAll("OnApplicationPause", false); EngineHost.runFrame(); break;
+            // while the app is away no frames run: the seconds pass on the real clock, which the game reads
+            case "wait": if (paused) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(f(1))); else EngineHost.runSeconds(f(1)); break;
+            case "pause": paused = true; sendAll("OnApplicationPause", true); EngineHost.runFrame(); break;
+            case "resume": paused = false; sendAll("OnApplicationPause", false); EngineHost.runFrame(); break;
             case "offline": EngineHost.online = false; EngineHost.log("offline"); break;
             case "online": EngineHost.online = true; EngineHost.log("online"); break;
             case "drag": touches(new[] { new Vector2(f(1), f(2)) }, new[] { new Vector2(f(3), f(4)) }, w.Length > 5 ? string.Join(" ", w.Skip(5)) : null); break;
@@ -61,9 +64,10 @@ public static class Game
         return true;
     }
 
+    /// <summary>dataManager last, as its script execution order has it: it saves what the others record on pause.</summary>
     static void sendAll(string method, object arg)
     {
-        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Select(m => m.gameObject).Distinct().ToList())
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Select(m => m.gameObject).Distinct().OrderBy(go => go.GetComponent<dataManager>() != null).ToList())
             if (go != null) go.SendMessage(method, arg);
     }
 

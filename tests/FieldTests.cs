@@ -88,7 +88,7 @@ public class FieldTests
         Assert.Equal(max, GameRun.count<chara>());
         Assert.Contains("toast: おすもうさんがいっぱいでこれ以上よべません", game.log());
         Assert.False(EngineHost.findPath("Canvas/clickAddChara/addCharaBtn").GetComponent<UnityEngine.UI.Button>().interactable);
-        Assert.False(EngineHost.findPath("Canvas/clickAddChara/flyerBtn").GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.False(EngineHost.findPath("Canvas/mainBtns/flyerPanelBtn").GetComponent<UnityEngine.UI.Button>().interactable);
     }
 
     [Fact]

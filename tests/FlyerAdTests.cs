@@ -7,32 +7,46 @@ public class FlyerAdTests
 {
     static GameObject find(string path) { return EngineHost.findPath(path); }
     static string text(string path) { return find(path).GetComponent<Text>().text; }
+    const string flyerBtn = "Canvas/mainBtns/flyerPanelBtn";
+
+    /// <summary>The first start once a goal is met (the field's job): the flyer button shows from then on.</summary>
+    static GameRun flyerBtnShown()
+    {
+        var game = new GameRun().start();
+        Assert.False(find(flyerBtn).activeInHierarchy);
+        dataManager.instance.checkLevelUp(levelDataGoal.food, 2, true);
+        game.run("wait 3");
+        Assert.True(find(flyerBtn).activeInHierarchy);
+        return game;
+    }
 
     [Fact]
     public void freeFlyerShowsAVideoThenCallsCharasAndCountsTheGoal()
     {
-        var game = new GameRun().start();
+        var game = flyerBtnShown();
         // the flyer goal (status_level row 10, level 3) is a current goal
         dataManager.instance.saveObj.levelGoalCount[(int)levelDataGoal.flyer] = 0;
         dataManager.instance.saveObj.levelAryIndex[(int)levelDataGoal.flyer] = 10;
         int before = GameRun.count<chara>();
 
-        game.run("tap Canvas/mainBtns/flyerPanelBtn", "tap Canvas/flyerPanel/freeBtn", "wait 1");
+        game.run("tap " + flyerBtn, "tap Canvas/flyerPanel/freeBtn", "wait 1");
         var log = game.log();
         Assert.Contains(log, l => l.StartsWith("AdMob: rewarded video") && l.EndsWith("rewarded"));
         Assert.False(find("Canvas/flyerPanel").activeSelf);
         Assert.True(find("Canvas/flyerAnime/freeRender").activeInHierarchy);
         Assert.Equal("01:00", text("Canvas/clickAddChara/timeTxt"));
         Assert.False(find("Canvas/clickAddChara/addCharaBtn").GetComponent<Button>().interactable);
+        Assert.False(find(flyerBtn).GetComponent<Button>().interactable);   // one flyer at a time
 
-        game.run("wait 10", "tap Canvas/mainBtns/flyerPanelBtn", "wait 1");
-        Assert.Equal("09:49", text("Canvas/flyerPanel/timeTxt"));
-        Assert.False(find("Canvas/flyerPanel/freeBtn").GetComponent<Button>().interactable);
-        game.run("tap Canvas/flyerPanel/backBtn", "wait 60");
+        game.run("wait 65");
         Assert.True(GameRun.count<chara>() >= before + 4);
         Assert.False(find("Canvas/clickAddChara/timeTxt").activeSelf);
         Assert.True(find("Canvas/clickAddChara/addCharaBtn").GetComponent<Button>().interactable);
         Assert.Equal(1, dataManager.instance.saveObj.levelGoalCount[(int)levelDataGoal.flyer]);
+        game.run("tap " + flyerBtn, "wait 1");
+        Assert.Equal("08:54", text("Canvas/flyerPanel/timeTxt"));
+        Assert.False(find("Canvas/flyerPanel/freeBtn").GetComponent<Button>().interactable);
+        game.run("tap Canvas/flyerPanel/backBtn");
         Assert.Contains(game.log(), l => l.StartsWith("sound: "));   // the video left BGM and SE on, also after a restart
         game.run("quit");
         game.start().run("tap Canvas/mainBtns/infoPanelBtn", "wait 2");
@@ -43,8 +57,8 @@ public class FlyerAdTests
     [Fact]
     public void freeFlyerOfflineAlertsAndWithoutASetItemAsksFirst()
     {
-        var game = new GameRun().start();
-        game.run("offline", "tap Canvas/mainBtns/flyerPanelBtn", "tap Canvas/flyerPanel/freeBtn", "wait 1");
+        var game = flyerBtnShown();
+        game.run("offline", "tap " + flyerBtn, "tap Canvas/flyerPanel/freeBtn", "wait 1");
         var log = game.log();
         Assert.Contains("alert: インターネットに接続できません [OK]", log);
         Assert.DoesNotContain(log, l => l.Contains("showing"));
@@ -53,9 +67,9 @@ public class FlyerAdTests
         dataManager.instance.saveObj.hasItem[0] = true;
         game.run("online", "tap Canvas/flyerPanel/freeBtn", "wait 1");
         Assert.True(find("Canvas/yesNobox/wrap").activeSelf);
-        Assert.StartsWith("アイテムが設置されていないので", text("Canvas/yesNobox/mainTxt"));
+        Assert.StartsWith("アイテムが設置されていないので", text("Canvas/yesNobox/wrap/mainTxt"));
         Assert.DoesNotContain(game.log(), l => l.Contains("showing"));
-        game.run("tap Canvas/yesNobox/Ybtn", "wait 1");
+        game.run("tap Canvas/yesNobox/wrap/Ybtn", "wait 1");
         Assert.Contains(game.log(), l => l.StartsWith("AdMob: rewarded video") && l.EndsWith("showing"));
         Assert.Equal("01:00", text("Canvas/clickAddChara/timeTxt"));
     }
@@ -63,14 +77,14 @@ public class FlyerAdTests
     [Fact]
     public void paidFlyerFirstExplainsTheFreeTicketsThenSpendsOne()
     {
-        var game = new GameRun().start();
-        game.run("tap Canvas/mainBtns/flyerPanelBtn", "wait 1");
+        var game = flyerBtnShown();
+        game.run("tap " + flyerBtn, "wait 1");
         Assert.Equal("チケット 残り3回", text("Canvas/flyerPanel/buyBtnTxt"));
         game.run("tap Canvas/flyerPanel/buyBtn", "wait 1");
-        Assert.StartsWith("3回までは無料で使用できます。", text("Canvas/yesNobox/mainTxt"));
+        Assert.StartsWith("3回までは無料で使用できます。", text("Canvas/yesNobox/wrap/mainTxt"));
         Assert.Equal(3, dataManager.instance.saveObj.buyFlyerCount);
 
-        game.run("tap Canvas/yesNobox/Ybtn", "wait 1");
+        game.run("tap Canvas/yesNobox/wrap/Ybtn", "wait 1");
         Assert.Equal(2, dataManager.instance.saveObj.buyFlyerCount);
         Assert.False(find("Canvas/flyerPanel").activeSelf);
         Assert.True(find("Canvas/flyerAnime/buyRender").activeInHierarchy);
@@ -81,9 +95,9 @@ public class FlyerAdTests
     [Fact]
     public void paidFlyerWithoutTicketsAsksTheStoreWhichAnswersUnpaid()
     {
-        var game = new GameRun().start();
+        var game = flyerBtnShown();
         dataManager.instance.saveObj.buyFlyerCount = 0;
-        game.run("tap Canvas/mainBtns/flyerPanelBtn", "wait 1");
+        game.run("tap " + flyerBtn, "wait 1");
         Assert.Equal("¥120で3回分の\nチケットゲット", text("Canvas/flyerPanel/buyBtnTxt"));
 
         game.run("tap Canvas/flyerPanel/buyBtn", "wait 1");
@@ -136,15 +150,15 @@ public class FlyerAdTests
         Assert.NotNull(present);
         Assert.Equal(0, dataManager.instance.saveObj.presentTime);
 
-        game.run("tap " + EngineHost.pathOf(present), "wait 1", "tap Canvas/yesNobox/NBtn", "wait 1");
+        game.run("tap " + EngineHost.pathOf(present), "wait 1", "tap Canvas/yesNobox/wrap/NBtn", "wait 1");
         Assert.Null(GameObject.FindWithTag("present"));
         Assert.Equal(0, gameManager.instance.money);
 
         away(game, 3750);
         game.log();
         game.run("tap " + EngineHost.pathOf(GameObject.FindWithTag("present")), "wait 1");
-        Assert.Equal("動画を見ると\n<size=22>100コイン</size>\n貰えます", text("Canvas/yesNobox/mainTxt"));
-        game.run("tap Canvas/yesNobox/Ybtn", "wait 1");
+        Assert.Equal("動画を見ると\n<size=22>100コイン</size>\n貰えます", text("Canvas/yesNobox/wrap/mainTxt"));
+        game.run("tap Canvas/yesNobox/wrap/Ybtn", "wait 1");
         Assert.Contains(game.log(), l => l.StartsWith("AdMob: rewarded video") && l.EndsWith("rewarded"));
         Assert.Equal(100, gameManager.instance.money);
         Assert.Equal(100, dataManager.instance.saveObj.money);

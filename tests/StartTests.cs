@@ -39,13 +39,15 @@ public class StartTests
 
         dataManager.instance.saveObj.money = 120;
         int onField = dataManager.instance.saveObj.hasCharaField.Values.Sum();
-        game.run("quit");
+        game.closeStory().run("quit");
 
         game.start();
         Assert.False(dataManager.instance.isFirstAcessApp);
         Assert.Equal(120, gameManager.instance.money);
         Assert.Equal(onField, GameRun.count<chara>());
         game.run("look");
-        Assert.Contains(game.log(), l => l.StartsWith("look: Canvas/hasMoney/moneyUI: 120"));
+        log = game.log();
+        Assert.Contains(log, l => l.StartsWith("look: Canvas/hasMoney/moneyUI: 120"));
+        Assert.DoesNotContain(log, l => l.StartsWith("look: Canvas/storyBord/"));   // story 1 read: no board
     }
 }

@@ -50,11 +50,12 @@ public class StoreTests
         game.run("tap Canvas/store/itemPrefab2/btn", "tap " + popUp + "buyBtn", "look");
         var log = game.log();
         Assert.False(active("Canvas/popUpWindow"));
-        Assert.Contains(log, l => l.StartsWith("look: Canvas/yesNobox/mainTxt:") && l.Contains("<b>5</b>") && l.Contains("コインが足りない"));
+        Assert.Contains(log, l => l.StartsWith("look: Canvas/yesNobox/wrap/mainTxt:") && l.Contains("<b>5</b>") && l.Contains("コインが足りない"));
         Assert.Equal(itemSituation.SALE, dataManager.instance.saveObj.itemSituation[2]);
-        game.run("tap Canvas/yesNobox/Ybtn");
+        game.run("tap Canvas/yesNobox/wrap/Ybtn", "look");
         Assert.True(active("Canvas/buyCoinPanel"));
         Assert.Equal(5, gameManager.instance.money);
+        Assert.DoesNotContain(game.log(), l => l.StartsWith("look: Canvas/yesNobox/"));   // the box closed as one
     }
 
     [Fact]
@@ -65,6 +66,10 @@ public class StoreTests
         Assert.False(active("Canvas/store"));
         Assert.True(active("field/itemManager/position2/enablePos"));
         Assert.False(active("field/itemManager/position3/enablePos"));
+        game.run("tap Canvas/mainBtns/storeBtn");   // opening the store again cancels the setting
+        Assert.False(active("field/itemManager/position2/enablePos"));
+        Assert.Equal(itemSituation.DISABLE, dataManager.instance.saveObj.itemSituation[0]);
+        game.run("tap Canvas/store/itemPrefab0/btn", "tap " + popUp + "buyBtn");
 
         game.run("tap field/itemManager/position2", "wait 1", "quit");
         Assert.Contains(game.log(), l => l.StartsWith("sound: set_item"));
@@ -126,9 +131,9 @@ public class StoreTests
     {
         var game = storeWith(100, 1);
         game.run("tap Canvas/store/itemPrefab1/btn", "tap " + popUp + "buyBtn", "look");
-        Assert.Contains(game.log(), l => l.StartsWith("look: Canvas/yesNobox/mainTxt: 「敷地拡張」を購入していないので"));
+        Assert.Contains(game.log(), l => l.StartsWith("look: Canvas/yesNobox/wrap/mainTxt: 「敷地拡張」を購入していないので"));
         Assert.Equal(100, gameManager.instance.money);
-        game.run("tap Canvas/yesNobox/Ybtn");
+        game.run("tap Canvas/yesNobox/wrap/Ybtn");
         Assert.Equal(itemSituation.BUY, dataManager.instance.saveObj.itemSituation[1]);
         Assert.Equal(100 - 80 + 30, gameManager.instance.money);
     }

@@ -80,17 +80,18 @@ public class TutorialTimeTests
         game.run("pause");
         Assert.NotEqual("", dataManager.instance.systemSaveObj.closeAppTime);
         Assert.Equal(1, dataManager.instance.saveObj.beforeHasFoodCount); // one helping left on the plate
+        Assert.Equal(1, saveMsgPack.load<saveData>().beforeHasFoodCount);   // and saved
 
         dataManager.instance.systemSaveObj.closeAppTime = DateTime.Now.AddSeconds(-400).ToBinary().ToString();
         int presentTime = dataManager.instance.saveObj.presentTime;
         game.log();
-        game.run("resume", "wait 1");
+        game.run("wait 2", "resume", "wait 1");   // away: no frames, the real clock runs on
         Assert.Contains(game.log(), l => l.StartsWith("sound: hyoushigi"));
-        Assert.InRange(gameManager.instance.closeToOpenSeconds, 400, 402);
+        Assert.InRange(gameManager.instance.closeToOpenSeconds, 402, 404);
         Assert.Equal(1, fieldSean.instance.CTP_eatFoodCount);
         Assert.DoesNotContain(UnityEngine.Object.FindObjectOfType<field_setFood>().GetComponentsInChildren<field_food>(), f => f.hasFood);
         Assert.InRange(dataManager.instance.systemSaveObj.freeFlayerTime, 195, 200);
-        Assert.InRange(dataManager.instance.saveObj.presentTime - presentTime, 400, 402);
+        Assert.InRange(dataManager.instance.saveObj.presentTime - presentTime, 402, 404);
 
         game.run("tap field/coinBox", "wait 1", "tap field/omochi", "wait 1", "look");
         Assert.Contains("look: money 40", game.log()); // 10 for the helping eaten meanwhile, 30 for omochi
@@ -167,11 +168,11 @@ public class TutorialTimeTests
 
         const string btn = "tap managers/dataManager/completeObjWrap/completeObj(Clone)/btn";
         game.log();
-        game.run(btn, "look", "tap Canvas/yesNobox/Ybtn", btn, "tap Canvas/yesNobox/Ybtn", btn, "tap Canvas/yesNobox/Ybtn", btn, "look");
+        game.run(btn, "look", "tap Canvas/yesNobox/wrap/Ybtn", btn, "tap Canvas/yesNobox/wrap/Ybtn", btn, "tap Canvas/yesNobox/wrap/Ybtn", btn, "look");
         var log = game.log();
-        Assert.Contains(log, l => l.StartsWith("look: Canvas/yesNobox/mainTxt: コンプリートおめでとうございます。"));
-        Assert.Contains("look: Canvas/yesNobox/mainTxt: 閉じてもいいですか？", log);
-        game.run("tap Canvas/yesNobox/Ybtn");
+        Assert.Contains(log, l => l.StartsWith("look: Canvas/yesNobox/wrap/mainTxt: コンプリートおめでとうございます。"));
+        Assert.Contains("look: Canvas/yesNobox/wrap/mainTxt: 閉じてもいいですか？", log);
+        game.run("tap Canvas/yesNobox/wrap/Ybtn");
         Assert.False(gameManager.instance.isStopTime);
         Assert.Equal(0, GameRun.count<comleteOsumousan>());
         Assert.Contains(watch(game, 6), l => l.EndsWith("txtRender: すべてのおすもうさんがあつまったよ！"));
