@@ -111,6 +111,8 @@ public static partial class Scenes
         wire(canvas, managers, GameObject.Find("field"));
         var box = canvas.GetComponentInChildren<yesNobox>();
         foreach (Component c in new Component[] { box.mainTxt, box.YbtnTxt, box.NbtnTxt, box.Ybtn, box.NBtn }) c.transform.SetParent(box.wrap.transform, false);
+        var flyer = canvas.GetComponentInChildren<flyerPanel>(true);
+        ((Text)get(flyer, "timeTxt")).transform.SetParent(((GameObject)get(flyer, "countDownGameObj")).transform, false);
         // the store's button cancels a setting in progress (field_itemManager.clickStoreBtnEvent), as set in the inspector
         ((Button)get(canvas.GetComponentInChildren<mainBtns>(), "storeBtn")).onClick.AddListener(GameObject.Find("field").GetComponentInChildren<field_itemManager>().clickStoreBtnEvent);
         foreach (ScrollRect list in canvas.GetComponentsInChildren<ScrollRect>(true)) list.gameObject.AddComponent<scrollRectCheckDrug>();

@@ -43,11 +43,15 @@ public class FlyerAdTests
         Assert.False(find("Canvas/clickAddChara/timeTxt").activeSelf);
         Assert.True(find("Canvas/clickAddChara/addCharaBtn").GetComponent<Button>().interactable);
         Assert.Equal(1, dataManager.instance.saveObj.levelGoalCount[(int)levelDataGoal.flyer]);
-        game.run("tap " + flyerBtn, "wait 1");
-        Assert.Equal("08:54", text("Canvas/flyerPanel/timeTxt"));
-        Assert.False(find("Canvas/flyerPanel/freeBtn").GetComponent<Button>().interactable);
-        game.run("tap Canvas/flyerPanel/backBtn");
         Assert.Contains(game.log(), l => l.StartsWith("sound: "));   // the video left BGM and SE on, also after a restart
+        game.run("tap " + flyerBtn, "wait 1", "look");
+        Assert.Contains("look: Canvas/flyerPanel/countDownGameObj/timeTxt: 08:54", game.log());
+        Assert.False(find("Canvas/flyerPanel/freeBtn").GetComponent<Button>().interactable);
+        gameManager.instance.flyerCountDown(2);   // the rest of the wait
+        game.run("wait 4", "look");
+        Assert.True(find("Canvas/flyerPanel/freeBtn").GetComponent<Button>().interactable);
+        Assert.DoesNotContain(game.log(), l => l.Contains("/timeTxt"));   // the countdown hides as one
+        game.run("tap Canvas/flyerPanel/backBtn");
         game.run("quit");
         game.start().run("tap Canvas/mainBtns/infoPanelBtn", "wait 2");
         Assert.Equal("controlBtnSprite0", find("Canvas/infoPanel/controlBtnRender0").GetComponent<Image>().sprite.name);
