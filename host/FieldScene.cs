@@ -13,15 +13,7 @@ public static partial class Scenes
     {
         sizes();
         GameObject managers = make("managers", null);
-        var data = add<dataManager>("dataManager", managers.transform);
-        data.itemState = (status_item)asset(typeof(status_item));
-        data.itemStateFor2 = (status_itemFor2)asset(typeof(status_itemFor2));
-        data.charaState = (status_chara)asset(typeof(status_chara));
-        data.charaSprite = (chara_spriteData)asset(typeof(chara_spriteData));
-        data.defaultCharaPlaySprite = (defaultCharaPlaySprite)asset(typeof(defaultCharaPlaySprite));
-        data.foodState = (status_food)asset(typeof(status_food));
-        data.mainStory = (osumousan_main)asset(typeof(osumousan_main));
-        data.levelState = (status_level)asset(typeof(status_level));
+        add<dataManager>("dataManager", managers.transform);
         var game = add<gameManager>("gameManager", managers.transform);
         set(game, "freeFlyerNextWaitTime", 600);
         set(game, "freeFlyerAutoClickTime", 60);
@@ -56,8 +48,6 @@ public static partial class Scenes
 
         GameObject canvas = make("Canvas", null, typeof(Canvas));
         var comments = add<commentManager>("commentManager", canvas.transform);
-        set(comments, "comment", asset(typeof(comment)));
-        set(comments, "comment_maltiple", asset(typeof(comment_maltiple)));
         set(comments, "txtColor", new[] { Color.white, Color.black });
         var niko = add<nikonikoText>("nikonikoText", canvas.transform);
         set(comments, "nikonikoText", niko);
@@ -135,26 +125,12 @@ public static partial class Scenes
         arraySizes["fieldSean.levelPanelSprite"] = 8;
         arraySizes["fieldSean.numSprite"] = 10;
         arraySizes["commentManager.sprites"] = 4;
-        arraySizes["levelUpPanel.LevelIcons"] = 4;
-        arraySizes["levelUpMenuContents.contetns"] = 3;
         arraySizes["levelUpMenuContents.completeTxt"] = 3;
         arraySizes["levelUpMenuContents.numSprite"] = 2;
         arraySizes["levelUpMenuPanelIcon.clearTxt"] = 1;
-        arraySizes["levelUpPopUp.showGoalObj"] = 3;
-        arraySizes["levelUpPopUp.showGoalTxt"] = 3;
         arraySizes["storyPanel.storyPrefab"] = 21;
-        arraySizes["storyBord_view.storyContents"] = 3;
-        arraySizes["storyBord_contents.balloons"] = 2;
-        arraySizes["field_omochi.animSetting"] = 2;
-        arraySizes["field_chikuwa.slow"] = 2;
-        arraySizes["field_chikuwa.other"] = 2;
-        arraySizes["storePanel.itemPrefab"] = 4;
-        arraySizes["storePanel.foodPrefab"] = 3;
-        arraySizes["storePanel.itemPrefab2"] = 6;
         arraySizes["storePanel.adPrefab"] = 1;
-        arraySizes["setGoodsPanel.itemPrefab"] = 4;
         arraySizes["charaPanel.charaPrefab"] = 10;
-        arraySizes["buyCoinPanel.buyCoinContents"] = 3;
         arraySizes["infoPanel.controlBtnRender"] = 3;
         arraySizes["infoPanel.controlBtn"] = 3;
         arraySizes["infoPanel.controlBtnSprite"] = 6;
@@ -166,8 +142,6 @@ public static partial class Scenes
         arraySizes["clickAddChara.buyAutoClcikSprite"] = 2;
         arraySizes["field_coinBox.coinSprite"] = 4;
         arraySizes["field_eat.finishTransitPos"] = 1;
-        arraySizes["field_itemPosition.finishTransitPos"] = 1;
-        arraySizes["field_itemManager.noPosition"] = 1;
         arraySizes["soundManager.snapShot"] = 4;
     }
 
@@ -344,8 +318,6 @@ public static partial class Scenes
         // the set-goods page lies in the store (its close closes the store), opened by the store's button
         setGoods.transform.SetParent(store.transform, false);
         add<Button>("setGoodsBtn", store.transform).onClick.AddListener(() => setGoods.SetActive(true));
-        GameObject newIcon = GameObject.Find("field").GetComponentInChildren<fieldSean>().newIconPanel;
-        set(canvas.GetComponentInChildren<mainBtns>(), "newIcon", newIcon);
     }
 
     static T[] icons<T>(GameObject panel, string name, int count) where T : MonoBehaviour

@@ -1,7 +1,6 @@
-// Stand-in for Firebase Analytics' Unity SDK (Firebase.Analytics): records each logged event, its name and
-// parameters, in FirebaseAnalytics.loggedEvents (in order) and writes it to the log. Nothing is sent.
+// Stand-in for Firebase Analytics' Unity SDK (Firebase.Analytics): writes each logged event, its name and
+// parameters, to the log. Nothing is sent.
 // The event and parameter names are Firebase's own. Not Google's code.
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -24,22 +23,6 @@ namespace Firebase.Analytics
             string v = Value is double d ? d.ToString(CultureInfo.InvariantCulture) : Value?.ToString() ?? "null";
             return Name + "=" + v;
         }
-    }
-
-    /// <summary>One event as the game logged it.</summary>
-    public class LoggedEvent
-    {
-        public string name { get; private set; }
-        public IReadOnlyList<Parameter> parameters { get; private set; }
-        internal LoggedEvent(string name, Parameter[] parameters) { this.name = name; this.parameters = parameters; }
-
-        /// <summary>A parameter's value by its name, null if the event has none of that name.</summary>
-        public object this[string parameterName]
-        {
-            get { return parameters.FirstOrDefault(p => p.Name == parameterName)?.Value; }
-        }
-
-        public override string ToString() { return name + " {" + string.Join(", ", parameters) + "}"; }
     }
 
     public static class FirebaseAnalytics
@@ -73,9 +56,6 @@ namespace Firebase.Analytics
         public const string ParameterValue = "value";
         public const string ParameterVirtualCurrencyName = "virtual_currency_name";
 
-        /// <summary>Every event logged since the start (or since a test cleared it), in order.</summary>
-        public static readonly List<LoggedEvent> loggedEvents = new List<LoggedEvent>();
-
         public static void LogEvent(string name) { record(name, new Parameter[0]); }
 
         public static void LogEvent(string name, string parameterName, string parameterValue)
@@ -90,9 +70,7 @@ namespace Firebase.Analytics
 
         static void record(string name, Parameter[] parameters)
         {
-            var e = new LoggedEvent(name, parameters);
-            loggedEvents.Add(e);
-            EngineHost.log("Firebase: event " + e);
+            EngineHost.log("Firebase: event " + name + " {" + string.Join(", ", parameters) + "}");
         }
     }
 }

@@ -25,27 +25,17 @@ namespace GoogleMobileAds.Api
     {
         public const string TestDeviceSimulator = "SIMULATOR";
 
-        internal List<string> TestDevices { get; private set; }
-        AdRequest(List<string> testDevices) { TestDevices = testDevices; }
+        AdRequest() { }
 
         public class Builder
         {
-            readonly List<string> testDevices = new List<string>();
+            public Builder AddTestDevice(string deviceId) { return this; }
 
-            public Builder AddTestDevice(string deviceId)
-            {
-                if (!string.IsNullOrEmpty(deviceId)) testDevices.Add(deviceId);
-                return this;
-            }
-
-            public AdRequest Build() { return new AdRequest(new List<string>(testDevices)); }
+            public AdRequest Build() { return new AdRequest(); }
         }
     }
 
-    public class AdFailedToLoadEventArgs : EventArgs
-    {
-        public string Message { get; set; }
-    }
+    public class AdFailedToLoadEventArgs : EventArgs { }
 
     public class Reward : EventArgs
     {
@@ -60,7 +50,6 @@ namespace GoogleMobileAds.Api
         readonly AdSize size;
         readonly AdPosition position;
 
-        public bool isLoaded { get; private set; }
         public bool isVisible { get; private set; } = true; // a new banner shows once loaded, until hidden
 
         public BannerView(string adUnitId, AdSize adSize, AdPosition position)
@@ -73,7 +62,6 @@ namespace GoogleMobileAds.Api
             EngineHost.log("AdMob: banner " + adUnitId + " (" + size.Width + "x" + size.Height + ", " + position + ") loading");
             EngineHost.post(() =>
             {
-                isLoaded = true;
                 EngineHost.log("AdMob: banner " + adUnitId + " loaded" + (isVisible ? ", shown" : ", hidden"));
             });
         }

@@ -10,7 +10,6 @@ namespace NendUnityPlugin.AD
     {
         /// <summary>Whether the icons are on screen.</summary>
         public bool isVisible { get; private set; }
-        public bool isLoaded { get; private set; }
 
         void Start()
         {
@@ -18,7 +17,6 @@ namespace NendUnityPlugin.AD
             EngineHost.post(() =>
             {
                 if (this == null) return;
-                isLoaded = true;
                 EngineHost.log("nend: icon ad " + name + " loaded" + (isVisible ? ", shown" : ", hidden"));
             });
         }

@@ -2,9 +2,7 @@
 // It lists the products the game gives it (ConfigurationBuilder.AddProduct) with the title and price that
 // the store's own catalog holds (Purchasing/catalog.json, copied to the output; a product missing there is
 // unavailable), answers initialization a frame later, and ANSWERS UNPAID: every InitiatePurchase fails with
-// OnPurchaseFailed(product, PaymentDeclined), raised on the game's thread a frame later.
-// The only way to make a purchase succeed is a test's own call: StandardPurchasingModule.testOnlyApprove = true
-// (nothing in src/ or host/ sets it). Not Unity's code.
+// OnPurchaseFailed(product, PaymentDeclined), raised on the game's thread a frame later. Not Unity's code.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -83,10 +81,9 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get; private set; }
-        /// <summary>The last purchase's transaction; null until one is made.</summary>
-        public string transactionID { get; internal set; }
-        /// <summary>The last purchase's receipt (Unity IAP's unified JSON); null until one is made.</summary>
-        public string receipt { get; internal set; }
+        /// <summary>The last purchase's transaction and receipt: null, as no purchase is ever made here.</summary>
+        public string transactionID { get; private set; }
+        public string receipt { get; private set; }
 
         internal Product(ProductDefinition definition, ProductMetadata metadata, bool available)
         {
@@ -108,19 +105,10 @@ namespace UnityEngine.Purchasing
     public class PurchaseEventArgs
     {
         public Product purchasedProduct { get; private set; }
-        internal PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
     }
 
     public class StandardPurchasingModule : IPurchasingModule
     {
-        /// <summary>
-        /// TEST ONLY. While true, a purchase the game asks for is approved as if paid: the store makes a
-        /// transaction and receipt and calls the listener's ProcessPurchase (a frame later) instead of
-        /// OnPurchaseFailed(PaymentDeclined). It is read when InitiatePurchase is called. Nothing in src/ or
-        /// host/ sets it; a test sets it and clears it again. Default false: the store answers unpaid.
-        /// </summary>
-        public static bool testOnlyApprove;
-
         static StandardPurchasingModule instance;
         StandardPurchasingModule() { }
 
@@ -173,8 +161,6 @@ namespace UnityEngine.Purchasing
         readonly IStoreListener listener;
         ProductCollection collection;
         Product purchasing;                                          // the purchase being answered
-        readonly Dictionary<string, Product> pending = new Dictionary<string, Product>(); // transaction -> product
-        Action<Product> deferredListener;
 
         public StandInStore(IStoreListener listener) { this.listener = listener; }
 
@@ -257,53 +243,21 @@ namespace UnityEngine.Purchasing
                 EngineHost.post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
                 return;
             }
-            if (pending.ContainsValue(product))
-            {
-                EngineHost.log("IAP: purchase of " + id + " refused: its last purchase is not confirmed yet");
-                EngineHost.post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.DuplicateTransaction));
-                return;
-            }
 
             purchasing = product;
-            bool approve = StandardPurchasingModule.testOnlyApprove;
             EngineHost.log("IAP: purchase of " + id + " (" + product.metadata.localizedTitle + ", " + product.metadata.localizedPriceString + ") requested");
             EngineHost.post(() =>
             {
                 purchasing = null;
-                if (!approve)
-                {
-                    EngineHost.log("IAP: purchase of " + id + " failed: payment declined (the stand-in store is never paid)");
-                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                    return;
-                }
-                string transaction = "STANDIN." + Guid.NewGuid().ToString("N");
-                product.transactionID = transaction;
-                product.receipt = JsonSerializer.Serialize(new Dictionary<string, string> {
-                    { "Store", "StandInStore" }, { "TransactionID", transaction },
-                    { "Payload", JsonSerializer.Serialize(new Dictionary<string, string> { { "productId", id }, { "developerPayload", payload ?? "" } }) }
-                });
-                EngineHost.log("IAP: purchase of " + id + " approved by a test (testOnlyApprove), transaction " + transaction);
-                PurchaseProcessingResult result = listener.ProcessPurchase(new PurchaseEventArgs(product));
-                if (result == PurchaseProcessingResult.Pending)
-                {
-                    pending[transaction] = product;
-                    EngineHost.log("IAP: transaction " + transaction + " is pending until the game confirms it");
-                }
-                else EngineHost.log("IAP: transaction " + transaction + " completed");
+                EngineHost.log("IAP: purchase of " + id + " failed: payment declined (the stand-in store is never paid)");
+                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             });
         }
 
         public void ConfirmPendingPurchase(Product product)
         {
             if (product == null) throw new ArgumentNullException(nameof(product));
-            string transaction = pending.FirstOrDefault(kv => kv.Value == product).Key;
-            if (transaction == null)
-            {
-                EngineHost.log("IAP: ConfirmPendingPurchase(" + product.definition.id + "): no pending purchase");
-                return;
-            }
-            pending.Remove(transaction);
-            EngineHost.log("IAP: transaction " + transaction + " (" + product.definition.id + ") confirmed");
+            EngineHost.log("IAP: ConfirmPendingPurchase(" + product.definition.id + "): no pending purchase");
         }
 
         public T GetExtension<T>() where T : IStoreExtension
@@ -320,6 +274,6 @@ namespace UnityEngine.Purchasing
             if (callback != null) EngineHost.post(() => callback(true));
         }
 
-        public void RegisterPurchaseDeferredListener(Action<Product> callback) { deferredListener = callback; }
+        public void RegisterPurchaseDeferredListener(Action<Product> callback) { }
     }
 }

@@ -11,24 +11,18 @@ namespace UnityEngine
     {
         public Rect rect { get { return new Rect(0, 0, 100, 100); } }
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(1, 1, 0)); } }
-        public Texture2D texture { get { return new Texture2D(100, 100) { name = name }; } }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { name = texture == null ? "" : texture.name }; }
     }
 
     public class Texture2D : Object
     {
         public int width, height;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public byte[] EncodeToPNG() { return new byte[0]; }
-        public void ReadPixels(Rect source, int destX, int destY) { }
-        public void Apply() { }
     }
 
     /// <summary>A blank placeholder sound: there is no sound device.</summary>
     public class AudioClip : Object
     {
         public float length = 1f;
-        public bool LoadAudioData() { return true; }
         public bool UnloadAudioData() { return true; }
     }
 
@@ -36,7 +30,6 @@ namespace UnityEngine
     {
         public Vector3 center, size;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents { get { return size * 0.5f; } }
     }
 
     public class Renderer : Component
@@ -50,7 +43,7 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
+        public bool flipX;
     }
 
     public class Animator : Behaviour
@@ -58,7 +51,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly List<(string name, string method, float delay)> events = new List<(string, string, float)>();
         public float speed = 1f;
-        public string lastState = "";
 
         /// <summary>Host: when the animator gets this trigger, bool, state (or "enable"), `method` is sent to its object after `delay` s.</summary>
         public void addEvent(string name, string method, float delay) { events.Add((name, method, delay)); }
@@ -83,27 +75,20 @@ namespace UnityEngine
         }
         static string nameOf(int id) { return hashes.TryGetValue(id, out string n) ? n : id.ToString(); }
         public void SetTrigger(int id) { SetTrigger(nameOf(id)); }
-        public void ResetTrigger(int id) { ResetTrigger(nameOf(id)); }
         public void SetBool(int id, bool value) { SetBool(nameOf(id), value); }
         public bool GetBool(int id) { return GetBool(nameOf(id)); }
-        public void SetInteger(int id, int value) { SetInteger(nameOf(id), value); }
-        public void SetFloat(int id, float value) { SetFloat(nameOf(id), value); }
         public void Play(int id) { Play(nameOf(id)); }
-        public void SetTrigger(string name) { parameters[name] = true; lastState = name; fire(name); }
+        public void SetTrigger(string name) { parameters[name] = true; fire(name); }
         public void ResetTrigger(string name) { parameters[name] = false; }
-        public void SetBool(string name, bool value) { parameters[name] = value; if (value) lastState = name; fire(name); }
+        public void SetBool(string name, bool value) { parameters[name] = value; fire(name); }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void Play(string stateName) { lastState = stateName; fire(stateName); }
+        public void Play(string stateName) { fire(stateName); }
         public void Play(string stateName, int layer, float normalizedTime) { Play(stateName); }
     }
 
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         /// <summary>The enabled camera tagged MainCamera.</summary>
@@ -129,11 +114,6 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 s)
         {
             return ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
-        }
-        public Vector3 WorldToScreenPoint(Vector3 w)
-        {
-            Vector3 v = WorldToViewportPoint(w);
-            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
     }
 
@@ -169,7 +149,6 @@ namespace UnityEngine
     /// <summary>An edge: kept for the scripts that read it; it takes no part in the plain overlaps.</summary>
     public class EdgeCollider2D : Collider2D
     {
-        public Vector2[] points = new Vector2[0];
     }
 
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
@@ -178,9 +157,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
-        public Vector2 velocity;
-        public float gravityScale = 1f;
-        public bool simulated = true;
         public void AddForce(Vector2 force) { }
     }
 
@@ -196,15 +172,10 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
-        public float pitch = 1f;
-        public bool mute;
-        public bool playOnAwake;
         bool playing;
         float playEnd;
         /// <summary>Playing until Stop, or until the clip's length has passed when it does not loop.</summary>
         public bool isPlaying { get { return playing && (loop || clip == null || Time.time < playEnd); } private set { playing = value; } }
-        public Audio.AudioMixerGroup outputAudioMixerGroup;
 
         public void Play()
         {
@@ -212,22 +183,10 @@ namespace UnityEngine
             playEnd = Time.time + (clip == null ? 0f : clip.length);
             EngineHost.log("sound: " + (clip == null ? "(none)" : clip.name) + " [" + name + "]");
         }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f)
-        {
-            EngineHost.log("sound: " + (c == null ? "(none)" : c.name) + " [" + name + "]");
-        }
         public void Stop()
         {
             if (isPlaying) EngineHost.log("sound stop: " + (clip == null ? "(none)" : clip.name) + " [" + name + "]");
             playing = false;
         }
-        public void Pause() { playing = false; }
-    }
-
-    public class AudioListener : Behaviour { }
-
-    public static class Handheld
-    {
-        public static void Vibrate() { EngineHost.log("vibrate"); }
     }
 }

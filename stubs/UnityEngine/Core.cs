@@ -13,25 +13,17 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeScale = 1f;
-        public static int frameCount { get { return EngineHost.frameCount; } }
         internal static void advance(float step)
         {
-            unscaledDeltaTime = step;
-            unscaledTime += step;
-            deltaTime = step * timeScale;
+            deltaTime = step;
             time += deltaTime;
         }
-        internal static void reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0f; timeScale = 1f; }
+        internal static void reset() { time = deltaTime = 0f; }
     }
 
     public static class Debug
     {
         public static void Log(object message) { EngineHost.log(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { EngineHost.log("Warning: " + message); }
         public static void LogError(object message) { EngineHost.log("Error: " + message); }
         public static void LogException(Exception e) { EngineHost.log("Exception: " + e); }
     }
@@ -61,10 +53,7 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static int targetFrameRate = 30;
         public static string bundleIdentifier { get { return "com.example.osumousan"; } }
-        public static string identifier { get { return bundleIdentifier; } }
-        public static string version { get { return "1.0"; } }
         public static void OpenURL(string url) { EngineHost.log("OpenURL: " + url); }
-        public static void Quit() { EngineHost.log("Application.Quit"); }
     }
 
     public static class PlayerPrefs
@@ -85,14 +74,8 @@ namespace UnityEngine
         static void set(string key, object v) { all[key] = JsonSerializer.SerializeToElement(v); Save(); }
         public static void Save() { File.WriteAllText(file, JsonSerializer.Serialize(all)); }
         public static bool HasKey(string key) { return all.ContainsKey(key); }
-        public static void DeleteKey(string key) { all.Remove(key); Save(); }
-        public static void DeleteAll() { all.Clear(); Save(); }
         public static void SetInt(string key, int value) { set(key, value); }
-        public static void SetFloat(string key, float value) { set(key, value); }
-        public static void SetString(string key, string value) { set(key, value); }
         public static int GetInt(string key, int defaultValue = 0) { return all.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetInt32() : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return all.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { return all.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue; }
     }
 
     public class TextAsset : Object
@@ -152,10 +135,7 @@ namespace UnityEngine
     {
         public static int width = 750;
         public static int height = 1334;
-        public static int sleepTimeout;
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
@@ -171,10 +151,6 @@ namespace UnityEngine
     {
         public static int touchCount { get { return EngineHost.touches.Length; } }
         public static Touch GetTouch(int index) { return EngineHost.touches[index]; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)] public sealed class SerializeField : Attribute { }

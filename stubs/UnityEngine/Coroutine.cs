@@ -16,21 +16,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         readonly MonoBehaviour owner;
@@ -109,7 +94,6 @@ namespace UnityEngine
         internal float progressValue;
         public float progress { get { return isDone ? 1f : progressValue; } }
         public bool allowSceneActivation = true;
-        public int priority;
     }
 
     public class ResourceRequest : AsyncOperation

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        internal class Invocation { public object target; public string method; public float at; public float repeat; }
+        internal class Invocation { public object target; public string method; public float at; }
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
@@ -223,7 +223,7 @@ namespace UnityEngine
             foreach (Invocation inv in invokes.Where(i => i.at <= Time.time).ToList())
             {
                 var mb = (MonoBehaviour)inv.target;
-                if (inv.repeat > 0 && !mb.destroyed) inv.at += inv.repeat; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 if (!mb.destroyed) callMethod(mb, inv.method, null);
             }
 
@@ -454,7 +454,7 @@ namespace UnityEngine
             if (v is Object uo) return map.TryGetValue(uo, out object m) ? m : uo;
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType) return v;
-            if (v is Events.UnityEventBase ev) return ev.copy(map);
+            if (v is Events.UnityEventBase ev) return ev.copy();
             if (v is Array a)
             {
                 Array n = Array.CreateInstance(t.GetElementType(), a.Length);

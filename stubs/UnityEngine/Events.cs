@@ -10,27 +10,16 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
-    /// <summary>Runtime listeners (AddListener) and persistent ones (a target object and a method name, as the
-    /// inspector sets them; the host adds them with addPersistent, and Instantiate points them at the clone).</summary>
+    /// <summary>Runtime listeners (AddListener); a clone made by Instantiate starts with none.</summary>
     [Serializable]
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
-        internal readonly List<(Object target, string method)> persistent = new List<(Object, string)>();
 
         public void RemoveAllListeners() { listeners.Clear(); }
-        public int GetPersistentEventCount() { return persistent.Count; }
-        /// <summary>Host: a listener as the inspector would set it.</summary>
-        public void addPersistent(Object target, string method) { persistent.Add((target, method)); }
 
         protected void invoke(object[] args)
         {
-            foreach ((Object target, string method) in persistent.ToArray())
-            {
-                if (target == null) continue;
-                MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (m != null) call(() => m.Invoke(target, m.GetParameters().Length == 0 ? null : args));
-            }
             foreach (Delegate d in listeners.ToArray()) call(() => d.DynamicInvoke(args));
         }
         static void call(Action a)
@@ -39,12 +28,7 @@ namespace UnityEngine.Events
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
         }
 
-        internal object copy(Dictionary<object, object> map)
-        {
-            var n = (UnityEventBase)Activator.CreateInstance(GetType(), true);
-            foreach (var p in persistent) n.persistent.Add((p.target != null && map.TryGetValue(p.target, out object t) ? (Object)t : p.target, p.method));
-            return n;
-        }
+        internal object copy() { return Activator.CreateInstance(GetType(), true); }
     }
 
     [Serializable]

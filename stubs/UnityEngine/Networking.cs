@@ -11,7 +11,7 @@ namespace UnityEngine.Networking
     public class DownloadHandler { public string text { get; internal set; } }
     public class DownloadHandlerBuffer : DownloadHandler { }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly string url, method;
@@ -48,6 +48,5 @@ namespace UnityEngine.Networking
             });
             return op;
         }
-        public void Dispose() { }
     }
 }

@@ -45,7 +45,6 @@ namespace UnityEngine
             obj.destroyPending = true;
             EngineHost.destroyQueue.Add(obj);
         }
-        public static void DestroyImmediate(Object obj) { if (!isNull(obj)) EngineHost.destroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -249,15 +248,6 @@ namespace UnityEngine
         {
             EngineHost.invokes.Add(new EngineHost.Invocation { target = this, method = methodName, at = Time.time + time });
         }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            EngineHost.invokes.Add(new EngineHost.Invocation { target = this, method = methodName, at = Time.time + time, repeat = repeatRate });
-        }
-        public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => i.target == (object)this); }
-        public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return EngineHost.invokes.Any(i => i.target == (object)this && i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object

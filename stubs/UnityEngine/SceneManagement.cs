@@ -7,23 +7,13 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
-
-    public enum LoadSceneMode { Single, Additive }
-
     public static class SceneManager
     {
         /// <summary>Host: the code that builds each scene's objects.</summary>
         public static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         static string active = "";
-        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        internal static void reset() { active = ""; sceneLoaded = null; }
-
-        public static Scene GetActiveScene() { return new Scene { name = active }; }
+        internal static void reset() { active = ""; }
 
         public static void LoadScene(string sceneName)
         {
@@ -40,7 +30,6 @@ namespace UnityEngine.SceneManagement
             EngineHost.beginBuild();
             try { build(); }
             finally { EngineHost.endBuild(); }
-            sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
         }
 
         /// <summary>Reaches 0.9 at the next frame, then loads once allowSceneActivation is true, as Unity's load.</summary>

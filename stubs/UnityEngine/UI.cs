@@ -14,13 +14,6 @@ namespace UnityEngine
         public float scaleFactor = 1f;
         public int sortingOrder;
     }
-
-    public class CanvasGroup : Component
-    {
-        public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
-    }
 }
 
 namespace UnityEngine.UI
@@ -33,7 +26,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
         protected virtual void OnPopulateMesh(VertexHelper vh) { }
     }
@@ -54,21 +46,13 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public float fillAmount = 1f;
         public Type type;
-        public void SetNativeSize() { }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture2D texture;
     }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
         public Graphic targetGraphic;
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -83,25 +67,17 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
-    {
-        public bool isOn;
-    }
-
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content;
         public bool horizontal = true;
-        public bool vertical = true;
         public float horizontalNormalizedPosition;
-        public float verticalNormalizedPosition = 1f;
         public Vector2 velocity;
     }
 
     public class Shadow : UIBehaviour
     {
         public Color effectColor = Color.black;
-        public Vector2 effectDistance = new Vector2(1, -1);
     }
 
     public class Outline : Shadow { }
