@@ -54,6 +54,17 @@ public class ShareSettingsTests
     }
 
     [Fact]
+    public void seTurnedOffWhileSoundsWaitPlaysAgainWhenTurnedOn()
+    {
+        var game = openInfoPanel(new GameRun().start());
+        for (int i = 0; i < 4; i++) soundManager.instance.PlaySe("buy_item", soundManger_clipState.SE);   // the three SE sources busy, one waits
+        game.run("tap Canvas/infoPanel/controlBtn1", "wait 1", "tap Canvas/infoPanel/controlBtn1");
+        game.log();
+        soundManager.instance.PlaySe("buy_item", soundManger_clipState.SE);
+        Assert.Contains(game.log(), l => l.StartsWith("sound: buy_item"));
+    }
+
+    [Fact]
     public void reviewOpensTheStoreAndCountsWhenThePlayerComesBack()
     {
         var game = openInfoPanel(new GameRun().start());

@@ -334,7 +334,7 @@ public class soundManager : MonoBehaviour
     {
         while (true)
         {
-            for (int i = 0; i < seSources.Length; i++)
+            for (int i = 0; i < seSources.Length && seQueue.Count > 0; i++)
             {
                 if (!seSources[i].isPlaying)
                 {
