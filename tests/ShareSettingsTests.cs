@@ -173,6 +173,18 @@ public class ShareSettingsTests
     }
 
     [Fact]
+    public void pickingANetworkOfflineLeavesTheChooserUsable()
+    {
+        var game = new GameRun().start();
+        game.run("wait 2", "tap Canvas/storyBord/shareBtn", "tap Canvas/sherePopUp/shareBtn", "offline", "tap Canvas/shareWrap/chooseShareBtn(Clone)/twitterBtn", "wait 1");
+        Assert.Contains("alert: インターネットに接続できません [OK]", game.log());
+        Assert.False(active("Canvas/shareWrap/chooseShareBtn(Clone)/loading"));
+        game.run("online", "tap Canvas/shareWrap/chooseShareBtn(Clone)/twitterBtn", "wait 1");
+        Assert.Contains("share: Twitter: posted", game.log());
+        Assert.False(active("Canvas/shareWrap"));
+    }
+
+    [Fact]
     public void shareSpecialAfterTheLevelUpOfStoryFourGivesCoinsOnce()
     {
         var game = openInfoPanel(new GameRun().start());

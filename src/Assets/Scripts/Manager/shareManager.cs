@@ -183,6 +183,7 @@ public class shareManager : MonoBehaviour
     void shareChooser(shareChooseBox.shareType type)
     {
         if (_shareContents == null) return;
+        if (!canUseNetWork()) return;
         chooseBoxScript.nowLoading(true);
         if (_shareDifferentContents.Count > 0)
         {
