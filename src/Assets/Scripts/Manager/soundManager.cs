@@ -395,6 +395,7 @@ public class soundManager : MonoBehaviour
         if (!onSe) StopAllSe();
 
         _snapShotDirection(getSnapShot(snapShotState.bgm_off), onBgm);
+        if (stopAllSoundForAdmob) return;   //広告のための一時停止は設定として保存しない
         PlayerPrefs.SetInt(sePrfx, (onSe) ? 1 : 0);
         PlayerPrefs.SetInt(bgmPrfx, (onBgm) ? 1 : 0);
     }
