@@ -109,9 +109,10 @@ public class cm_charaController : MonoBehaviour, IPointerClickHandler
     {
         yield return new WaitForSeconds(1.0f);
 
-        if (!string.IsNullOrEmpty(info.urls_iOS[targetIconCount]))
+        string url = (Application.platform == RuntimePlatform.IPhonePlayer) ? info.urls_iOS[targetIconCount] : info.urls_Android[targetIconCount];
+        if (!string.IsNullOrEmpty(url))
         {
-            Application.OpenURL(info.urls_Android[targetIconCount]);
+            Application.OpenURL(url);
             yield return new WaitForSeconds(1.0f);
         }
 
