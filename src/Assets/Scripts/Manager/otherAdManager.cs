@@ -60,7 +60,7 @@ public class otherAdManager : MonoBehaviour
 
     public void gameFeatIconSetActive(bool isShow)
     {
-        if (isShow)
+        if (!isShow)
         {
             plugin.CallStatic("invisibleIconAd", new object[] { activity });
         }
