@@ -303,6 +303,8 @@ public class soundManager : MonoBehaviour
         if (bgmEffect.clip != null)
             bgmEffect.clip.UnloadAudioData();
         bgmEffect.clip = null;
+        if (playEffectCoroutine != null)
+            StopCoroutine(playEffectCoroutine);
         playEffectCoroutine = null;
     }
 
