@@ -83,6 +83,12 @@ public class flyerPanel : menuPanel
             isTapFreeFlyer = false;
             finishVideoAd();
         }
+        else if (endVideoAd)
+        {
+            endVideoAd = false;
+            isTapFreeFlyer = false;
+            freeBtn.interactable = true;
+        }
 
         if (dataManager.instance.systemSaveObj.freeFlayerTime == -2) { return; }
         //ここでUIの時間を生成する
