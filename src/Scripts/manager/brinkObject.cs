@@ -14,6 +14,7 @@ public class brinkObject : MonoBehaviour
     private void OnEnable()
     {
         //通常の演出
+        StopAllCoroutines();
         StartCoroutine(flashSprites(render, animeTime, interval));
     }
 
