@@ -72,6 +72,25 @@ public class TutorialTimeTests
     }
 
     [Fact]
+    public void theHundredthVisitIsCelebratedAndTheTickerRuns()
+    {
+        var game = new GameRun().start();
+        dataManager.instance.saveObj.hasTutorial = false;
+        dataManager.instance.saveObj.openCloseApp = 99;
+        game.run("quit");
+        dataManager.instance.systemSaveObj.closeAppTime = DateTime.Now.AddHours(-1).ToBinary().ToString();
+        dataManager.instance.saveSystemData();
+
+        game.start(1);
+        var log = watch(game, 34);
+        Assert.Equal(100, dataManager.instance.saveObj.openCloseApp);
+        Assert.Contains(log, l => l.EndsWith("txtRender: 祝！100回目のおすもういえ！"));
+        string[] omedetou = { "おめでとう！", "やったね！", "すごいすごい！" };
+        Assert.Contains(log, l => omedetou.Any(o => l.EndsWith("txtRender: " + o)));
+        Assert.Contains(log, l => l.EndsWith("txtRender: 第1話のおすもうさん、おなかすいてたね")); // the ticker runs on
+    }
+
+    [Fact]
     public void timeAwayIsMadeUpOnResume()
     {
         var game = new GameRun().start();

@@ -415,7 +415,7 @@ public class commentManager : MonoBehaviour
 			content.txt = split[0] + dataManager.instance.saveObj.openCloseApp + split[1];
 			show_txtContents(content);
             //あなたは100回目の訪問者です
-			showComment_string(loopCommentName[2], -1, 2);
+			showComment_string(loopCommentName[1], -1, 2);
 		}
 		else if(!dataManager.instance.saveObj.hasTutorial)
 		{
