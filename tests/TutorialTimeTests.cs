@@ -152,6 +152,20 @@ public class TutorialTimeTests
     }
 
     [Fact]
+    public void bothFlyerBoostsLeftAtRestartRunOutTogether()
+    {
+        var game = new GameRun().start();
+        dataManager.instance.systemSaveObj.freeAddCharaTime = 5;
+        dataManager.instance.systemSaveObj.buyAddCharaTime = 8;
+        game.run("quit");
+        game.start(1);
+        game.closeStory().run("wait 12");
+        Assert.Equal(0, dataManager.instance.systemSaveObj.freeAddCharaTime);
+        Assert.Equal(0, dataManager.instance.systemSaveObj.buyAddCharaTime);
+        Assert.True(EngineHost.findPath("Canvas/clickAddChara/addCharaBtn").GetComponent<UnityEngine.UI.Button>().interactable);
+    }
+
+    [Fact]
     public void bunneyComesOnTheSeventhOpeningAndPaysWhenTapped()
     {
         var game = new GameRun().start();

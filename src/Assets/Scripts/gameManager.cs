@@ -140,7 +140,7 @@ public class gameManager : MonoBehaviour {
     GameObject shareWrap;
 
     Coroutine flayerTimeCorutine;
-    Coroutine addCharaCorutine;
+    Coroutine[] addCharaCorutine = new Coroutine[2];  // 無料と課金それぞれ
     
     shareManager shareMangerInstance;
 
@@ -460,11 +460,11 @@ public class gameManager : MonoBehaviour {
 
     // 広告視聴後一番優しい子供さんが来るやつ
     public void addCharaCountDown(flyerType type, int maxCount = -1) {
-        if (addCharaCorutine != null) {
-            StopCoroutine(addCharaCorutine);
+        if (addCharaCorutine[(int)type] != null) {
+            StopCoroutine(addCharaCorutine[(int)type]);
         }
 
-        addCharaCorutine = type == flyerType.free ?
+        addCharaCorutine[(int)type] = type == flyerType.free ?
          StartCoroutine(_freeAddCharaCountDown(maxCount)) : 
          StartCoroutine(_buyAddCharaCountDown(maxCount));
     }
