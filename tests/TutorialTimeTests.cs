@@ -117,6 +117,19 @@ public class TutorialTimeTests
     }
 
     [Fact]
+    public void timeAwayCountsOnceTowardsThePresentOnRestart()
+    {
+        var game = new GameRun().start();
+        game.run("quit");
+        int presentTime = dataManager.instance.saveObj.presentTime;
+        dataManager.instance.systemSaveObj.closeAppTime = DateTime.Now.AddSeconds(-400).ToBinary().ToString();
+        dataManager.instance.saveSystemData();
+
+        game.start(1);
+        Assert.InRange(dataManager.instance.saveObj.presentTime - presentTime, 400, 402);
+    }
+
+    [Fact]
     public void savedEvery25SecondsAndRestoredOnRestart()
     {
         var game = new GameRun().start();

@@ -545,6 +545,7 @@ public class gameManager : MonoBehaviour {
 
             DateTime closeAppTime = DateTime.FromBinary(System.Convert.ToInt64(timeBinary));
             closeToOpenSeconds = (int)Math.Floor((DateTime.Now - closeAppTime).TotalSeconds);
+            dataManager.instance.saveObj.presentTime += closeToOpenSeconds;
 
             dataManager.instance.systemSaveObj.closeAppTime = string.Empty;
         }
@@ -806,7 +807,6 @@ public class gameManager : MonoBehaviour {
 
     // プレゼントを表示するかを検査する
     private void showPresent() {
-        dataManager.instance.saveObj.presentTime += closeToOpenSeconds;
              
         // オフラインだったら表示しない
         if (Application.internetReachability == NetworkReachability.NotReachable) {
