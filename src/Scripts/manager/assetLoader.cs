@@ -64,6 +64,10 @@ public class assetLoader : MonoBehaviour
         {
             yield return StartCoroutine(Initialize());
         }
+        while (endIint == false)
+        {
+            yield return null;
+        }
 
         AssetBundleLoadAssetOperation request =
             AssetBundleManager.LoadAssetAsync(bundleName, targetName, typeof(T));
@@ -97,6 +101,10 @@ public class assetLoader : MonoBehaviour
         if (!startIint && endIint == false)
         {
             yield return StartCoroutine(Initialize());
+        }
+        while (endIint == false)
+        {
+            yield return null;
         }
 
         AssetBundleManager.LoadAssetAsync(bundleName, targetName, typeof(T));
