@@ -86,7 +86,7 @@ public class commentManager : MonoBehaviour
     //アプリを開いたことをカウント
 	void OnApplicationPause(bool pauseStatus)
 	{
-		if( pauseStatus ) openApp();
+		if( !pauseStatus ) openApp();
 	}
 
 	void managementMsg()
