@@ -57,6 +57,11 @@ public class assetLoader : MonoBehaviour
     {
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
+            if (callBack != null)
+            {
+                callBack.Invoke(null);
+            }
+
             yield break;
         }
 
