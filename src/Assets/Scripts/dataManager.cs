@@ -326,7 +326,7 @@ public class dataManager : MonoBehaviour {
         /// <summary>返す用</summary>
         Sprite[] img  = Resources.LoadAll<Sprite>(resoucePath[(int)type] + "/" + name);
 
-        if (img == null) {
+        if (img.Length == 0) {
             Debug.LogError(name + "って画像はないよ");
         }
         return img;
