@@ -145,7 +145,7 @@ public class gameManager : MonoBehaviour {
     shareManager shareMangerInstance;
 
     public string storeUrl {
-        get { return androidStoreUrl; }
+        get { return Application.platform == RuntimePlatform.IPhonePlayer ? appStoreUrl : androidStoreUrl; }
     }
 
     public bool isShowUI { get; set; }  // 吹き出しの表示非表示
@@ -491,6 +491,7 @@ public class gameManager : MonoBehaviour {
                 yield break;
             }
             dataManager.instance.systemSaveObj.freeAddCharaTime--;
+            save();
             yield return waitTime;
         }
     }
