@@ -56,7 +56,7 @@ public class timeManager : MonoBehaviour
 		while(true)
 		{
 			TimeSpan now = DateTime.Now.TimeOfDay;
-			bool nowIn = start <= now && now <= end;
+			bool nowIn = start <= end ? (start <= now && now <= end) : (start <= now || now <= end);
 			if(nowIn && !isIn){
 				callBack();
 			}
