@@ -184,6 +184,19 @@ public class FieldTests
     }
 
     [Fact]
+    public void theFlyerCallsOnlyCharasOwnedOrAbleToPlayAtTheSetItems()
+    {
+        var game = onField();
+        setItem(game, 2, 0);   // charas 0, 4, 5 and 6 play at it
+        dataManager.instance.addItemData(contentsType.chara, 6);
+        Random.InitState(2);
+        Object.FindObjectOfType<clickAddChara>().startCountDown(flyerType.free);
+        game.run("wait 65");
+        Assert.True(GameRun.count<chara>() > 20);
+        Assert.All(dataManager.instance.saveObj.hasChara.Keys, id => Assert.Contains(id, new[] { 0, 4, 5, 6 }));
+    }
+
+    [Fact]
     public void withNobodyOnTheFieldCharasComeByThemselvesUpToTheMaximum()
     {
         var game = onField();

@@ -562,7 +562,7 @@ public class fieldSean : MonoBehaviour
 
                     if (15 > lottery2)
                     {
-                        newCharaID = UnityEngine.Random.Range(0, charaIDAlgorithmCore_nowHasChara.Count);
+                        newCharaID = charaIDAlgorithmCore_nowHasChara[UnityEngine.Random.Range(0, charaIDAlgorithmCore_nowHasChara.Count)];
                     }
                 }
             }
