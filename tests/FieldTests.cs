@@ -184,6 +184,43 @@ public class FieldTests
     }
 
     [Fact]
+    public void aCharaComingToAnItemSetAgainPlaysThoughTimeStoppedMeanwhile()
+    {
+        var game = onField();
+        setItem(game, 0, 0);
+        var position = EngineHost.findPath("field/itemManager/position0").GetComponent<field_itemPosition>();
+        game.run("tap field/setFood/table0/food", "wait 14", "tap field/setFood/table0/food", "wait 7");
+        Assert.False(position.chara.activeSelf);   // playing at the cushion
+        setItem(game, 0, 0);   // set again: the one playing leaves without paying
+        gameManager.instance.stopTime(true);   // a pop-up stops the time a moment (the pop-up's job)
+        game.run("wait 1");
+        gameManager.instance.stopTime(false);
+        game.run("wait 14");
+        Assert.False(position.chara.activeSelf);   // the next one plays
+        Assert.Empty(position.GetComponentsInChildren<field_itemPosCoin>());
+    }
+
+    [Fact]
+    public void aRareCharaTakesTheItemFromAPlayingOneAndPlaysThoughTimeStoppedMeanwhile()
+    {
+        Random.InitState(3);
+        var game = onField();
+        emptyField(game);
+        for (int i = 0; i < 2 * (fieldSean.instance.CharaSpownMaxClickCount + 1); i++) game.run(addBtn);   // two come to the line
+        game.run("wait 3", "tap field/setFood/table0/food");
+        callNewChara(game);   // the rare one comes third
+        var position = EngineHost.findPath("field/itemManager/position0").GetComponent<field_itemPosition>();
+        game.run("wait 27", "tap field/setFood/table0/food", "wait 7");
+        Assert.False(position.chara.activeSelf);   // the first plays at the cushion
+        gameManager.instance.stopTime(true);   // a pop-up stops the time a moment (the pop-up's job)
+        game.run("wait 1");
+        gameManager.instance.stopTime(false);
+        game.run("wait 12");
+        Assert.Equal(1, position.chara.GetComponent<chara>().CharaID);   // the rare one took the cushion...
+        Assert.False(position.chara.activeSelf);   // ...and plays there
+    }
+
+    [Fact]
     public void theFlyerCallsOnlyCharasOwnedOrAbleToPlayAtTheSetItems()
     {
         var game = onField();

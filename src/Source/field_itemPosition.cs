@@ -171,7 +171,7 @@ public class field_itemPosition : fieldPos, IPointerClickHandler {
 		if (isStop) {
 			StopCoroutine (moveCharaIenumrator);
 		} else {
-			StartCoroutine (moveCharaIenumrator);
+			moveCharaCorutine = StartCoroutine (moveCharaIenumrator);
 		}
 	}
 
@@ -289,9 +289,11 @@ public class field_itemPosition : fieldPos, IPointerClickHandler {
 	public void resetItemAndAllChara(){
 		if (moveCharaIenumrator != null) {		
 			StopCoroutine (moveCharaIenumrator);
+			moveCharaIenumrator = null;
 		}
 		if (moveCharaCorutine != null) {		
 			StopCoroutine (moveCharaCorutine);
+			moveCharaCorutine = null;
 		}
 
 		if (chara != null) {
