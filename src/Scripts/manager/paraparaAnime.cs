@@ -55,7 +55,7 @@ public class paraparaAnime : MonoBehaviour
             if (animationCount >= sprite.Length)
             {
                 animationCount = 0;
-                if (_interval == 0)
+                if (_interval == 0 || interValRoopMaxCount == 0)
                 {
                     return;
                 }
