@@ -49,6 +49,7 @@ public class field_setFood : MonoBehaviour {
         }
 
         // 食事を配置する
+        nowEmptyFood = dataManager.instance.saveObj.tableCount;
         int setFoodCount = dataManager.instance.saveObj.beforeHasFoodCount - fieldSean.instance.CTP_eatFoodCount;
         if (setFoodCount > 0) {
             int remainderFoodCount = setFoodCount % 2;
@@ -57,7 +58,7 @@ public class field_setFood : MonoBehaviour {
                 n_setTableCount++;
             }
             if (n_setTableCount > dataManager.instance.saveObj.tableCount) {
-                n_setTableCount = dataManager.instance.saveObj.tableCount - 1;
+                n_setTableCount = dataManager.instance.saveObj.tableCount;
             }
             for (int i = 0; i < n_setTableCount; i++) {
                 if (n_setTableCount - 1 == i && remainderFoodCount > 0) {
@@ -180,6 +181,9 @@ public class field_setFood : MonoBehaviour {
         // 終了コルチーンが予約中ならアウト
         if (clickStockCoroutine != null) {
             StopCoroutine(clickStockCoroutine);
+            foreach (IEnumerator stock in clickStockIEnumerator) {
+                StopCoroutine(stock);
+            }
         }
         clickStockCoroutine = StartCoroutine(_stockClickFoodCorutine());
 
