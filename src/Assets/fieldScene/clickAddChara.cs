@@ -213,8 +213,8 @@ public class clickAddChara : healthBar
 
 		while(true){
 			count++;
-			flyerBtn.interactable = !fieldSean.instance.isCharaMax();
-			addCharaBtn.interactable = !fieldSean.instance.isCharaMax();
+			flyerBtn.interactable = !fieldSean.instance.isCharaMax() && !isStartAutoSpown;
+			addCharaBtn.interactable = !fieldSean.instance.isCharaMax() && !isStartAutoSpown;
 			if(count > 13 && !fieldSean.instance.isCharaMax()){
 				maxFieldCharaStartColutine = false;
 				yield break;

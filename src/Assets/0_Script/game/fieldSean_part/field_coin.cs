@@ -23,7 +23,7 @@ public class field_coin : MonoBehaviour{
 		isKinematic = false;
 		rigid.bodyType = RigidbodyType2D.Dynamic;
 		col.isTrigger = false;
-		rigid.AddForce(transform.position = transform.position + new Vector3(0.3f, 2, 0f));
+		rigid.AddForce(new Vector3(0.3f, 2, 0f));
 	}
 
 	private void OnCollisionEnter2D(Collision2D coll){

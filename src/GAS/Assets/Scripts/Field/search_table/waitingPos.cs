@@ -83,7 +83,7 @@ public class waitingPos : fieldPos {
                 continue;
             }
             dammyDistance = Vector2.Distance(dammy.transform.position, target.transform.position);
-            if (closeDistance == 0 || closeDistance > dammyDistance) {
+            if (closeObj == null || closeDistance > dammyDistance) {
                 closeDistance = dammyDistance;
                 closeObj = dammy;
             }
