@@ -117,8 +117,8 @@ public class createItemPopUpFor2 : popUpContents {
     //  フロアかウォールだったら
     if (dataManager.instance.itemStateFor2.param[itemID].type != (int)interiorType.TABLE) {
       // ローカルデータから値を参照して売るか売らないかタグ
-      buyBtnSprite.sprite = mySituationSprite[(int)dataManager.instance.saveObj.itemSituationFor2[itemKey]];
-      buyBtn.interactable = (dataManager.instance.saveObj.itemSituationFor2[itemKey] == itemSituation.SALE) ? true : false;
+      buyBtnSprite.sprite = mySituationSprite[(int)mySituation];
+      buyBtn.interactable = (mySituation == itemSituation.SALE) ? true : false;
     } else {
       // int型に変換
       int situation = (mySituation == itemSituation.DISABLE) ? 1 : (int)mySituation;
