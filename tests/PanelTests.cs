@@ -100,6 +100,17 @@ public class PanelTests
     }
 
     [Fact]
+    public void closingTheStoryPanelWithoutReadingANewStoryCountsNoStory()
+    {
+        var game = started();
+        // the first story was read; the story panel is opened and closed before there is a story goal
+        game.run("tap Canvas/mainBtns/menuBtn", "tap Canvas/mainBtns/storyPanelBtn", "tap Canvas/storyPanel/backBtn");
+        meetGoals(game, 0, 3);  // level 1 sets the story goal
+        game.run("tap Canvas/levelUpPopUp/close", "tap Canvas/mainBtns/menuBtn", "tap Canvas/mainBtns/storyPanelBtn", "tap Canvas/storyPanel/backBtn");
+        Assert.Equal(0, dataManager.instance.saveObj.levelGoalCount[(int)levelDataGoal.story]);
+    }
+
+    [Fact]
     public void theSpecialStoryPlaysItsOwnBgm()
     {
         var game = started();

@@ -105,6 +105,7 @@ public class storyPanel : menuPanel {
 		base.close ();
 		if (isNewStory) {
 			dataManager.instance.checkLevelUp (levelDataGoal.story,1, true);
+			isNewStory = false;
 		}
 	}
 
