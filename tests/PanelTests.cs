@@ -154,6 +154,18 @@ public class PanelTests
     }
 
     [Fact]
+    public void aLevelUpMetInTheStoreShowsThePopUpAndTheStoreAgain()
+    {
+        var game = started();
+        meetGoals(game, 0, 1);
+        game.run("tap Canvas/mainBtns/menuBtn", "tap Canvas/mainBtns/storeBtn");
+        meetGoals(game, 2, 2);  // the last goal of level 1, met in the store: the level panel shows it, then closes
+        Assert.Equal(1, dataManager.instance.saveObj.nowLevel);
+        Assert.True(at("Canvas/levelUpPopUp").activeSelf);
+        Assert.True(at("Canvas/store").activeSelf);
+    }
+
+    [Fact]
     public void theLastLevelSaysAllGoalsMet()
     {
         var game = started();

@@ -214,8 +214,9 @@ public class levelUpPanel : menuPanel
                     return;
                 }
 
+                int levelUpStory = dataManager.instance.saveObj.showLevelUpStory;
                 close ();
-                if (currentPanel != panelName.empty && dataManager.instance.saveObj.showLevelUpStory != -1) {
+                if (currentPanel != panelName.empty && levelUpStory != -1) {
                     this.animateMenuPanels.show (currentPanel);
                 }
                 currentPanel = panelName.empty;
