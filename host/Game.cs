@@ -122,7 +122,8 @@ public static class Game
         T handler<T>() where T : class { return ui == null ? null : ui.transform.GetComponentInParent<T>(); }
         for (int s = 0; s <= steps + 1; s++)
         {
-            var ev = new PointerEventData { pointerPress = ui };
+            Vector2 at = Vector2.Lerp(from[0], to[0], Math.Min(s, steps) / (float)steps);
+            var ev = new PointerEventData { pointerPress = ui, position = at, delta = at - Vector2.Lerp(from[0], to[0], Math.Max(0, Math.Min(s, steps) - 1) / (float)steps) };
             if (s == 0) handler<IBeginDragHandler>()?.OnBeginDrag(ev);
             else if (s <= steps) handler<IDragHandler>()?.OnDrag(ev);
             else handler<IEndDragHandler>()?.OnEndDrag(ev);

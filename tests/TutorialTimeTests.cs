@@ -247,4 +247,22 @@ public class TutorialTimeTests
         game.run("drag 375 667 175 667 Canvas/levelPanel/inner/scrollRect"); // scrolling a list leaves the field still
         Assert.Equal(before, cam.transform.position);
     }
+
+    /// <summary>A UI element that follows the finger, as a draggable element's drag handler does.</summary>
+    public class followFinger : MonoBehaviour, UnityEngine.EventSystems.IDragHandler
+    {
+        public void OnDrag(UnityEngine.EventSystems.PointerEventData data) { transform.position += (Vector3)data.delta; }
+    }
+
+    [Fact]
+    public void aDragOverAUiObjectGivesItsHandlerTheFingersMoves()
+    {
+        var game = new GameRun().start();
+        game.closeStory().run("wait 1", "tap Canvas/mainBtns/menuBtn", "tap Canvas/mainBtns/levelPanelBtn", "wait 1");
+        Transform content = EngineHost.findPath("Canvas/levelPanel/inner/scrollRect/content").transform;
+        content.gameObject.AddComponent<followFinger>();
+        Vector3 before = content.position;
+        game.run("drag 375 667 175 667 Canvas/levelPanel/inner/scrollRect/content");
+        Assert.Equal(before.x - 200, content.position.x, 1);
+    }
 }
