@@ -143,7 +143,7 @@ public class storePanel : menuPanel {
 	private IEnumerator Start(){
 
 		yield return StartCoroutine (assetLoader.instance.load<bunneyInfo> ("bunney","bunneyInfo", (a) => { info = a; } ));
-		if (info == null || info.sprites.Length == 0 || info.urls_iOS.Length == 0){
+		if (info == null || info.sprites.Length == 0 || info.urls_Android.Length == 0){
 			yield break;
 		}
 
