@@ -232,7 +232,7 @@ public class levelUpPanel : menuPanel
         for (int i = 0; i < script.clearTxt.Length; i++) {
             
             string txt = string.Empty;
-            switch(content.release[0]) {
+            switch(content.release[i]) {
             case levelDataGoal.item:
                 txt = "新しいアイテム";
                 break;
@@ -250,7 +250,7 @@ public class levelUpPanel : menuPanel
                 break;
             case levelDataGoal.money:
                 sb.Length = 0;
-                sb.AppendFormat ("{0:#,0}", content.release_count [0]);
+                sb.AppendFormat ("{0:#,0}", content.release_count [i]);
                 sb.Append ("コイン");
                 txt = sb.ToString ();
                 sb.Length = 0;
