@@ -133,7 +133,7 @@ public class levelUpPopUp : MonoBehaviour {
     // シェアシナリオが終わってないかつ、その内容のストーリーじゃない、シェアしない仕様の話でこのpopUpを表示させた場合振り見出しない
     if (!dataManager.instance.saveObj.endSocialShare && storyID > 2 && storyID % 2 == 0) {
       gameManager.instance.shareSpecialPopUp();
-    } else if (!dataManager.instance.saveObj.endReview && storyID % 3 == 0) {
+    } else if (!dataManager.instance.saveObj.endReview && storyID > 0 && storyID % 3 == 0) {
       gameManager.instance.hyoukaSpecialPopUp();
     }
   }
