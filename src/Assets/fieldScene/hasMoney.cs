@@ -53,6 +53,7 @@ public class hasMoney : MonoBehaviour {
 				moneyUI.text = sb.ToString ();
 				sb.Length = 0;
 			} else {
+				tempMoney = showMoney;
 
 				sb.AppendFormat ("{0:#,0}",showMoney);
 
