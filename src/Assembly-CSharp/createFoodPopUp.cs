@@ -61,8 +61,8 @@ public class createFoodPopUp : popUpContents {
 		priceTxt.text = dataManager.instance.foodState.param [itemKey].price.ToString ("#,0");
 		sprite.sprite = dataManager.instance.loadSprite (contentsType.food,dataManager.instance.foodState.param [dataManager.instance.foodState.param [itemKey].sprite].foodImgName);
 		foodID = dataManager.instance.foodState.param [itemKey].sprite;
-		buyBtnSprite.sprite = mySituationSprite [(int)dataManager.instance.saveObj.foodSituation [itemKey]];
-		btn.interactable = dataManager.instance.saveObj.foodSituation [itemKey] == itemSituation.SALE;
+		buyBtnSprite.sprite = mySituationSprite [(int)dataManager.instance.saveObj.foodSituation [foodID]];
+		btn.interactable = dataManager.instance.saveObj.foodSituation [foodID] == itemSituation.SALE;
 		this.popUp.init (gameObject);
 	}
 
