@@ -122,11 +122,6 @@ public static class Game
         T handler<T>() where T : class { return ui == null ? null : ui.transform.GetComponentInParent<T>(); }
         for (int s = 0; s <= steps + 1; s++)
         {
-            Vector2 at = Vector2.Lerp(from[0], to[0], Math.Min(s, steps) / (float)steps);
-            var ev = new PointerEventData { pointerPress = ui, position = at, delta = at - Vector2.Lerp(from[0], to[0], Math.Max(0, Math.Min(s, steps) - 1) / (float)steps) };
-            if (s == 0) handler<IBeginDragHandler>()?.OnBeginDrag(ev);
-            else if (s <= steps) handler<IDragHandler>()?.OnDrag(ev);
-            else handler<IEndDragHandler>()?.OnEndDrag(ev);
             var list = new List<Touch>();
             for (int i = 0; i < from.Length; i++)
             {
@@ -134,6 +129,10 @@ public static class Game
                 Vector2 prev = Vector2.Lerp(from[i], to[i], Math.Max(0, Math.Min(s, steps) - 1) / (float)steps);
                 list.Add(new Touch { fingerId = i, position = p, deltaPosition = p - prev, phase = s == 0 ? TouchPhase.Began : s > steps ? TouchPhase.Ended : TouchPhase.Moved });
             }
+            var ev = new PointerEventData { pointerPress = ui, position = list[0].position, delta = list[0].deltaPosition };
+            if (s == 0) handler<IBeginDragHandler>()?.OnBeginDrag(ev);
+            else if (s <= steps) handler<IDragHandler>()?.OnDrag(ev);
+            else handler<IEndDragHandler>()?.OnEndDrag(ev);
             EngineHost.touches = list.ToArray();
             EngineHost.runFrame();
         }
