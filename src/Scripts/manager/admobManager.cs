@@ -1,4 +1,3 @@
-using AppLovinIntegration;
 using GoogleMobileAds.Api;
 using UnityEngine;
 
