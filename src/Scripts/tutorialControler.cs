@@ -76,7 +76,7 @@ public class tutorialControler : MonoBehaviour
 
                 dataManager.instance.saveObj.finishFirstStory = true;
 
-                sb.Append(dataManager.instance.resoucePath[10]);
+                sb.Append(dataManager.instance.resoucePath[(int)contentsType.other]);
                 sb.Append("/");
                 sb.Append(resouceChidePath);
                 resoucePath = sb.ToString();

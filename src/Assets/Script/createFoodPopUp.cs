@@ -42,7 +42,7 @@ public class createFoodPopUp : popUpContents {
 
 		if (dataManager.instance.foodState.param [foodID].price <= gameManager.instance.money){
 			dataManager.instance.saveObj.foodSituation [foodID] = itemSituation.DISABLE;
-			buyBtnSprite.sprite = mySituationSprite [3];
+			buyBtnSprite.sprite = mySituationSprite [(int)itemSituation.DISABLE];
 			btn.interactable = false;
 			gameManager.instance.addAndShowMoney (-dataManager.instance.foodState.param [foodID].price,false);
 

@@ -163,7 +163,7 @@ public class createItemPopUp : popUpContents {
 
     // ローカルデータを見て、もしすでに買っている商品のだった場合は購入状態に強制的に書き換える
     mySituation = (dataManager.instance.saveObj.itemSituation.ContainsKey(itemID)) ? dataManager.instance.saveObj.itemSituation[itemID] :  itemSituation.SALE;
-    int situation = (mySituation == itemSituation.DISABLE) ? 1 : (int)mySituation;
+    int situation = (mySituation == itemSituation.DISABLE) ? (int)itemSituation.BUY : (int)mySituation;
     buyBtnSprite.sprite = mySituationSprite[situation];
 
 

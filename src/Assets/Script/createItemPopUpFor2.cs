@@ -35,7 +35,7 @@ public class createItemPopUpFor2 : popUpContents {
       if (dataManager.instance.saveObj.itemSituationFor2[itemID] == itemSituation.SALE && dataManager.instance.itemStateFor2.param[itemID].price <= gameManager.instance.money) {
         //　購買済みにする。色反映
         dataManager.instance.saveObj.itemSituationFor2[itemID] = itemSituation.DISABLE;
-        buyBtnSprite.sprite = mySituationSprite[3];
+        buyBtnSprite.sprite = mySituationSprite[(int)itemSituation.DISABLE];
         buyBtn.interactable = false;
 
         //　お金を減らして↓裏で設置
@@ -121,7 +121,7 @@ public class createItemPopUpFor2 : popUpContents {
       buyBtn.interactable = (mySituation == itemSituation.SALE) ? true : false;
     } else {
       // int型に変換
-      int situation = (mySituation == itemSituation.DISABLE) ? 1 : (int)mySituation;
+      int situation = (mySituation == itemSituation.DISABLE) ? (int)itemSituation.BUY : (int)mySituation;
       buyBtnSprite.sprite = mySituationSprite[situation];
       buyBtn.interactable = (mySituation == itemSituation.SET) ? false : true;
     }

@@ -58,9 +58,9 @@ public class infoPanel : menuPanel
             Application.OpenURL(gameManager.instance.InfomationUrl);
 		});
 		//control
-		controlBtn[0].onClick.AddListener(clickBgmBtn);
-		controlBtn[1].onClick.AddListener(clickSeBtn);
-		controlBtn[2].onClick.AddListener(clickCommentBtn);
+		controlBtn[(int)btnIdx.BGM].onClick.AddListener(clickBgmBtn);
+		controlBtn[(int)btnIdx.SE].onClick.AddListener(clickSeBtn);
+		controlBtn[(int)btnIdx.COMMENT].onClick.AddListener(clickCommentBtn);
 	}
 
     //bg /se /comment 取って　前回の値に従って画像表示

@@ -276,7 +276,7 @@ public class storePanel : menuPanel {
 	}
 
 	void clickBuyBtn2 (){
-		if ( dataManager.instance.itemStateFor2.param [popUp2.itemID].type != 2) {
+		if ( dataManager.instance.itemStateFor2.param [popUp2.itemID].type != (int)interiorType.TABLE) {
 
 			if (dataManager.instance.saveObj.itemSituationFor2 [popUp2.itemID] == itemSituation.SALE) {
 				animateMenuPanels.showMoneyRecommend ();

@@ -167,7 +167,7 @@ public class dataManager : MonoBehaviour {
     StringBuilder sb = new StringBuilder();
 
     /// <summary>complete typeのlevelAryIndexキー</summary>
-    const int lastLevelKey = 10;
+    const int lastLevelKey = (int)levelDataGoal.complete;
 
     /// <summary>初めてアプリの起動をしました、つまりseveObj.hasChara.Countが0だったらtrue</summary>
     public bool isFirstAcessApp { get; private set; }
@@ -466,7 +466,7 @@ public class dataManager : MonoBehaviour {
                                         break; //コメン入れて終了
                                     }
                                     #endregion
-                                    if (itemStateFor2.param[i].type != 2) { continue; } //部屋じゃなかったら飛ばして次を参照
+                                    if (itemStateFor2.param[i].type != (int)interiorType.TABLE) { continue; } //部屋じゃなかったら飛ばして次を参照
                                     currenctCount++;
                                     if (itemStateFor2.param[i].spriteImg == saveObj.roomSpriteName) { StartCoroutine(fieldSean.instance.delay(4f, () => { commentManager.instance.setAndShowTxt("[ヒント]次の目標に部屋があるから先に購入するといいよー"); }));
                                         break; //コメン入れて終了
@@ -530,9 +530,9 @@ public class dataManager : MonoBehaviour {
                 break;
             case contentsType.item2:
                 int theType = instance.itemStateFor2.param[contentID].type;
-                if (theType == 1) { category = levelDataGoal.table.ToString(); } 
-                else if (theType == 2) { category = levelDataGoal.room.ToString(); }
-                else if (theType == 3) { category = levelDataGoal.field.ToString(); }
+                if (theType == (int)item2Mode.food) { category = levelDataGoal.table.ToString(); } 
+                else if (theType == (int)item2Mode.table) { category = levelDataGoal.room.ToString(); }
+                else if (theType == (int)item2Mode.field) { category = levelDataGoal.field.ToString(); }
                 name = instance.itemStateFor2.param[contentID].name;
                 if (!saveObj.hasItemFor2.ContainsKey(contentID)) {
                     saveObj.hasItemFor2[contentID] = true;

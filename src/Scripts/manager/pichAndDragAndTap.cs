@@ -36,7 +36,7 @@ public class pichAndDragAndTap : MonoBehaviour
     protected void setMoveAndMaxZoom(float[] aria, float maxCamSize)
     {
         maxZoom = maxCamSize;
-        viewPortX = maxZoom * 1.778f;
+        viewPortX = maxZoom * viewPortAddX;
         aria.CopyTo(moveArea, 0);
         moveArea.CopyTo(defaultLimitPosition, 0);
         fixLimitAreaScale();
@@ -145,13 +145,13 @@ public class pichAndDragAndTap : MonoBehaviour
     // 画面外を修正するかどうか
     private void fixLimitAreaScale()
     {
-        float af = maxZoom - cam.orthographicSize;
-        float bf = viewPortX - (cam.orthographicSize * viewPortAddX);
+        float addHeight = maxZoom - cam.orthographicSize;
+        float addWidth = viewPortX - (cam.orthographicSize * viewPortAddX);
 
-        moveArea[0] = defaultLimitPosition[0] + af;
-        moveArea[1] = defaultLimitPosition[1] + bf;
-        moveArea[2] = defaultLimitPosition[2] - af;
-        moveArea[3] = defaultLimitPosition[3] - bf;
+        moveArea[0] = defaultLimitPosition[0] + addHeight;
+        moveArea[1] = defaultLimitPosition[1] + addWidth;
+        moveArea[2] = defaultLimitPosition[2] - addHeight;
+        moveArea[3] = defaultLimitPosition[3] - addWidth;
     }
 
     // 要修正の際に戻す
