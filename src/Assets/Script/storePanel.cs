@@ -88,9 +88,9 @@ public class storePanel : menuPanel {
 			}
 			itemPrefab [id].item.SetActive (true);
 			itemPrefab [id].btn.interactable = true;
-			bool isSale = !(dataManager.instance.saveObj.itemSituation [id] == itemSituation.SALE);
-			itemPrefab [id].completeObj.SetActive (isSale);
-			itemPrefab [id].price.gameObject.SetActive (!isSale);
+			bool isBought = !(dataManager.instance.saveObj.itemSituation [id] == itemSituation.SALE);
+			itemPrefab [id].completeObj.SetActive (isBought);
+			itemPrefab [id].price.gameObject.SetActive (!isBought);
 
 			if (dataManager.instance.saveObj.hasItem [id]) {
 				GameObject newIcon = Instantiate (fieldSean.instance.newIconPanel, fieldSean.instance.newIconPanel.transform.position, Quaternion.identity) as GameObject;
@@ -105,9 +105,9 @@ public class storePanel : menuPanel {
 			}
 			itemPrefab2 [id].item.SetActive (true);
 			itemPrefab2 [id].btn.interactable = true;
-			bool isSale = !(dataManager.instance.saveObj.itemSituationFor2 [id] == itemSituation.SALE);
-			itemPrefab2 [id].completeObj.SetActive (isSale);
-			itemPrefab2 [id].price.gameObject.SetActive (!isSale);
+			bool isBought = !(dataManager.instance.saveObj.itemSituationFor2 [id] == itemSituation.SALE);
+			itemPrefab2 [id].completeObj.SetActive (isBought);
+			itemPrefab2 [id].price.gameObject.SetActive (!isBought);
 
 			if (dataManager.instance.saveObj.hasItemFor2 [id]) {
 				GameObject newIcon = Instantiate (fieldSean.instance.newIconPanel, fieldSean.instance.newIconPanel.transform.position, Quaternion.identity) as GameObject;
@@ -122,9 +122,9 @@ public class storePanel : menuPanel {
 			}
 			foodPrefab [id].item.SetActive (true);
 			foodPrefab [id].btn.interactable = true;
-			bool isSale = !(dataManager.instance.saveObj.foodSituation [id] == itemSituation.SALE);
-			foodPrefab [id].completeObj.SetActive (isSale);
-			foodPrefab [id].price.gameObject.SetActive (!isSale);
+			bool isBought = !(dataManager.instance.saveObj.foodSituation [id] == itemSituation.SALE);
+			foodPrefab [id].completeObj.SetActive (isBought);
+			foodPrefab [id].price.gameObject.SetActive (!isBought);
 
 			if (dataManager.instance.saveObj.hasFood [id]) {
 				GameObject newIcon = Instantiate (fieldSean.instance.newIconPanel, fieldSean.instance.newIconPanel.transform.position, Quaternion.identity) as GameObject;

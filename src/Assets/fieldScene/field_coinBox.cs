@@ -56,9 +56,9 @@ public class field_coinBox : MonoBehaviour, IPointerClickHandler{
 			child.gameObject.GetComponent<field_coin>().moveToPos(scorePos);
 		}
 		// 吸い込まれる距離に合わせてお金の加算を遅らせる
-		Vector3 newNamePos = objectToRectPosition(scorePos);
-		float distanceDrag = Vector2.Distance(transform.position, newNamePos);
-		StartCoroutine(getCoinAnime(distanceDrag * 0.03f));
+		Vector3 targetPos = objectToRectPosition(scorePos);
+		float distance = Vector2.Distance(transform.position, targetPos);
+		StartCoroutine(getCoinAnime(distance * 0.03f));
 		soundManager.instance.PlaySe("throw", soundManger_clipState.SE_PRELOAD);
 	}
 
@@ -84,18 +84,18 @@ public class field_coinBox : MonoBehaviour, IPointerClickHandler{
 	// コインボックスに設定する
 	public void setAndShowCoins(int price, int myPos = 1){
 		// コイン計算
-		int[] coins = combertPriceToCoin(price);
+		int[] coinCounts = combertPriceToCoin(price);
 
 		// お金処理
 		totalPrice += price;
 		dataManager.instance.saveObj.money += price;
 
 		// コイン表示
-		for(int i=0; i<coins.Length; i++){
-			if(coins[i] == 0){
+		for(int i=0; i<coinCounts.Length; i++){
+			if(coinCounts[i] == 0){
 				continue;
 			}
-			for(int j=0; j<coins[i]; j++){
+			for(int j=0; j<coinCounts[i]; j++){
 				GameObject tmp = coinPool.GetInstance();
 				tmp.transform.position = randomPos(myPos);
 				tmp.GetComponent<SpriteRenderer>().sprite = coinSprite[i];
@@ -130,8 +130,8 @@ public class field_coinBox : MonoBehaviour, IPointerClickHandler{
 	}
 
 	// カメラの座標系から世界の座標系に変換するための処理
-	public Vector3 objectToRectPosition(Vector3 WorldObject){
-		objectToRectPositionCurrent = Camera.main.ViewportToWorldPoint(WorldObject);
+	public Vector3 objectToRectPosition(Vector3 viewportPos){
+		objectToRectPositionCurrent = Camera.main.ViewportToWorldPoint(viewportPos);
 		objectToRectPositionCurrent.z = 0f;
 		return objectToRectPositionCurrent;
 	}

@@ -46,12 +46,12 @@ public class field_itemManager : MonoBehaviour{
 		// プレイ回数を各アイテムに振り分ける
 		if (fieldSean.instance.CTP_playItemCount > 0) {
 			int amari = fieldSean.instance.CTP_playItemCount % dataManager.instance.saveObj.hasItemPos.Count;
-			int show = (fieldSean.instance.CTP_playItemCount - amari) / dataManager.instance.saveObj.hasItemPos.Count;
+			int perItem = (fieldSean.instance.CTP_playItemCount - amari) / dataManager.instance.saveObj.hasItemPos.Count;
 			for(int i=0; i<hasItems.Count; i++){
 				if(i == 0 && amari > 0){
-					positions[hasItems[i]].beforeHasLoadCharaPriceCount(show + amari);
+					positions[hasItems[i]].beforeHasLoadCharaPriceCount(perItem + amari);
 				}else{
-					positions[hasItems[i]].beforeHasLoadCharaPriceCount(show);
+					positions[hasItems[i]].beforeHasLoadCharaPriceCount(perItem);
 				}
 				yield return null;
 			}
@@ -64,14 +64,13 @@ public class field_itemManager : MonoBehaviour{
 	public IEnumerator load(){
 		// 夜残し食いの消去
 		if(gameManager.instance.closeToOpenSeconds > 0 && dataManager.instance.saveObj.hasItemPos.Count > 0){
-			int maxCount = Mathf.FloorToInt(gameManager.instance.closeToOpenSeconds / fieldSean.instance.PlayTime);
-			int totalCount = maxCount;
-			foreach(int item in dataManager.instance.saveObj.hasItemPos.Keys){
+			int totalCount = Mathf.FloorToInt(gameManager.instance.closeToOpenSeconds / fieldSean.instance.PlayTime);
+			foreach(int posID in dataManager.instance.saveObj.hasItemPos.Keys){
 				if(totalCount <= 0){
 					break;
 				}
 				// あればする
-				totalCount -= positions[item].destroyChara(totalCount);
+				totalCount -= positions[posID].destroyChara(totalCount);
 				yield return null;
 			}
 		}
@@ -80,12 +79,12 @@ public class field_itemManager : MonoBehaviour{
 		if (fieldSean.instance.CTP_playItemCount > 0) {
 			List<int> hasItems = new List<int>(dataManager.instance.saveObj.hasItemPos.Keys);
 			int amari = fieldSean.instance.CTP_playItemCount % dataManager.instance.saveObj.hasItemPos.Count;
-			int show = (fieldSean.instance.CTP_playItemCount - amari) / dataManager.instance.saveObj.hasItemPos.Count;
+			int perItem = (fieldSean.instance.CTP_playItemCount - amari) / dataManager.instance.saveObj.hasItemPos.Count;
 			for(int i=0; i<hasItems.Count; i++){
 				if(i == 0){
-					positions[hasItems[i]].beforeHasLoadCharaPriceCount(show + amari);
+					positions[hasItems[i]].beforeHasLoadCharaPriceCount(perItem + amari);
 				}else{
-					positions[hasItems[i]].beforeHasLoadCharaPriceCount(show);
+					positions[hasItems[i]].beforeHasLoadCharaPriceCount(perItem);
 				}
 				yield return null;
 			}

@@ -24,18 +24,18 @@ public class field_itemPosCoin : MonoBehaviour{
 		if(!isMove){
 			return;
 		}
-		Vector3 newNamePos = objectToRectPosition(new Vector3(scorePos.x-0.05f, scorePos.y + 0.05f, 0.0f));
-		float distanceDrag = Vector2.Distance(transform.position, newNamePos);
-		if(distanceDrag < 1f){
+		Vector3 targetPos = objectToRectPosition(new Vector3(scorePos.x-0.05f, scorePos.y + 0.05f, 0.0f));
+		float distance = Vector2.Distance(transform.position, targetPos);
+		if(distance < 1f){
 			gameObject.SetActive(false);
 			isMove = false;
 		}
-		float angle = Mathf.Atan2(newNamePos.y - transform.position.y, newNamePos.x - transform.position.x);
+		float angle = Mathf.Atan2(targetPos.y - transform.position.y, targetPos.x - transform.position.x);
 		transform.Translate(Time.deltaTime * 35 * Mathf.Cos (angle), Time.deltaTime * 35 * Mathf.Sin (angle), 0 );
 	}
 
-	private Vector3 objectToRectPosition(Vector3 WorldObject){
-		Vector3 localScreen = Camera.main.ViewportToWorldPoint(WorldObject);
-		return new Vector3(localScreen.x+0.3f, localScreen.y, 0f);
+	private Vector3 objectToRectPosition(Vector3 viewportPos){
+		Vector3 worldPos = Camera.main.ViewportToWorldPoint(viewportPos);
+		return new Vector3(worldPos.x+0.3f, worldPos.y, 0f);
 	}
 }
