@@ -115,8 +115,7 @@ public class createItemPopUp : popUpContents {
     discTxt.text = dataManager.instance.itemState.param[itemKey].disc;
     priceTxt.text = dataManager.instance.itemState.param[itemKey].price.ToString("#,0");
 
-    Sprite thisSprite = dataManager.instance.loadSprite(contentsType.item, dataManager.instance.itemState.param[itemKey].spriteImg);
-    sprite.sprite = thisSprite;
+    sprite.sprite = dataManager.instance.loadSprite(contentsType.item, dataManager.instance.itemState.param[itemKey].spriteImg);
 
     inOrOutSideTxt.text = (dataManager.instance.itemState.param[itemKey].inOrOut == 1) ? "室内用アイテム" : "室外用アイテム";
     inOrOutSideSprite.color = (dataManager.instance.itemState.param[itemKey].inOrOut == 1) ? colorInRoom : colorOutRoom;
@@ -129,12 +128,12 @@ public class createItemPopUp : popUpContents {
     // iconの数を数えるカウンター
     int iconCount = 0;
     for (int i = 0; i < dataManager.instance.itemState.param[itemKey].playCharaID.Length; i++) {
-      int charaInt = dataManager.instance.itemState.param[itemKey].playCharaID[i];
-      if (charaInt == 0 && i > 0) continue;
+      int charaID = dataManager.instance.itemState.param[itemKey].playCharaID[i];
+      if (charaID == 0 && i > 0) continue;
       // その子を所持だった場合
-      if (hasCharaList.Contains(charaInt)) {
+      if (hasCharaList.Contains(charaID)) {
         this.chara[iconCount].wrap.sprite = this.iconSprite;
-        this.chara[iconCount].chara.sprite = dataManager.instance.loadSprite(contentsType.chara, dataManager.instance.charaSprite.chara[charaInt].idleImgName);
+        this.chara[iconCount].chara.sprite = dataManager.instance.loadSprite(contentsType.chara, dataManager.instance.charaSprite.chara[charaID].idleImgName);
         this.chara[iconCount].chara.gameObject.SetActive(true);
 
       // その子を所持出なかった場合

@@ -103,8 +103,7 @@ public class createItemPopUpFor2 : popUpContents {
     discTxt.text = dataManager.instance.itemStateFor2.param[itemKey].disc;
     priceTxt.text = dataManager.instance.itemStateFor2.param[itemKey].price.ToString("#,0");
 
-    Sprite thisSprite = dataManager.instance.loadSprite(contentsType.item2, "icon/" + dataManager.instance.itemStateFor2.param[itemKey].spriteImgIcon);
-    sprite.sprite = thisSprite;
+    sprite.sprite = dataManager.instance.loadSprite(contentsType.item2, "icon/" + dataManager.instance.itemStateFor2.param[itemKey].spriteImgIcon);
 
     // 商品のIDを登録。いちいちSpriteのIDを参照するのかが面倒すぎるので最初に登録しておく
     itemID = dataManager.instance.itemStateFor2.param[itemKey].sprite;

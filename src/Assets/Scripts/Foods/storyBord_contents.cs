@@ -65,7 +65,7 @@ public class storyBord_contents : MonoBehaviour {
             }
             currentBalloonType = balloonType;
             int num = 0;
-            int isYReverse = 1;
+            int ySign = 1;
             switch (balloonType)
             {
                 case "1_a":
@@ -73,64 +73,64 @@ public class storyBord_contents : MonoBehaviour {
                     break;
                 case "2_a":
                     num = 0;
-                    isYReverse = -1;
+                    ySign = -1;
                     break;
                 case "3_a":
                     num = 4;
                     break;
                 case "4_a":
                     num = 4;
-                    isYReverse = -1;
+                    ySign = -1;
                     break;
                 case "1_b":
                     num = 1;
                     break;
                 case "2_b":
                     num = 1;
-                    isYReverse = -1;
+                    ySign = -1;
                     break;
                 case "3_b":
                     num = 5;
                     break;
                 case "4_b":
                     num = 5;
-                    isYReverse = -1;
+                    ySign = -1;
                     break;
                 case "1_c":
                     num = 2;
                     break;
                 case "2_c":
                     num = 2;
-                    isYReverse = -1;
+                    ySign = -1;
                     break;
                 case "3_c":
                     num = 6;
                     break;
                 case "4_c":
                     num = 6;
-                    isYReverse = -1;
+                    ySign = -1;
                     break;
                 case "1_d":
                     num = 3;
                     break;
                 case "2_d":
                     num = 3;
-                    isYReverse = -1;
+                    ySign = -1;
                     break;
                 case "3_d":
                     num = 7;
                     break;
                 case "4_d":
                     num = 7;
-                    isYReverse = -1;
+                    ySign = -1;
                     break;
                 default:
                     Debug.LogError("そんなbaloonTypeないよ");
                     break;
             }
 			balloonObj = balloons [num].wrap;
-			var pos = balloonObj.transform.transform.localPosition;
-			balloonObj.transform.transform.localPosition = new Vector3(pos.x,defaultBalloonTransfromY  * isYReverse,pos.z);
+			var pos = balloonObj.transform.localPosition;
+			balloonObj.transform.localPosition = new Vector3(pos.x,defaultBalloonTransfromY  * ySign,pos.z);
             this.txt = balloons[num].txt;
         }
         if(string.IsNullOrEmpty(txt) || txt == "none")

@@ -103,19 +103,19 @@ public class storyBord_view : MonoBehaviour {
     }
     private void contentsDirection(int pageCounter)
     {
-        int desc = (pageCounter == startKey) ? -1 : 0;
-        if(currentContentsType != desc && transform.childCount > 0)
+        int contentsIdx = (pageCounter == startKey) ? -1 : 0;
+        if(currentContentsType != contentsIdx && transform.childCount > 0)
         {
             foreach (Transform item in gameObject.transform)
             {
-                item.gameObject.transform.SetParent(pool.transform);
+                item.SetParent(pool.transform);
             }
         }
 
 
-        if(desc == -1)
+        if(contentsIdx == -1)
         {
-            if(currentContentsType != desc)
+            if(currentContentsType != contentsIdx)
             {
                 storyContentsTitle.transform.SetParent(transform);
             }
@@ -124,11 +124,11 @@ public class storyBord_view : MonoBehaviour {
         }
         else
         {
-            if (currentContentsType != desc)
+            if (currentContentsType != contentsIdx)
             {
-                storyContents[desc].transform.SetParent(transform);
+                storyContents[contentsIdx].transform.SetParent(transform);
             }
-            storyContents[desc].setContents(dataManager.instance.mainStory.param[pageCounter].txt,
+            storyContents[contentsIdx].setContents(dataManager.instance.mainStory.param[pageCounter].txt,
                 dataManager.instance.loadSprite(contentsType.story, dataManager.instance.mainStory.param[pageCounter].imgName),
                 dataManager.instance.mainStory.param[pageCounter].who,
                 dataManager.instance.mainStory.param[pageCounter].balloonType,
@@ -136,7 +136,7 @@ public class storyBord_view : MonoBehaviour {
                 finishShow
             );
         }
-        currentContentsType = desc;
+        currentContentsType = contentsIdx;
     }
 
 }

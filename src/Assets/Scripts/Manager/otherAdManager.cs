@@ -27,7 +27,7 @@ public class otherAdManager : MonoBehaviour
             gameFeatIconStartY = Mathf.FloorToInt(gameFeatIconStartY * rate);
         }
         gameFeatIconStartX = Screen.width - gameFeatIconSizeXY - gameFeatMarginRight;
-        gameFeatInt();
+        gameFeatInit();
 
         plugin.CallStatic("setIconAd", new object[] { activity, gameFeatIconSizeXY, gameFeatIconSizeXY, gameFeatIconStartX, gameFeatIconY += gameFeatIconStartY + gameFeatIconYOffset });
         plugin.CallStatic("setIconAd", new object[] { activity, gameFeatIconSizeXY, gameFeatIconSizeXY, gameFeatIconStartX, gameFeatIconY += gameFeatIconYOffset + gameFeatIconSizeXY });
@@ -43,11 +43,11 @@ public class otherAdManager : MonoBehaviour
         }
         else
         {
-            gameFeatInt();
+            gameFeatInit();
         }
     }
 
-    private void gameFeatInt()
+    private void gameFeatInit()
     {
         unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");

@@ -244,8 +244,7 @@ public class shareManager : MonoBehaviour
      */
     public void setDifferentContents(shareChooseBox.shareType type, string txt = null, string imgName = null)
     {
-        var contents = new shareDifferentContents(type, txt, imgName);
-        _shareDifferentContents.Add(contents);
+        _shareDifferentContents.Add(new shareDifferentContents(type, txt, imgName));
     }
 
     public void twitter(string txt = null, string imgName = null, Action<social.Result> callback = null)

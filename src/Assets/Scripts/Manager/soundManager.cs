@@ -402,14 +402,14 @@ public class soundManager : MonoBehaviour
         PlayerPrefs.SetInt(bgmPrfx, (onBgm) ? 1 : 0);
     }
 
-    void _snapShotDirection(AudioMixerSnapshot targesnapshots, bool isOnBgm, float changeSpeed = 1.5f)//number of seconds for transition
+    void _snapShotDirection(AudioMixerSnapshot targetSnapshot, bool isOnBgm, float changeSpeed = 1.5f)//number of seconds for transition
     {
         currentSnapshots[1] = currentSnapshots[0];
 
         if (isOnBgm)
             currentSnapshots[0] = getSnapShot(snapShotState.all);
         else
-            currentSnapshots[0] = targesnapshots;
+            currentSnapshots[0] = targetSnapshot;
 
         Mixer.TransitionToSnapshots(currentSnapshots, directionWeights, changeSpeed);
     }

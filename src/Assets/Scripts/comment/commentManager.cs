@@ -130,10 +130,10 @@ public class commentManager : MonoBehaviour
 			loopMsgs(importantMsgLoopTime, 
 			         () =>{
 			             if( lastSeeStory == -1 ){
-			                 foreach(var i in dataManager.instance.saveObj.hasStory)
+			                 foreach(var story in dataManager.instance.saveObj.hasStory)
 			                 {
-			                     if( i.Value ) break;
-			                     lastSeeStory = i.Key;
+			                     if( story.Value ) break;
+			                     lastSeeStory = story.Key;
 			                 }
 			             }
 			             if( lastSeeStory >= 0 ) 

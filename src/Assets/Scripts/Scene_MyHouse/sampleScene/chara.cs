@@ -238,7 +238,7 @@ public class chara : paraparaAnime {
     }
     IEnumerator _outOfScreenDestroyChara() {
         float margin = 0.25f;
-        float negativeMargin = 0f - margin;
+        float negativeMargin = -margin;
         float positiveMargin = 1f + margin;
         WaitForSeconds waitTime = new WaitForSeconds(2f);
         while (true) {

@@ -19,9 +19,9 @@ public class fieldPos : MonoBehaviour {
     }
     public virtual void loadingInit(GameObject _chara){
         this.chara = _chara;
-        chara charaState = this.chara.GetComponent<chara>();
-        charaID = charaState.MyID;
-        charaState.loadingInit();
+        chara charaScript = this.chara.GetComponent<chara>();
+        charaID = charaScript.MyID;
+        charaScript.loadingInit();
     }
     public virtual void startMoveChara(GameObject _chara,Vector2 pos){
         if(_chara == null){
