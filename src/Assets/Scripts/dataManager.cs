@@ -502,14 +502,14 @@ public class dataManager : MonoBehaviour {
     public bool addItemData(contentsType newType, int contentID) {
         string category = string.Empty;
         string name = string.Empty;
-        bool isNextHasTarget = false;
+        bool isNew = false;
         switch (newType) {
             case contentsType.chara:
                 category = levelDataGoal.chara.ToString();
                 name = instance.charaState.param[contentID].name;
                 if (!saveObj.hasChara.ContainsKey(contentID)) {
                     saveObj.hasChara[contentID] = true;
-                    isNextHasTarget = true;
+                    isNew = true;
 
                     #region このキャラでコンプですか？
                     if (saveObj.hasChara.Count == charaState.param.Count) {
@@ -525,7 +525,7 @@ public class dataManager : MonoBehaviour {
                 if (!saveObj.hasItem.ContainsKey(contentID)) {
                     saveObj.hasItem[contentID] = true;
                     saveObj.itemSituation[contentID] = itemSituation.SALE;
-                    isNextHasTarget = true;
+                    isNew = true;
                 }
                 break;
             case contentsType.item2:
@@ -537,7 +537,7 @@ public class dataManager : MonoBehaviour {
                 if (!saveObj.hasItemFor2.ContainsKey(contentID)) {
                     saveObj.hasItemFor2[contentID] = true;
                     saveObj.itemSituationFor2[contentID] = itemSituation.SALE;
-                    isNextHasTarget = true;
+                    isNew = true;
                 }
                 break;
             case contentsType.food:
@@ -546,7 +546,7 @@ public class dataManager : MonoBehaviour {
                 if (!saveObj.hasFood.ContainsKey(contentID)) {
                     saveObj.hasFood[contentID] = true;
                     saveObj.foodSituation[contentID] = itemSituation.SALE;
-                    isNextHasTarget = true;
+                    isNew = true;
                 }
                 break;
             case contentsType.story:
@@ -555,7 +555,7 @@ public class dataManager : MonoBehaviour {
 
                 if (!saveObj.hasStory.ContainsKey(contentID)) {
                     saveObj.hasStory[contentID] = true;
-                    isNextHasTarget = true;
+                    isNew = true;
                 }
                 if (contentID == gameManager.instance.sharaServiceSecondStoryID) {
                     if (instance.saveObj.showSecondStoryBtn) {
@@ -567,18 +567,18 @@ public class dataManager : MonoBehaviour {
                 category = levelDataGoal.money.ToString();
                 name = contentID.ToString();
                 gameManager.instance.addAndShowMoney(contentID, false);
-                isNextHasTarget = true;
+                isNew = true;
                 break;
             default: newType = contentsType.empty; Debug.LogError("このcontentsTypeがなくてセーブできないよ"); break;
         }
 
-        if (newType != contentsType.empty && newType != contentsType.money && isNextHasTarget) {
-            gameManager.instance.newEvent.Invoke(newType, contentID, isNextHasTarget); //new表示用。gameManager以外からも呼び出されるため、eventも場所考える必要あり
+        if (newType != contentsType.empty && newType != contentsType.money && isNew) {
+            gameManager.instance.newEvent.Invoke(newType, contentID, isNew); //new表示用。gameManager以外からも呼び出されるため、eventも場所考える必要あり
         }
 
         if (category != string.Empty) { googleAnalytics.unlockItem(category, name); }
 
-        return isNextHasTarget;
+        return isNew;
     }
     #endregion
 

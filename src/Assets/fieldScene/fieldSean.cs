@@ -58,9 +58,9 @@ public class fieldSean : MonoBehaviour
 
     public GameObject newIconPanel;
 
-    int isActiveAutoMove;
+    int autoSpownCount;
 
-    chooseCharaID charaIDAndKEY = default;
+    chooseCharaID chosenChara = default;
 
     bool charaIDAlgorithmCore_nextNeedCheck;
     bool neverShowReacharaFlyer;
@@ -131,15 +131,15 @@ public class fieldSean : MonoBehaviour
                 {
                     if (dataManager.instance.saveObj.hasCharaField[_charaID] > 0)
                     {
-                        int relief = dataManager.instance.saveObj.hasCharaField[_charaID];
+                        int removeCount = dataManager.instance.saveObj.hasCharaField[_charaID];
 
-                        if (correctionValue < relief)
+                        if (correctionValue < removeCount)
                         {
-                            relief = correctionValue;
+                            removeCount = correctionValue;
                         }
 
-                        dataManager.instance.saveObj.hasCharaField[_charaID] -= relief;
-                        correctionValue -= relief;
+                        dataManager.instance.saveObj.hasCharaField[_charaID] -= removeCount;
+                        correctionValue -= removeCount;
                     }
 
                     if (correctionValue <= 0)
@@ -409,9 +409,9 @@ public class fieldSean : MonoBehaviour
 
         if (charaIDKey == -1)
         {
-            chooseCharaID _a = this.chooseNewCharaID();
-            charaIDKey = _a.charaID;
-            isNewChara = _a.isNew;
+            chooseCharaID chosen = this.chooseNewCharaID();
+            charaIDKey = chosen.charaID;
+            isNewChara = chosen.isNew;
         }
 
         GameObject setObject = this.charaPool.GetInstance();
@@ -509,24 +509,24 @@ public class fieldSean : MonoBehaviour
                 gameManager.instance.uCanWatchSecondStoryPopUp();
             }
         }
-        this.charaIDAndKEY.charaID = this.getNewCharaID();
-        this.charaIDAndKEY.isNew = dataManager.instance.addItemData(contentsType.chara, this.charaIDAndKEY.charaID);
+        this.chosenChara.charaID = this.getNewCharaID();
+        this.chosenChara.isNew = dataManager.instance.addItemData(contentsType.chara, this.chosenChara.charaID);
 
-        if (this.charaIDAndKEY.isNew)
+        if (this.chosenChara.isNew)
         {
             soundManager.instance.PlaySe("new_osumousan", soundManger_clipState.SE);
         }
 
-        if (dataManager.instance.saveObj.hasCharaField.ContainsKey(this.charaIDAndKEY.charaID))
+        if (dataManager.instance.saveObj.hasCharaField.ContainsKey(this.chosenChara.charaID))
         {
-            dataManager.instance.saveObj.hasCharaField[this.charaIDAndKEY.charaID]++;
+            dataManager.instance.saveObj.hasCharaField[this.chosenChara.charaID]++;
         }
         else
         {
-            dataManager.instance.saveObj.hasCharaField[this.charaIDAndKEY.charaID] = 1;
+            dataManager.instance.saveObj.hasCharaField[this.chosenChara.charaID] = 1;
         }
 
-        return this.charaIDAndKEY;
+        return this.chosenChara;
     }
 
     public int getNewCharaID()
@@ -557,8 +557,7 @@ public class fieldSean : MonoBehaviour
 
                 if (newCharaID == 0 && this.charaIDAlgorithmCore_nowHasChara.Count > 1)
                 {
-                    int lottery2 = 43;
-                    lottery2 = Random.Range(0, lottery2);
+                    int lottery2 = Random.Range(0, 43);
 
                     if (15 > lottery2)
                     {
@@ -580,13 +579,10 @@ public class fieldSean : MonoBehaviour
 
     int choseRandomCountForChara()
     {
-        int rate = 0;
-
         int maxLottery = 101;
         maxLottery -= dataManager.instance.saveObj.tableCount * 7;
-        rate = UnityEngine.Random.Range(0, maxLottery);
 
-        return rate;
+        return UnityEngine.Random.Range(0, maxLottery);
     }
 
     int charaIDAlgorithmCore()
@@ -651,7 +647,7 @@ public class fieldSean : MonoBehaviour
 
     public void autoSpownChara()
     {
-        if (this.nowCharaCount < this.maxAutoCharaCount_field && isActiveAutoMove == 0)
+        if (this.nowCharaCount < this.maxAutoCharaCount_field && autoSpownCount == 0)
         {
             StartCoroutine(_autoSpownChara());
         }
@@ -665,11 +661,11 @@ public class fieldSean : MonoBehaviour
 
         while (true)
         {
-            this.isActiveAutoMove++;
+            this.autoSpownCount++;
 
-            if (isActiveAutoMove > this.maxAutoCharaCount_field)
+            if (autoSpownCount > this.maxAutoCharaCount_field)
             {
-                this.isActiveAutoMove = 0;
+                this.autoSpownCount = 0;
                 yield break;
             }
 
@@ -705,9 +701,9 @@ public class fieldSean : MonoBehaviour
 
     public bool isSoonMaxChara()
     {
-        int flag = this.maxCharaCount - this.nowCharaCount;
+        int freeSlots = this.maxCharaCount - this.nowCharaCount;
 
-        return flag <= 15;
+        return freeSlots <= 15;
     }
     public bool isCharaMax()
     {
