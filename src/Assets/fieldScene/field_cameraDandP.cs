@@ -31,8 +31,7 @@ public class field_cameraDandP : pichAndDragAndTap
         float[] setMoveArea = new float[4];
         moveArea.CopyTo(setMoveArea, 0);
 
-        moveList a = new moveList(setMoveArea);
-        moveAreaLimit.Add(a);
+        moveAreaLimit.Add(new moveList(setMoveArea));
 
         moveAndMaxZoom(dataManager.instance.saveObj.moveAndZoom);
 

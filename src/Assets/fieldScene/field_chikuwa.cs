@@ -5,9 +5,9 @@ using UnityEngine;
 public class field_chikuwa : paraparaAnime
 {
     [SerializeField]
-    private field_chikuwa.chikuwaAnimeSetting[] slow;
+    private chikuwaAnimeSetting[] slow;
     [SerializeField]
-    private field_chikuwa.chikuwaAnimeSetting[] other;
+    private chikuwaAnimeSetting[] other;
 
     [SerializeField]
     private Animator anim;
@@ -44,10 +44,10 @@ public class field_chikuwa : paraparaAnime
 
     private void Awake()
     {
-        base.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, base.transform.position.y * 0.02f);
+        transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.y * 0.02f);
     }
 
-    void chikuwaStartAnime(field_chikuwa.chikuwaAnimeSetting animation)
+    void chikuwaStartAnime(chikuwaAnimeSetting animation)
     {
         if (this.isAnime)
         {

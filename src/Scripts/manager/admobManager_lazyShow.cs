@@ -32,7 +32,7 @@ public partial class admobManager : MonoBehaviour
 {
     string interstitialUnitId = null;
     public readonly AdmobEvent adEvent = new AdmobEvent();
-    private bool isShowAdsNow = false;
+    private bool isWaitingAdLoad = false;
 
     void Start()
     {
@@ -45,7 +45,7 @@ public partial class admobManager : MonoBehaviour
 
     public void LoadShowAds(int time)
     {
-        isShowAdsNow = !InterstitialLoad();
+        isWaitingAdLoad = !InterstitialLoad();
         StartCoroutine(LazyShow(time));
     }
     public bool InterstitialLoad()
@@ -65,7 +65,7 @@ public partial class admobManager : MonoBehaviour
     IEnumerator LazyShow(int time)
     {
         float counter = 0.0f;
-        while (isShowAdsNow)
+        while (isWaitingAdLoad)
         {
             counter += Time.deltaTime;
             if (counter > time)

@@ -21,9 +21,9 @@ public class waitingPos : fieldPos {
 
         int answer = 0;
 
-        chara far = chara.GetComponent<chara>();
-        far.destroyChara();
-        answer = far.CharaID;
+        chara charaScript = chara.GetComponent<chara>();
+        charaScript.destroyChara();
+        answer = charaScript.CharaID;
         init();
         return answer;
     }

@@ -179,9 +179,9 @@ public class levelUpPanel : menuPanel
         }
 
         string num = string.Empty;
-        int levelUpIndex = dataManager.instance.levelState.param [index].count;
+        int goalCount = dataManager.instance.levelState.param [index].count;
         int nowSaveCount = dataManager.instance.saveObj.levelGoalCount.ContainsKey ((int)content.goal) ? dataManager.instance.saveObj.levelGoalCount [(int)content.goal] : 0;
-        if (nowSaveCount >= levelUpIndex || dataManager.instance.levelState.param[index].level <= dataManager.instance.saveObj.nowLevel) {
+        if (nowSaveCount >= goalCount || dataManager.instance.levelState.param[index].level <= dataManager.instance.saveObj.nowLevel) {
             num = 0.ToString ();
             if (!isAnime) {
                 script.showSateClearSmallGoal ();

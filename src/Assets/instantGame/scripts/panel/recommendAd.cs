@@ -7,7 +7,7 @@ public class recommendAd : MonoBehaviour
     [SerializeField] private Animator anim;
     private bool isClick = false;
 
-    private readonly int active = Animator.StringToHash("active");
+    private readonly int anim_active = Animator.StringToHash("active");
 
     private void Awake() {
         btn.onClick.AddListener(clickBtn);
@@ -16,14 +16,14 @@ public class recommendAd : MonoBehaviour
     public void setAdActive(bool active)
     {
         isClick = false;
-        anim.SetBool(this.active, active);
+        anim.SetBool(anim_active, active);
     }
 
     private void clickBtn() {
         if(isClick) return;
 
         isClick = true;
-        anim.SetBool(this.active, false);
+        anim.SetBool(anim_active, false);
         admobManager.instance.loadInterstitialJustShow();
     }
 }
