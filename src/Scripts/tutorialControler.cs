@@ -57,7 +57,7 @@ public class tutorialControler : MonoBehaviour
             tutorialEvent(tutorialType.setItem, cushionId);
     }
 
-    private void tutorialEvent(tutorialType type, int count = 0)
+    private void tutorialEvent(tutorialType type, int itemID = 0)
     {
         switch (type)
         {
@@ -105,12 +105,12 @@ public class tutorialControler : MonoBehaviour
                 break;
 
             case tutorialType.buyItem:
-                if (count == cushionId)
+                if (itemID == cushionId)
                     setTxts(comment.param[3]);
                 break;
 
             case tutorialType.setItem:
-                if (count == cushionId)
+                if (itemID == cushionId)
                 {
                     setTxts(comment.param[4]);
                     setTxts(comment.param[5]);

@@ -57,12 +57,12 @@ public class field_itemPosCoinBox : MonoBehaviour,IPointerClickHandler {
 		showPriceAry.Add (totalPrice);
 		totalPrice = 0;
 
-		foreach (Transform n in pool.transform)
+		foreach (Transform child in pool.transform)
 		{
-			if (n.gameObject.tag != "coin" || !n.gameObject.activeInHierarchy) {
+			if (child.gameObject.tag != "coin" || !child.gameObject.activeInHierarchy) {
 				continue;
 			}
-			n.gameObject.GetComponent<field_itemPosCoin>().moveToPos(coinBox.scorePos);
+			child.gameObject.GetComponent<field_itemPosCoin>().moveToPos(coinBox.scorePos);
 		}
 		render.sprite = null;
 		var pos = coinBox.objectToRectPosition (coinBox.scorePos);

@@ -50,8 +50,7 @@ public class loadingFirstSean : MonoBehaviour {
 
         addProgress();
 
-        string seanNameStg = getSeanName(showSean);
-        AsyncOperation async = SceneManager.LoadSceneAsync(seanNameStg);
+        AsyncOperation async = SceneManager.LoadSceneAsync(getSeanName(showSean));
         async.allowSceneActivation = false;
         while (async.progress < 0.9f)
         {

@@ -611,7 +611,7 @@ public class gameManager : MonoBehaviour {
         }
     }
 
-    public void tutorial(tutorialType type, int count = 0) {
+    public void tutorial(tutorialType type, int itemID = 0) {
         if (dataManager.instance.saveObj.hasTutorial == false) return;
 
         if(type == tutorialType.finishFirstStory) {
@@ -619,7 +619,7 @@ public class gameManager : MonoBehaviour {
             animateMenuPanels.close(panelName.story);
         }
 
-        tutorialEvent.Invoke(type, count);
+        tutorialEvent.Invoke(type, itemID);
     }
 
     // シェア

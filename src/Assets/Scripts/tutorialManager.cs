@@ -32,7 +32,7 @@ public class tutorialManager : MonoBehaviour
             tutorialEvent(tutorialType.noOsumousan);
     }
 
-    private void tutorialEvent(tutorialType type, int count = 0)
+    private void tutorialEvent(tutorialType type, int itemID = 0)
     {
         switch (type)
         {
@@ -68,7 +68,7 @@ public class tutorialManager : MonoBehaviour
                 break;
 
             case tutorialType.setItem:
-                if (count == cushionId)
+                if (itemID == cushionId)
                 {
                     if (fieldSean.instance.nowCharaCount > 0)
                         dataManager.instance.saveObj.setCushionAfterHasChara = true;

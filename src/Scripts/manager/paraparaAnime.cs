@@ -8,7 +8,7 @@ public class paraparaAnime : MonoBehaviour
     private int animationCount;
 
     private Coroutine animationCoroutine;
-    private float __interval;
+    private float nowInterval;
 
     public void _stopAnime(Sprite defaultSprite = null)
     {
@@ -36,7 +36,7 @@ public class paraparaAnime : MonoBehaviour
         }
 
         int nowInterValRoopCount = 0;
-        __interval = 0;
+        nowInterval = 0;
         animationCount = 0;
         if (animationCoroutine != null)
         {
@@ -63,13 +63,13 @@ public class paraparaAnime : MonoBehaviour
                 nowInterValRoopCount++;
                 if (nowInterValRoopCount >= interValRoopMaxCount)
                 {
-                    __interval = _interval;
+                    nowInterval = _interval;
                     nowInterValRoopCount = 0;
                 }
             }
             else if (nowInterValRoopCount < interValRoopMaxCount)
             {
-                __interval = 0;
+                nowInterval = 0;
             }
         }));
     }
@@ -80,7 +80,7 @@ public class paraparaAnime : MonoBehaviour
 
         while (true)
         {
-            yield return new WaitForSeconds(__interval);
+            yield return new WaitForSeconds(nowInterval);
             action();
             yield return waitSeconds;
         }

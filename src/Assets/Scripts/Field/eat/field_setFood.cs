@@ -33,13 +33,13 @@ public class field_setFood : MonoBehaviour {
         setTable(dataManager.instance.saveObj.tableCount, true);
 
         // 食べ物を配置
-        int barFood = 0;
+        int lastFoodID = 0;
         foreach (KeyValuePair<int, itemSituation> row in dataManager.instance.saveObj.foodSituation) {
             if (row.Value != itemSituation.unAchived) {
-                barFood = row.Key;
+                lastFoodID = row.Key;
             }
         }
-        setFood(barFood);
+        setFood(lastFoodID);
     }
 
     private IEnumerator Start () {
@@ -201,22 +201,22 @@ public class field_setFood : MonoBehaviour {
         yield return waitUserClickTime;
         while (true) {
             // ストックの数を調べて動かす順番に並び替える
-            int leftObjCount = 0;
+            int leftObjIndex = 0;
             float nowLeftX = 0;
             if (clickStockIEnumerator.Count > 0) {
                 nowLeftX = clickStockPos[0].x;
                 for (int j = 0; j < clickStockIEnumerator.Count; j++) {
                     if (clickStockPos[j].x <= nowLeftX) {
                         nowLeftX = clickStockPos[j].x;
-                        leftObjCount = j;
+                        leftObjIndex = j;
                     }
                 }
 
                 // 終了を待つ
-                yield return StartCoroutine(clickStockIEnumerator[leftObjCount]);
+                yield return StartCoroutine(clickStockIEnumerator[leftObjIndex]);
                 // オブジェクトを参照しているので
-                clickStockIEnumerator.RemoveAt(leftObjCount);
-                clickStockPos.RemoveAt(leftObjCount);
+                clickStockIEnumerator.RemoveAt(leftObjIndex);
+                clickStockPos.RemoveAt(leftObjIndex);
             } else {
                 yield break; // 無限ループ終了
             }
