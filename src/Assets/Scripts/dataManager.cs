@@ -81,7 +81,7 @@ public class saveData {
     /// <summary>建物などの販売ステータス</summary>
     public Dictionary<int, itemSituation> itemSituationFor2 = new Dictionary<int, itemSituation>();
 
-    /// /取得食品（chikuwa,omochi等、key = resources.load(name).ID）</summary>
+    /// <summary>取得食品（chikuwa,omochi等、key = resources.load(name).ID）</summary>
     public Dictionary<int, bool> hasFood = new Dictionary<int, bool>();
     /// <summary>食品の販売ステータス</summary>
     public Dictionary<int, itemSituation> foodSituation = new Dictionary<int, itemSituation>();
@@ -266,7 +266,7 @@ public class dataManager : MonoBehaviour {
     }
 
     #region リソースの読み込み系
-    /// <summary>フォルダから.SANS起動中はpreplace、リリース中はresocurseから探して返す</summary>
+    /// <summary>フォルダからResourcesで探して返す</summary>
     /// <remarks>指定しない文字列はresourcesの直下にいく。</remarks>
     public GameObject loadPrefab(contentsType type, string name) {
             #region 単一リソース
@@ -283,7 +283,7 @@ public class dataManager : MonoBehaviour {
             return prefab;
             #endregion
     }
-    /// <summary>フォルダから.SANS起動中はpreplace、リリース中はresocurseから探して返す</summary>
+    /// <summary>フォルダからResourcesで探して返す</summary>
     /// <remarks>指定しない文字列はresourcesの直下にいく。</remarks>
     public Sprite loadSprite(contentsType type, string name) {
         #region 単一リソース
@@ -310,7 +310,7 @@ public class dataManager : MonoBehaviour {
             return img;
         #endregion
     }
-    /// <summary>フォルダから.SANS起動中はpreplace、リリース中はresocurseから探して返す。</summary>
+    /// <summary>フォルダからResourcesで探して返す。</summary>
     /// <remarks>contentsは複数スプライトなら、指定しないとresocoure/直下にいき見つけられない</remarks>
     public Sprite[] loadSprites(contentsType type, string[] name) {
         /// <summary>返す用</summary>
@@ -320,7 +320,7 @@ public class dataManager : MonoBehaviour {
         }
         return img;
     }
-    /// <summary>フォルダから.SANS起動中はpreplace、リリース中はresocurseから探して返す</summary>
+    /// <summary>フォルダからResourcesで探して返す</summary>
     /// <remarks>改行入るのホントキモヒョイ</remarks>
     public Sprite[] loadSliceSprite(contentsType type, string name) {
         /// <summary>返す用</summary>
@@ -355,7 +355,7 @@ public class dataManager : MonoBehaviour {
     }
 
 
-    /// <summary>LHO系リソース解放</summary>
+    /// <summary>Resourcesの未使用リソース解放</summary>
     public void unloadSprite() {
         Resources.UnloadUnusedAssets();
     }

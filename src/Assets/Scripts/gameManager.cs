@@ -316,7 +316,7 @@ public class gameManager : MonoBehaviour {
         // バニー様が出せそうなら出す
         showBunney();
 
-        // socialinfoをasetborderから取ってくる
+        // socialinfoをAssetBundleから取ってくる
         StartCoroutine(getSocialInfoFromServer());
     }
 
