@@ -7,7 +7,7 @@ public class FieldTests
     const string addBtn = "tap Canvas/clickAddChara/addCharaBtn";
     const string newIcon = "field/fieldSean/chara(Clone)/newCharaIcon(Clone)";
 
-    /// <summary>The first start with story 1 read and closed (the story board's own job).</summary>
+    /// <summary>The first start with story 1 read and closed.</summary>
     static GameRun onField()
     {
         var game = new GameRun().start();
@@ -17,7 +17,7 @@ public class FieldTests
         return game;
     }
 
-    /// <summary>Sets an item at a position as the store's set button does (the store's job), then taps the position.</summary>
+    /// <summary>Sets an item at a position as the store's set button does, then taps the position.</summary>
     static void setItem(GameRun game, int itemID, int position)
     {
         Object.FindObjectOfType<field_itemManager>().showCanDoSetItemPos(itemID);
@@ -192,7 +192,7 @@ public class FieldTests
         game.run("tap field/setFood/table0/food", "wait 14", "tap field/setFood/table0/food", "wait 7");
         Assert.False(position.chara.activeSelf);   // playing at the cushion
         setItem(game, 0, 0);   // set again: the one playing leaves without paying
-        gameManager.instance.stopTime(true);   // a pop-up stops the time a moment (the pop-up's job)
+        gameManager.instance.stopTime(true);   // a pop-up stops the time a moment
         game.run("wait 1");
         gameManager.instance.stopTime(false);
         game.run("wait 14");
@@ -212,7 +212,7 @@ public class FieldTests
         var position = EngineHost.findPath("field/itemManager/position0").GetComponent<field_itemPosition>();
         game.run("wait 27", "tap field/setFood/table0/food", "wait 7");
         Assert.False(position.chara.activeSelf);   // the first plays at the cushion
-        gameManager.instance.stopTime(true);   // a pop-up stops the time a moment (the pop-up's job)
+        gameManager.instance.stopTime(true);   // a pop-up stops the time a moment
         game.run("wait 1");
         gameManager.instance.stopTime(false);
         game.run("wait 12");

@@ -9,7 +9,7 @@ public class FlyerAdTests
     static string text(string path) { return find(path).GetComponent<Text>().text; }
     const string flyerBtn = "Canvas/mainBtns/flyerPanelBtn";
 
-    /// <summary>The first start once a goal is met (the field's job): the flyer button shows from then on.</summary>
+    /// <summary>The first start once a goal is met: the flyer button shows from then on.</summary>
     static GameRun flyerBtnShown()
     {
         var game = new GameRun().start();

@@ -18,7 +18,7 @@ public class PanelTests
         return game;
     }
 
-    /// <summary>Meets the goals of the rows from..to of status_level, as playing would (the field and store jobs make them).</summary>
+    /// <summary>Meets the goals of the rows from..to of status_level, as playing would.</summary>
     static void meetGoals(GameRun game, int from, int to)
     {
         var rows = dataManager.instance.levelState.param;

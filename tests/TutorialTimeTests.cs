@@ -33,7 +33,7 @@ public class TutorialTimeTests
         Assert.Contains(watch(game, 24), l => l.EndsWith("txtRender: ざぶとんが買えるようになったよ"));
         Assert.Equal(itemSituation.SALE, dataManager.instance.saveObj.itemSituation[0]);
 
-        // the store's part (its own job): the cushion is bought, then 設置 shows the places to set it
+        // the store's part: the cushion is bought, then 設置 shows the places to set it
         dataManager.instance.saveObj.itemSituation[0] = itemSituation.BUY;
         gameManager.instance.tutorial(tutorialType.buyItem, 0);
         UnityEngine.Object.FindObjectOfType<field_itemManager>().showCanDoSetItemPos(0);
@@ -95,7 +95,7 @@ public class TutorialTimeTests
     {
         var game = new GameRun().start();
         game.closeStory().run("tap field/setFood/table0/food", "wait 1");
-        gameManager.instance.flyerCountDown(); // the free flyer's 600 s wait (the flyer job starts it)
+        gameManager.instance.flyerCountDown(); // the free flyer's 600 s wait (the flyer panel starts it when a free flyer is used)
         game.run("pause");
         Assert.NotEqual("", dataManager.instance.systemSaveObj.closeAppTime);
         Assert.Equal(1, dataManager.instance.saveObj.beforeHasFoodCount); // one helping left on the plate
@@ -134,7 +134,7 @@ public class TutorialTimeTests
     {
         var game = new GameRun().start();
         var s = dataManager.instance.saveObj;
-        // state the other jobs make: coins, the cushion bought and set, a second table, story 2, flyer tickets
+        // state as playing leaves it: coins, the cushion bought and set, a second table, story 2, flyer tickets
         s.money = 300;
         dataManager.instance.addItemData(contentsType.item, 0);
         s.itemSituation[0] = itemSituation.SET;
