@@ -33,17 +33,17 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string dataPath;
+        static string persistentPath;
         /// <summary>The save folder: the host sets it (OSUMOU_SAVE_DIR or its option).</summary>
         public static string persistentDataPath
         {
             get
             {
-                if (dataPath == null) dataPath = Environment.GetEnvironmentVariable("OSUMOU_SAVE_DIR") ?? Path.Combine(Environment.CurrentDirectory, "save");
-                Directory.CreateDirectory(dataPath);
-                return dataPath;
+                if (persistentPath == null) persistentPath = Environment.GetEnvironmentVariable("OSUMOU_SAVE_DIR") ?? Path.Combine(Environment.CurrentDirectory, "save");
+                Directory.CreateDirectory(persistentPath);
+                return persistentPath;
             }
-            set { dataPath = value; PlayerPrefs.reload(); }
+            set { persistentPath = value; PlayerPrefs.reload(); }
         }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static NetworkReachability internetReachability
