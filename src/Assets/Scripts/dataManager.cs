@@ -466,7 +466,7 @@ public class dataManager : MonoBehaviour {
                                         break; //コメン入れて終了
                                     }
                                     #endregion
-                                    if (itemStateFor2.param[i].type != (int)interiorType.TABLE) { continue; } //部屋じゃなかったら飛ばして次を参照
+                                    if (itemStateFor2.param[i].type != (int)item2Mode.table) { continue; } //部屋じゃなかったら飛ばして次を参照
                                     currenctCount++;
                                     if (itemStateFor2.param[i].spriteImg == saveObj.roomSpriteName) { StartCoroutine(fieldSean.instance.delay(4f, () => { commentManager.instance.setAndShowTxt("[ヒント]次の目標に部屋があるから先に購入するといいよー"); }));
                                         break; //コメン入れて終了
