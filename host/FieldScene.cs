@@ -14,6 +14,7 @@ public static partial class Scenes
         sizes();
         GameObject managers = make("managers", null);
         add<dataManager>("dataManager", managers.transform);
+        add<admobManager>("admobManager", managers.transform);   // before gameManager: a present that its load() shows listens to the ad events
         var game = add<gameManager>("gameManager", managers.transform);
         set(game, "freeFlyerNextWaitTime", 600);
         set(game, "freeFlyerAutoClickTime", 60);
@@ -34,7 +35,6 @@ public static partial class Scenes
         set(game, "socialShareImgName", "share");
         set(game, "bunneyPrefabName", "bunney");
         add<timeManager>("timeManager", managers.transform);
-        add<admobManager>("admobManager", managers.transform);
         var ads = add<adsManager>("adsManager", managers.transform);
         add<IAPManager>("IAPManager", managers.transform);
         var sound = add<soundManager>("soundManager", managers.transform);

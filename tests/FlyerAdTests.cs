@@ -158,8 +158,12 @@ public class FlyerAdTests
         Assert.Null(GameObject.FindWithTag("present"));
         Assert.Equal(0, gameManager.instance.money);
 
-        away(game, 3750);
-        game.log();
+        // a start after 3750 s away: the present shows as the field scene wakes
+        game.run("quit");
+        dataManager.instance.systemSaveObj.closeAppTime = System.DateTime.Now.AddSeconds(-3750).ToBinary().ToString();
+        dataManager.instance.saveSystemData();
+        game.start();
+        Assert.DoesNotContain(game.log(), l => l.StartsWith("Exception"));
         game.run("tap " + EngineHost.pathOf(GameObject.FindWithTag("present")), "wait 1");
         Assert.Equal("動画を見ると\n<size=22>100コイン</size>\n貰えます", text("Canvas/yesNobox/wrap/mainTxt"));
         game.run("tap Canvas/yesNobox/wrap/Ybtn", "wait 1");
